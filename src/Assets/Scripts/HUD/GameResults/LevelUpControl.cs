@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LevelUpControl : MonoBehaviour
+{
+	public SpriteText level;
+	public SpriteText textBlock;
+}

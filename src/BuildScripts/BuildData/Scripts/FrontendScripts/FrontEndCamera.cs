@@ -1,0 +1,14 @@
+using UnityEngine;
+	
+
+public class FrontEndCamera : GrCamera
+{	
+	public FrontEndCamera()
+	{
+		
+	}
+	
+	~FrontEndCamera()
+	{
+	}
+}

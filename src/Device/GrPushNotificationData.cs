@@ -1,0 +1,16 @@
+using System;
+using LitJson;
+using PushNotification;
+
+public class GrPushNotificationData
+{
+	public bool valid;
+	public DateTime currentTime;
+	public GrPushNotificationManager.NotificationType notificationType;
+	public PushNotificationData data;
+	public GrPushNotificationData() {
+		valid = true;
+		currentTime = DateTime.Now;
+		notificationType = GrPushNotificationManager.NotificationType.invalid;
+	}
+}

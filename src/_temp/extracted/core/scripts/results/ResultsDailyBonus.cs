@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ResultsDailyBonus : ResultsScreenBase
+{
+    public ResultsDailyBonus()
+    {
+    }
+}
