@@ -1,0 +1,35 @@
+// Stand-in for the Unity engine (UnityEngine): Debug (log lines go to StandIn.Log and Application's log callback).
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public static class Debug
+    {
+        // A shipped Android build is not a development build.
+        public static bool isDebugBuild { get { return false; } }
+
+        public static void Log(object message) { StandIn.Emit(Str(message), LogType.Log); }
+        public static void Log(object message, Object context) { Log(message); }
+        public static void LogWarning(object message) { StandIn.Emit(Str(message), LogType.Warning); }
+        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogError(object message) { StandIn.Emit(Str(message), LogType.Error); }
+        public static void LogError(object message, Object context) { LogError(message); }
+        public static void LogException(Exception exception)
+        {
+            StandIn.Emit(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? "");
+        }
+        public static void LogException(Exception exception, Object context) { LogException(exception); }
+        // Pausing the editor has no meaning here: the request is only logged.
+        public static void Break() { StandIn.Emit("Debug.Break", LogType.Log); }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+
+        static string Str(object message) { return message == null ? "Null" : message.ToString(); }
+    }
+}

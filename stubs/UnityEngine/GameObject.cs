@@ -1,0 +1,142 @@
+// Stand-in for the Unity engine (UnityEngine): GameObject (components, activity, tags, Find).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> mComponents = new List<Component>();
+        internal bool mActive = true;
+        internal bool mDontDestroy;
+        internal bool mPrefab;          // a placeholder asset kept aside: not in the scene, no callbacks
+        Transform mTransform;
+        string mTag = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, false) { }
+        public GameObject(string name, params Type[] components) : this(name, false)
+        {
+            foreach (Type t in components) AddComponent(t);
+        }
+        internal GameObject(string name, bool prefab)
+        {
+            this.name = name;
+            mPrefab = prefab;
+            mTransform = new Transform();
+            mTransform.mGameObject = this;
+            mComponents.Add(mTransform);
+            if (!prefab) StandIn.sObjects.Add(this);
+        }
+
+        public Transform transform { get { return mTransform; } }
+        public GameObject gameObject { get { return this; } }
+        public string tag { get { return mTag; } set { mTag = value ?? "Untagged"; } }
+        public int layer { get; set; }
+        public bool isStatic { get; set; }
+        public bool CompareTag(string tag) { return mTag == tag; }
+
+        // Unity 3 activity: each object has its own flag; SetActiveRecursively sets a whole branch.
+        public bool active { get { return mActive; } set { SetActive(value); } }
+        public bool activeSelf { get { return mActive; } }
+        public bool activeInHierarchy { get { return mActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+        public void SetActive(bool value)
+        {
+            if (mActive == value || mDestroyed) return;
+            mActive = value;
+            if (mPrefab) return;
+            foreach (Component c in mComponents.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb == null) continue;
+                if (value) StandIn.Wake(mb);
+                else
+                {
+                    mb.StopAllCoroutines();
+                    if (mb.enabled && mb.mAwake) StandIn.Call(mb, "OnDisable");
+                }
+            }
+        }
+        public void SetActiveRecursively(bool state)
+        {
+            SetActive(state);
+            foreach (Transform child in transform.mChildren.ToArray()) child.gameObject.SetActiveRecursively(state);
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            c.mGameObject = this;
+            mComponents.Add(c);
+            if (c is MonoBehaviour mb) StandIn.Wake(mb);
+            return c;
+        }
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(string className) { return AddComponent(StandIn.FindType(className)); }
+
+        public Component GetComponent(Type type) { return mComponents.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.mDestroyed); }
+        public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
+        public Component GetComponent(string type) { return mComponents.FirstOrDefault(c => c.GetType().Name == type && !c.mDestroyed); }
+        public Component[] GetComponents(Type type) { return mComponents.Where(c => type.IsInstanceOfType(c) && !c.mDestroyed).ToArray(); }
+        public T[] GetComponents<T>() where T : Component { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
+
+        IEnumerable<GameObject> Branch(bool includeInactive)
+        {
+            if (!includeInactive && !mActive) yield break;
+            yield return this;
+            foreach (Transform child in transform.mChildren.ToArray())
+                foreach (GameObject g in child.gameObject.Branch(includeInactive)) yield return g;
+        }
+        public Component GetComponentInChildren(Type type) { return Branch(false).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null); }
+        public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
+        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Branch(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray(); }
+        public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool found = false;
+            foreach (Component c in mComponents.ToArray())
+                if (c is MonoBehaviour mb && !mb.mDestroyed) found |= StandIn.Call(mb, methodName, value);
+            if (!found && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        {
+            foreach (GameObject g in Branch(false).ToArray()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains('/'))
+            {
+                string[] parts = name.Split('/', StringSplitOptions.RemoveEmptyEntries);
+                foreach (GameObject root in StandIn.Live().Where(g => g.transform.parent == null && g.name == parts[0]))
+                {
+                    Transform t = root.transform.Find(string.Join("/", parts.Skip(1)));
+                    if (parts.Length == 1) return root;
+                    if (t != null && t.gameObject.mActive) return t.gameObject;
+                }
+                return null;
+            }
+            return StandIn.Live().FirstOrDefault(g => g.name == name);
+        }
+        public static GameObject FindGameObjectWithTag(string tag) { return StandIn.Live().FirstOrDefault(g => g.mTag == tag); }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return StandIn.Live().Where(g => g.mTag == tag).ToArray(); }
+
+        public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+    }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane }
+}

@@ -1,0 +1,59 @@
+// Stand-in for the Unity engine (UnityEngine): the base Object (identity, destroyed-is-null, Instantiate, Destroy, Find).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int sNextId;
+        int mId = ++sNextId;
+        string mName = "";
+        internal bool mDestroyed;
+
+        public virtual string name { get { return mName; } set { mName = value; } }
+        public HideFlags hideFlags { get; set; }
+        public int GetInstanceID() { return mId; }
+        internal void NewId() { mId = ++sNextId; }
+        public override int GetHashCode() { return mId; }
+        public override bool Equals(object o) { return o is Object other ? this == other : (o == null && mDestroyed); }
+        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+
+        static bool IsNull(Object o) { return (object)o == null || o.mDestroyed; }
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = IsNull(a), bn = IsNull(b);
+            if (an || bn) return an && bn;
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        public static implicit operator bool(Object o) { return !IsNull(o); }
+
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t) { if (!IsNull(obj)) StandIn.ScheduleDestroy(obj, t); }
+        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
+        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
+        public static void DestroyImmediate(Object obj) { StandIn.DestroyNow(obj, true); }
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { StandIn.DestroyNow(obj, true); }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.root.gameObject.mDontDestroy = true;
+        }
+
+        public static Object Instantiate(Object original) { return StandIn.Clone(original, null, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return StandIn.Clone(original, position, rotation); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)StandIn.Clone(original, null, null); }
+
+        public static Object FindObjectOfType(Type type) { return StandIn.FindObjects(type).FirstOrDefault(); }
+        public static Object[] FindObjectsOfType(Type type) { return StandIn.FindObjects(type).ToArray(); }
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return StandIn.FindObjects(typeof(T)).Cast<T>().ToArray(); }
+    }
+
+    [Flags]
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+}
