@@ -5,9 +5,8 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
-        public void Play() { isPlaying = true; isPaused = false; }
-        public void Pause() { if (isPlaying) { isPlaying = false; isPaused = true; } }
-        public void Stop() { isPlaying = false; isPaused = false; }
+        public void Play(bool withChildren) { isPlaying = true; isPaused = false; }
+        public void Pause(bool withChildren) { if (isPlaying) { isPlaying = false; isPaused = true; } }
     }
 
     public class ParticleEmitter : Component

@@ -48,6 +48,7 @@ namespace UnityEngine
     {
         public Transform[] bones { get; set; } = new Transform[0];
         public Mesh sharedMesh { get; set; }
+        public bool updateWhenOffscreen { get; set; }
         public override Bounds bounds => sharedMesh == null ? base.bounds : Mesh.Transformed(sharedMesh.bounds, transform);
     }
 
@@ -119,6 +120,7 @@ namespace UnityEngine
             int a = contents.IndexOf('"'), b = a >= 0 ? contents.IndexOf('"', a + 1) : -1;
             shader = Shader.Find(b > a ? contents.Substring(a + 1, b - a - 1) : contents);
         }
+        public void CopyPropertiesFromMaterial(Material m) { mProps.Clear(); foreach (var kv in m.mProps) mProps[kv.Key] = kv.Value; }
         public Shader shader { get => mShader; set { mShader = value; if (value != null && string.IsNullOrEmpty(name)) name = value.name; } }
         public int renderQueue { get; set; } = 2000;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
