@@ -15,6 +15,13 @@ namespace UnityEngine
         public override string name { get { return mGameObject != null ? mGameObject.name : base.name; } set { if (mGameObject != null) mGameObject.name = value; else base.name = value; } }
         public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
         public bool CompareTag(string tag) { return mGameObject.CompareTag(tag); }
+        public Renderer renderer { get { return mGameObject.GetComponent<Renderer>(); } }
+        public Animation animation { get { return mGameObject.GetComponent<Animation>(); } }
+        public Collider collider { get { return mGameObject.GetComponent<Collider>(); } }
+        public Camera camera { get { return mGameObject.GetComponent<Camera>(); } }
+        public Light light { get { return mGameObject.GetComponent<Light>(); } }
+        public AudioSource audio { get { return mGameObject.GetComponent<AudioSource>(); } }
+        public ParticleEmitter particleEmitter { get { return mGameObject.GetComponent<ParticleEmitter>(); } }
 
         public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return mGameObject.GetComponent<T>(); }

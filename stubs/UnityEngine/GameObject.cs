@@ -36,6 +36,13 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool isStatic { get; set; }
         public bool CompareTag(string tag) { return mTag == tag; }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Light light { get { return GetComponent<Light>(); } }
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+        public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
         // Unity 3 activity: each object has its own flag; SetActiveRecursively sets a whole branch.
         public bool active { get { return mActive; } set { SetActive(value); } }
@@ -133,10 +140,7 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag) { return StandIn.Live().FirstOrDefault(g => g.mTag == tag); }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return StandIn.Live().Where(g => g.mTag == tag).ToArray(); }
-
-        public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane }
 }
