@@ -19,6 +19,7 @@ namespace UnityEngine
     {
         internal bool mPlaying;
         internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; if (clip != null) wrapMode = clip.wrapMode; }
+        internal AnimationState Copy() => (AnimationState)MemberwiseClone();
         public AnimationClip clip { get; }
         public string name { get; set; }
         public bool enabled { get; set; }
@@ -33,7 +34,17 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> mStates = new List<AnimationState>();
+        List<AnimationState> mStatesOf = new List<AnimationState>();
+        int mOwner;
+        // An instantiated copy gets its own states on first use.
+        List<AnimationState> mStates
+        {
+            get
+            {
+                if (mOwner != GetInstanceID()) { mStatesOf = mStatesOf.Select(x => x.Copy()).ToList(); mOwner = GetInstanceID(); }
+                return mStatesOf;
+            }
+        }
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }

@@ -110,7 +110,10 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, object> mProps = new Dictionary<string, object>();
+        Dictionary<string, object> mProps = new Dictionary<string, object>();
+        int mOwner;
+        // The properties to write: a copy made by Instantiate gets its own on its first write.
+        Dictionary<string, object> Props { get { if (mOwner != GetInstanceID()) { mProps = new Dictionary<string, object>(mProps); mOwner = GetInstanceID(); } return mProps; } }
         Shader mShader;
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { name = source.name; mShader = source.mShader; mProps = new Dictionary<string, object>(source.mProps); }
@@ -120,7 +123,7 @@ namespace UnityEngine
             int a = contents.IndexOf('"'), b = a >= 0 ? contents.IndexOf('"', a + 1) : -1;
             shader = Shader.Find(b > a ? contents.Substring(a + 1, b - a - 1) : contents);
         }
-        public void CopyPropertiesFromMaterial(Material m) { mProps.Clear(); foreach (var kv in m.mProps) mProps[kv.Key] = kv.Value; }
+        public void CopyPropertiesFromMaterial(Material m) { Props.Clear(); foreach (var kv in m.mProps) mProps[kv.Key] = kv.Value; }
         public Shader shader { get => mShader; set { mShader = value; if (value != null && string.IsNullOrEmpty(name)) name = value.name; } }
         public int renderQueue { get; set; } = 2000;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
@@ -129,17 +132,17 @@ namespace UnityEngine
         public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
         T Get<T>(string key, T dflt) => mProps.TryGetValue(key, out object v) && v is T t ? t : dflt;
         public bool HasProperty(string name) => mProps.ContainsKey(name) || mProps.ContainsKey(name + "#offset") || mProps.ContainsKey(name + "#scale");
-        public void SetColor(string name, Color c) => mProps[name] = c;
+        public void SetColor(string name, Color c) => Props[name] = c;
         public Color GetColor(string name) => mProps.TryGetValue(name, out object v) ? (v is Color c ? c : v is Vector4 w ? (Color)w : Color.white) : Color.white;
-        public void SetVector(string name, Vector4 v) => mProps[name] = v;
+        public void SetVector(string name, Vector4 v) => Props[name] = v;
         public Vector4 GetVector(string name) => mProps.TryGetValue(name, out object v) ? (v is Vector4 w ? w : v is Color c ? (Vector4)c : Vector4.zero) : Vector4.zero;
-        public void SetFloat(string name, float f) => mProps[name] = f;
+        public void SetFloat(string name, float f) => Props[name] = f;
         public float GetFloat(string name) => Get(name, 0f);
-        public void SetTexture(string name, Texture t) => mProps[name] = t;
+        public void SetTexture(string name, Texture t) => Props[name] = t;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
-        public void SetTextureOffset(string name, Vector2 v) => mProps[name + "#offset"] = v;
+        public void SetTextureOffset(string name, Vector2 v) => Props[name + "#offset"] = v;
         public Vector2 GetTextureOffset(string name) => Get(name + "#offset", Vector2.zero);
-        public void SetTextureScale(string name, Vector2 v) => mProps[name + "#scale"] = v;
+        public void SetTextureScale(string name, Vector2 v) => Props[name + "#scale"] = v;
         public Vector2 GetTextureScale(string name) => Get(name + "#scale", Vector2.one);
         public bool SetPass(int pass) => true;
     }
