@@ -1,0 +1,203 @@
+// Replacement for the EZGUI package: controls (UIButton, UIStateToggleBtn, UIRadioBtn, UIProgressBar, ProgressMeterRadial, UISprite) and their base.
+using System.Collections.Generic;
+using UnityEngine;
+using EZGUI;
+
+// A sprite that takes input: enabled state, text, input and value-changed delegates.
+public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
+{
+    SpriteText mSpriteText;
+    string mText = "";
+    bool mEnabled = true;
+    protected List<EZInputDelegate> mInputDelegates = new List<EZInputDelegate>();
+    protected List<EZValueChangedDelegate> mChangeDelegates = new List<EZValueChangedDelegate>();
+
+    // The control's text object: the one set, or the first SpriteText among its children.
+    public SpriteText spriteText
+    {
+        get { if (mSpriteText == null && gameObject != null) mSpriteText = GetComponentInChildren<SpriteText>(); return mSpriteText; }
+        set { mSpriteText = value; }
+    }
+
+    public virtual string Text
+    {
+        get { return spriteText != null ? spriteText.Text : mText; }
+        set { mText = value ?? ""; if (spriteText != null) spriteText.Text = mText; }
+    }
+
+    public virtual bool controlIsEnabled { get { return mEnabled; } set { mEnabled = value; } }
+
+    public override void Hide(bool tf)
+    {
+        base.Hide(tf);
+        if (spriteText != null) spriteText.Hide(tf);
+    }
+
+    public void SetInputDelegate(EZInputDelegate del) { mInputDelegates.Clear(); AddInputDelegate(del); }
+    public void AddInputDelegate(EZInputDelegate del) { if (del != null) mInputDelegates.Add(del); }
+    public void RemoveInputDelegate(EZInputDelegate del) { mInputDelegates.Remove(del); }
+    public void SetValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates.Clear(); AddValueChangedDelegate(del); }
+    public void AddValueChangedDelegate(EZValueChangedDelegate del) { if (del != null) mChangeDelegates.Add(del); }
+    public void RemoveValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates.Remove(del); }
+
+    // One pointer event on this control: the input delegates first, then the control's own handling.
+    public virtual void OnInput(ref POINTER_INFO ptr)
+    {
+        if (!controlIsEnabled) return;
+        ptr.targetObj = this;
+        InputChain.Run(mInputDelegates, ref ptr);
+        HandleInput(ref ptr);
+    }
+
+    protected virtual void HandleInput(ref POINTER_INFO ptr) { }
+
+    // Taps the control, as a finger would: a TAP event whose target is this control.
+    public void Tap()
+    {
+        POINTER_INFO ptr = new POINTER_INFO();
+        ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+        ptr.targetObj = this;
+        OnInput(ref ptr);
+    }
+
+    protected void ValueChanged()
+    {
+        foreach (EZValueChangedDelegate del in mChangeDelegates.ToArray()) del(this);
+    }
+}
+
+public class UIButton : AutoSpriteControlBase
+{
+    // NEW_ACTIVE and NEW_UNAVAILABLE: the game's store states (usable, and shown as not available).
+    public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED, NEW_ACTIVE, NEW_UNAVAILABLE }
+
+    public delegate void Delegate(UIButton button, string param);
+
+    // With a controlId, a tap runs the UIManager's invoke callback with it and its argument.
+    public string controlId = "";
+    public string controlIdArgument = "";
+
+    CONTROL_STATE mState = CONTROL_STATE.NORMAL;
+    CONTROL_STATE mVisualOverride = (CONTROL_STATE)(-1);
+    Delegate mDelegate;
+    string mDelegateParam;
+
+    public CONTROL_STATE controlState { get { return mState; } }
+
+    // The state shown: the override if one is set, else the control state.
+    public CONTROL_STATE visualState { get { return (int)mVisualOverride >= 0 ? mVisualOverride : mState; } }
+
+    public virtual void SetControlState(CONTROL_STATE s) { mState = s; }
+    public void SetVisualStateOverride(CONTROL_STATE s) { mVisualOverride = s; }
+
+    public override bool controlIsEnabled
+    {
+        get { return base.controlIsEnabled && mState != CONTROL_STATE.DISABLED && mState != CONTROL_STATE.NEW_UNAVAILABLE; }
+        set { base.controlIsEnabled = value; mState = value ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED; }
+    }
+
+    public void setDelegate(Delegate del, string param) { mDelegate = del; mDelegateParam = param; }
+
+    protected override void HandleInput(ref POINTER_INFO ptr)
+    {
+        switch (ptr.evt)
+        {
+            case POINTER_INFO.INPUT_EVENT.PRESS:
+            case POINTER_INFO.INPUT_EVENT.DRAG:
+                mState = CONTROL_STATE.ACTIVE;
+                break;
+            case POINTER_INFO.INPUT_EVENT.RELEASE:
+            case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
+            case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
+                mState = CONTROL_STATE.NORMAL;
+                break;
+            case POINTER_INFO.INPUT_EVENT.TAP:
+                mState = CONTROL_STATE.NORMAL;
+                OnTapped();
+                break;
+        }
+    }
+
+    protected virtual void OnTapped()
+    {
+        if (mDelegate != null) mDelegate(this, mDelegateParam);
+        if (!string.IsNullOrEmpty(controlId)) UIManager.instance.runInvokeCallback(controlId, controlIdArgument);
+    }
+}
+
+// A button that steps through named states on each tap.
+public class UIStateToggleBtn : AutoSpriteControlBase
+{
+    public string[] stateNames = { "Normal", "Active" };
+    int mState;
+
+    public int StateNum { get { return mState; } }
+    public string StateName { get { return stateNames[mState]; } }
+
+    // Sets the state without raising the value-changed delegates.
+    public void SetToggleState(int s) { if (s >= 0 && s < stateNames.Length) mState = s; }
+    public void SetToggleState(string s) { SetToggleState(System.Array.IndexOf(stateNames, s)); }
+
+    // Moves to the next state and raises the value-changed delegates.
+    public void ToggleState()
+    {
+        mState = stateNames.Length > 0 ? (mState + 1) % stateNames.Length : 0;
+        ValueChanged();
+    }
+
+    protected override void HandleInput(ref POINTER_INFO ptr)
+    {
+        if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) ToggleState();
+    }
+}
+
+// A radio button: setting one of a group unsets the others of that group.
+public class UIRadioBtn : AutoSpriteControlBase
+{
+    static readonly List<UIRadioBtn> sAll = new List<UIRadioBtn>();
+    object mGroup = 0;
+    bool mValue;
+
+    void Awake() { if (!sAll.Contains(this)) sAll.Add(this); }
+    void OnDestroy() { sAll.Remove(this); }
+
+    // The group: any key (a transform, an object or a number); buttons with an equal key are one group.
+    public void SetGroup(object group) { mGroup = group ?? 0; Awake(); }
+
+    public bool Value
+    {
+        get { return mValue; }
+        set
+        {
+            if (mValue == value) return;
+            mValue = value;
+            if (value)
+            {
+                sAll.RemoveAll(b => b == null);
+                foreach (UIRadioBtn other in sAll.ToArray())
+                    if (other != this && Equals(other.mGroup, mGroup)) other.Value = false;
+            }
+            ValueChanged();
+        }
+    }
+
+    protected override void HandleInput(ref POINTER_INFO ptr)
+    {
+        if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) { Awake(); Value = true; }
+    }
+}
+
+public class UIProgressBar : AutoSpriteControlBase
+{
+    float mValue;
+    public float Value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+}
+
+public class ProgressMeterRadial : MonoBehaviour
+{
+    float mValue;
+    public float Value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+}
+
+// A sprite control that only shows (with its text).
+public class UISprite : AutoSpriteControlBase { }

@@ -1,0 +1,202 @@
+// Replacement for the EZGUI package: the scroll list (UIScrollList) and its items (UIListItem, UIListItemContainer).
+using System.Collections.Generic;
+using UnityEngine;
+
+// A vertical list of items: created from prefabs or added, laid out top-down, scrolled and selected.
+public class UIScrollList : MonoBehaviour
+{
+    public GameObject[] prefabItems = new GameObject[0];
+    public GameObject[] sceneItems = new GameObject[0];
+    public float itemSpacing;
+
+    readonly List<IUIListObject> mItems = new List<IUIListObject>();
+    IUIListObject mSelected;
+    float mScroll;
+    float mExtents;
+
+    void Start()
+    {
+        foreach (GameObject go in sceneItems) if (go != null) AddItem(go);
+        foreach (GameObject go in prefabItems) if (go != null) CreateItem(go);
+    }
+
+    public int Count { get { return mItems.Count; } }
+    public IUIListObject GetItem(int index) { return index >= 0 && index < mItems.Count ? mItems[index] : null; }
+
+    // Total length of the laid-out items.
+    public float ContentExtents { get { return mExtents; } }
+
+    // Scroll position, 0 (top) to 1 (bottom).
+    public float ScrollPosition { get { return mScroll; } set { mScroll = Mathf.Clamp01(value); } }
+
+    public IUIListObject CreateItem(GameObject prefab) { return CreateItem(prefab, null); }
+
+    public IUIListObject CreateItem(GameObject prefab, string text)
+    {
+        if (prefab == null) return null;
+        GameObject go = (GameObject)Object.Instantiate(prefab);
+        IUIListObject item = AddItem(go);
+        if (item != null && text != null) item.Text = text;
+        return item;
+    }
+
+    public IUIListObject AddItem(GameObject go)
+    {
+        IUIListObject item = go == null ? null : go.GetComponent(typeof(IUIListObject)) as IUIListObject;
+        if (item == null) item = go?.GetComponent<UIListItemContainer>() ?? (IUIListObject)go?.GetComponent<UIListItem>();
+        if (item != null) AddItem(item);
+        return item;
+    }
+
+    public void AddItem(IUIListObject item) { InsertItem(item, mItems.Count); }
+
+    public void InsertItem(IUIListObject item, int index)
+    {
+        if (item == null) return;
+        mItems.Remove(item);
+        mItems.Insert(Mathf.Clamp(index, 0, mItems.Count), item);
+        item.transform.parent = transform;
+        item.SetList(this);
+        RepositionItems();
+    }
+
+    public void RemoveItem(int index, bool destroy) { RemoveItem(GetItem(index), destroy); }
+
+    public void RemoveItem(IUIListObject item, bool destroy)
+    {
+        if (item == null || !mItems.Remove(item)) return;
+        if (mSelected == item) mSelected = null;
+        item.SetList(null);
+        item.OnRemovedFromList();
+        if (destroy) Object.Destroy(item.gameObject);
+        RepositionItems();
+    }
+
+    public void ClearList(bool destroy)
+    {
+        while (mItems.Count > 0) RemoveItem(mItems[mItems.Count - 1], destroy);
+        mScroll = 0f;
+    }
+
+    // Lays the items out downwards from the list's origin, each below the one before, and numbers them.
+    public void RepositionItems()
+    {
+        float y = 0f;
+        for (int i = 0; i < mItems.Count; i++)
+        {
+            IUIListObject item = mItems[i];
+            item.Index = i;
+            float h = ItemHeight(item);
+            Vector3 p = item.transform.localPosition;
+            item.transform.localPosition = new Vector3(p.x, -y - h / 2f, p.z);
+            y += h + (i < mItems.Count - 1 ? itemSpacing : 0f);
+        }
+        mExtents = y;
+    }
+
+    static float ItemHeight(IUIListObject item)
+    {
+        UIListItemContainer c = item as UIListItemContainer;
+        if (c != null) return Mathf.Abs(c.TopLeftEdge.y - c.BottomRightEdge.y);
+        SpriteRoot s = item as SpriteRoot;
+        return s != null ? s.height : 0f;
+    }
+
+    // Scrolls so the item is at the top (at once: the time is the animation's).
+    public void ScrollToItem(IUIListObject item, float scrollTime)
+    {
+        int i = mItems.IndexOf(item);
+        if (i < 0) return;
+        float top = 0f;
+        for (int j = 0; j < i; j++) top += ItemHeight(mItems[j]) + itemSpacing;
+        ScrollPosition = mExtents > 0f ? top / mExtents : 0f;
+    }
+
+    public void ScrollToItem(int index, float scrollTime) { ScrollToItem(GetItem(index), scrollTime); }
+
+    public IUIListObject SelectedItem
+    {
+        get { return mSelected; }
+        set { mSelected = value != null && mItems.Contains(value) ? value : null; }
+    }
+
+    public void SetSelectedItem(int index) { SelectedItem = GetItem(index); }
+}
+
+// A button that is an item of a scroll list; tapping it selects it.
+public class UIListItem : UIButton, IUIListObject
+{
+    UIScrollList mList;
+    public int Index { get; set; }
+    public string text { get { return Text; } set { Text = value; } }
+    public UIScrollList GetScrollList() { return mList; }
+    public void SetList(UIScrollList list) { mList = list; }
+    public virtual void OnRemovedFromList() { }
+
+    protected override void OnTapped()
+    {
+        if (mList != null) mList.SelectedItem = this;
+        base.OnTapped();
+    }
+}
+
+// A list item made of child controls and sprites; its edges enclose its children.
+public class UIListItemContainer : MonoBehaviour, IUIListObject
+{
+    UIScrollList mList;
+    SpriteRoot[] mSprites = new SpriteRoot[0];
+    SpriteText[] mTexts = new SpriteText[0];
+    bool mHidden;
+
+    public int Index { get; set; }
+    public Vector2 TopLeftEdge { get; private set; }
+    public Vector2 BottomRightEdge { get; private set; }
+
+    public UIScrollList GetScrollList() { return mList; }
+    public void SetList(UIScrollList list) { mList = list; }
+    public virtual void OnRemovedFromList() { }
+
+    // The first child text.
+    public string Text
+    {
+        get { ScanIfEmpty(); return mTexts.Length > 0 ? mTexts[0].Text : ""; }
+        set { ScanIfEmpty(); if (mTexts.Length > 0) mTexts[0].Text = value; }
+    }
+
+    void ScanIfEmpty() { if (mSprites.Length == 0 && mTexts.Length == 0) ScanChildren(); }
+
+    // Finds the sprites, controls and texts below this object.
+    public void ScanChildren()
+    {
+        mSprites = GetComponentsInChildren<SpriteRoot>(true);
+        mTexts = GetComponentsInChildren<SpriteText>(true);
+    }
+
+    // Top-left and bottom-right corners (in this object's space) of the rectangle holding every child sprite.
+    public void FindOuterEdges()
+    {
+        ScanIfEmpty();
+        bool any = false;
+        Vector2 tl = Vector2.zero, br = Vector2.zero;
+        foreach (SpriteRoot s in mSprites)
+        {
+            Vector3 c = transform.InverseTransformPoint(s.transform.position) + s.offset;
+            float l = c.x - s.width / 2f, r = c.x + s.width / 2f, t = c.y + s.height / 2f, b = c.y - s.height / 2f;
+            if (!any) { tl = new Vector2(l, t); br = new Vector2(r, b); any = true; continue; }
+            tl = new Vector2(Mathf.Min(tl.x, l), Mathf.Max(tl.y, t));
+            br = new Vector2(Mathf.Max(br.x, r), Mathf.Min(br.y, b));
+        }
+        TopLeftEdge = tl;
+        BottomRightEdge = br;
+    }
+
+    public virtual void Hide(bool tf)
+    {
+        mHidden = tf;
+        ScanIfEmpty();
+        foreach (SpriteRoot s in mSprites) if (s != null) s.Hide(tf);
+        foreach (SpriteText t in mTexts) if (t != null) t.Hide(tf);
+    }
+
+    public bool IsHidden() { return mHidden; }
+}

@@ -1,0 +1,86 @@
+// Replacement for the EZGUI package: sprites (SpriteRoot, SimpleSprite, Sprite, SpriteNineSlice, UIStateToggleSprite) and EZScreenPlacement.
+using UnityEngine;
+
+// A textured quad: size, colour, offset, texture area, camera and visibility.
+public abstract class SpriteRoot : MonoBehaviour, IUseCamera
+{
+    public float width;
+    public float height;
+    public Vector3 offset = Vector3.zero;
+    public Color color = Color.white;
+    public Camera renderCamera;
+    protected Texture mTexture;
+    protected Vector2 mPixelDimensions;
+    protected Rect mUVs = new Rect(0f, 0f, 1f, 1f);
+    protected bool mHidden;
+
+    public virtual Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
+    public void SetCamera(Camera c) { RenderCamera = c; }
+
+    public virtual void SetSize(float w, float h) { width = w; height = h; }
+
+    public Color Color { get { return color; } set { SetColor(value); } }
+    public virtual void SetColor(Color c) { color = c; }
+
+    public void SetOffset(Vector3 o) { offset = o; }
+
+    // Centre of the quad in world space (the transform's point, before offset).
+    public Vector3 getWorldCenter() { return transform.position; }
+
+    public Vector2 PixelDimensions { get { return mPixelDimensions; } }
+    public void SetPixelDimensions(int w, int h) { SetPixelDimensions(new Vector2(w, h)); }
+    public void SetPixelDimensions(Vector2 size) { mPixelDimensions = size; UpdateUVs(); }
+
+    public Texture texture { get { return mTexture; } }
+    public void SetTexture(Texture t) { mTexture = t; UpdateUVs(); }
+
+    // The texture area drawn: the pixel dimensions over the texture's size.
+    public Rect UVs { get { return mUVs; } }
+    public void UpdateUVs()
+    {
+        if (mTexture == null || mTexture.width <= 0 || mTexture.height <= 0 || mPixelDimensions == Vector2.zero)
+            mUVs = new Rect(0f, 0f, 1f, 1f);
+        else
+            mUVs = new Rect(0f, 0f, Mathf.Min(1f, mPixelDimensions.x / mTexture.width), Mathf.Min(1f, mPixelDimensions.y / mTexture.height));
+    }
+
+    public virtual void Hide(bool tf) { mHidden = tf; }
+    public bool IsHidden() { return mHidden; }
+}
+
+public class SimpleSprite : SpriteRoot { }
+
+// EZGUI's packed (animated) sprite; not Unity's Sprite.
+public class Sprite : SpriteRoot { }
+
+public class SpriteNineSlice : SpriteRoot
+{
+    // Rebuilds the nine-slice mesh from the current colour and size.
+    public void ConstructMesh() { SetColor(color); SetSize(width, height); }
+}
+
+// A sprite that shows one of several named states.
+public class UIStateToggleSprite : SpriteRoot
+{
+    public string[] stateNames = { "Normal", "Active" };
+    int mState;
+
+    public int StateNum { get { return mState; } }
+    public string StateName { get { return stateNames[mState]; } }
+    public void SetToggleState(int s) { if (s >= 0 && s < stateNames.Length) mState = s; }
+    public void SetToggleState(string s) { SetToggleState(System.Array.IndexOf(stateNames, s)); }
+}
+
+// Places its object at a point of the screen through its camera.
+public class EZScreenPlacement : MonoBehaviour, IUseCamera
+{
+    public Vector3 screenPos = Vector3.zero;
+    public Camera renderCamera;
+    public Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
+
+    public void PositionOnScreen()
+    {
+        if (renderCamera != null)
+            transform.position = renderCamera.ScreenToWorldPoint(screenPos);
+    }
+}
