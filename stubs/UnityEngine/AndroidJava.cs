@@ -12,22 +12,27 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args) { mClass = className; }
 
-        public T Call<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args), methodName); }
+        public T Call<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args)); }
         public void Call(string methodName, params object[] args) { Answer(methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args), methodName); }
+        public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args)); }
         public void CallStatic(string methodName, params object[] args) { Answer(methodName, args); }
-        public T Get<T>(string fieldName) { return As<T>(mFields.TryGetValue(fieldName, out object v) ? v : null, fieldName); }
+        public T Get<T>(string fieldName)
+        {
+            if (mFields.TryGetValue(fieldName, out object v)) return As<T>(v);
+            Debug.Log("AndroidJavaObject: no field " + mClass + "." + fieldName);
+            return default(T);
+        }
         public void Set<T>(string fieldName, T value) { mFields[fieldName] = value; }
         public T GetStatic<T>(string fieldName)
         {
-            if (mClass == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity") return As<T>(new AndroidJavaObject("android.app.Activity"), fieldName);
+            if (mClass == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity") return As<T>(new AndroidJavaObject("android.app.Activity"));
             return Get<T>(fieldName);
         }
         public void Dispose() { }
 
-        T As<T>(object v, string member)
+        static T As<T>(object v)
         {
-            if (v == null) { Debug.Log("AndroidJavaObject: no answer for " + mClass + "." + member); return default(T); }
+            if (v == null) return default(T);
             return v is T t ? t : (T)Convert.ChangeType(v, typeof(T));
         }
 
@@ -56,6 +61,7 @@ namespace UnityEngine
                     if (args.Length > 0 && args[0] is AndroidJavaObject metrics) { Metrics(metrics); return true; }
                     break;
             }
+            Debug.Log("AndroidJavaObject: no answer for " + mClass + "." + method);
             return null;
         }
         static void Metrics(AndroidJavaObject m)

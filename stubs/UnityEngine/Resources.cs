@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): Resources (text assets from StandIn.ResourcesRoot, blank placeholders for art) and TextAsset.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 
@@ -22,7 +24,31 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> sLoaded = new Dictionary<string, Object>();
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        // An untyped load is asked for the type the caller casts it to (castclass/isinst right after the call).
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Object Load(string path) { return Load(path, CastAfterCall(new StackFrame(1)) ?? typeof(Object)); }
+        static Type CastAfterCall(StackFrame frame)
+        {
+            try
+            {
+                MethodBase m = frame.GetMethod();
+                byte[] il = m?.GetMethodBody()?.GetILAsByteArray();
+                for (int i = Math.Max(frame.GetILOffset(), 0); il != null && i + 10 <= il.Length; i++)
+                {
+                    if (il[i] != 0x28 || !IsLoad(m, BitConverter.ToInt32(il, i + 1))) continue;
+                    if (il[i + 5] != 0x74 && il[i + 5] != 0x75) return null;
+                    Type t = m.Module.ResolveType(BitConverter.ToInt32(il, i + 6), m.DeclaringType?.GetGenericArguments(), m.IsGenericMethod ? m.GetGenericArguments() : null);
+                    return typeof(Object).IsAssignableFrom(t) ? t : null;
+                }
+            }
+            catch (Exception) { }
+            return null;
+        }
+        static bool IsLoad(MethodBase caller, int token)
+        {
+            try { MethodBase m = caller.Module.ResolveMethod(token); return m.DeclaringType == typeof(Resources) && m.Name == "Load" && m.GetParameters().Length == 1; }
+            catch (Exception) { return false; }
+        }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -51,13 +77,20 @@ namespace UnityEngine
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { mDone = true }; }
 
+        // The file at that path with any extension; names match regardless of case where no exact match exists.
         static string FindFile(string path)
         {
-            string full = Path.Combine(StandIn.ResourcesRoot, path);
-            string dir = Path.GetDirectoryName(full), name = Path.GetFileName(full);
-            if (!Directory.Exists(dir)) return null;
-            return Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == name && !f.EndsWith(".meta"))
-                .OrderBy(f => f).FirstOrDefault();
+            string dir = StandIn.ResourcesRoot;
+            string[] parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < parts.Length - 1 && dir != null; i++)
+                dir = Match(Directory.Exists(dir) ? Directory.GetDirectories(dir) : new string[0], parts[i], Path.GetFileName);
+            if (dir == null || !Directory.Exists(dir) || parts.Length == 0) return null;
+            return Match(Directory.GetFiles(dir), parts[parts.Length - 1], Path.GetFileNameWithoutExtension);
+        }
+        static string Match(string[] paths, string name, Func<string, string> key)
+        {
+            Array.Sort(paths, StringComparer.Ordinal);
+            return paths.FirstOrDefault(p => key(p) == name) ?? paths.FirstOrDefault(p => string.Equals(key(p), name, StringComparison.OrdinalIgnoreCase));
         }
         // The art is not shipped: a blank object of the asked type, kept aside from the scene.
         static Object Placeholder(string name, Type type)
@@ -68,9 +101,13 @@ namespace UnityEngine
                 if (type == typeof(Object) || type == typeof(GameObject)) return g;
                 return type == typeof(Transform) ? g.transform : type.IsAbstract ? null : g.AddComponent(type);
             }
-            Object o;
-            try { o = (Object)Activator.CreateInstance(type, true); }
-            catch (MissingMethodException) { o = (Object)RuntimeHelpers.GetUninitializedObject(type); }
+            Object o = null;
+            foreach (ConstructorInfo c in type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length))
+            {
+                try { o = (Object)c.Invoke(c.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray()); break; }
+                catch (TargetInvocationException) { }
+            }
+            o = o ?? (Object)RuntimeHelpers.GetUninitializedObject(type);
             o.name = name;
             return o;
         }

@@ -29,6 +29,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> sMethods = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
         static int sLogDepth;
+        static float sFixed;
 
         internal sealed class Invocation
         {
@@ -46,6 +47,8 @@ namespace UnityEngine
             MonoBehaviour[] scripts = Scripts();
             foreach (MonoBehaviour mb in scripts)
                 if (Runs(mb) && !mb.mStarted) { mb.mStarted = true; Call(mb, "Start"); }
+            for (sFixed += Time.deltaTime; sFixed >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; sFixed -= Time.fixedDeltaTime)
+                Each(scripts, "FixedUpdate");
             Each(scripts, "Update");
             RunCoroutines(false);
             foreach (MonoBehaviour mb in scripts) RunInvokes(mb);
@@ -64,6 +67,7 @@ namespace UnityEngine
             sObjects.Clear();
             sRunning.Clear();
             sDestroys.Clear();
+            sFixed = 0f;
             Resources.Reset();
             Time.Reset();
             Input.Reset();
