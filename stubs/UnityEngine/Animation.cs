@@ -11,7 +11,6 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
     }
 
@@ -52,14 +51,12 @@ namespace UnityEngine
 
         public AnimationState this[string name] => mStates.FirstOrDefault(s => s.name == name);
         public IEnumerator GetEnumerator() => mStates.ToList().GetEnumerator();
-        public int GetClipCount() => mStates.Count;
         public AnimationClip GetClip(string name) => this[name]?.clip;
         public void AddClip(AnimationClip clip, string newName)
         {
-            RemoveClip(newName);
+            mStates.RemoveAll(s => s.name == newName);
             mStates.Add(new AnimationState(clip, newName) { wrapMode = clip != null && clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
         }
-        public void RemoveClip(string clipName) => mStates.RemoveAll(s => s.name == clipName);
 
         // The state of that name; a state without clip (length 0) is made for a name not yet known.
         AnimationState State(string name)
@@ -111,19 +108,6 @@ namespace UnityEngine
         public Keyframe this[int i] => mKeys[i];
         public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
         public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            if (mKeys.Any(k => k.time == key.time)) return -1;
-            mKeys.Add(key); mKeys = mKeys.OrderBy(k => k.time).ToList();
-            return mKeys.IndexOf(key);
-        }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-        {
-            float s = t1 != t0 ? (v1 - v0) / (t1 - t0) : 0f;
-            return new AnimationCurve(new Keyframe(t0, v0, 0f, s), new Keyframe(t1, v1, s, 0f));
-        }
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 
         static float Wrap(float t, float start, float end, WrapMode mode)
         {

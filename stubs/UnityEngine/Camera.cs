@@ -37,7 +37,6 @@ namespace UnityEngine
             get { if (mAspect > 0f) return mAspect; Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
             set => mAspect = value;
         }
-        public void ResetAspect() { mAspect = -1f; }
 
         Vector3 Pos => transform != null ? transform.position : Vector3.zero;
         Quaternion Rot => transform != null ? transform.rotation : Quaternion.identity;

@@ -24,7 +24,6 @@ namespace UnityEngine
         public static Color magenta => new Color(1, 0, 1, 1);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
         public static Color grey => gray;
-        public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
         public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
         public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
         public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);

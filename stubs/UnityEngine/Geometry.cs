@@ -9,7 +9,6 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { mX = x; mY = y; mW = width; mH = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
         public Rect(Rect r) : this(r.x, r.y, r.width, r.height) { }
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
         public float x { get => mX; set => mX = value; }
         public float y { get => mY; set => mY = value; }
         public float width { get => mW; set => mW = value; }
@@ -27,7 +26,6 @@ namespace UnityEngine
         public void Set(float x, float y, float width, float height) { mX = x; mY = y; mW = width; mH = height; }
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
-        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
         public static bool operator ==(Rect a, Rect b) => a.mX == b.mX && a.mY == b.mY && a.mW == b.mW && a.mH == b.mH;
         public static bool operator !=(Rect a, Rect b) => !(a == b);
         public override bool Equals(object o) => o is Rect r && r == this;
@@ -47,29 +45,8 @@ namespace UnityEngine
         public void SetMinMax(Vector3 min, Vector3 max) { mExtents = (max - min) * 0.5f; mCenter = min + mExtents; }
         public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
         public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public void Expand(float amount) => mExtents += Vector3.one * (amount * 0.5f);
-        public void Expand(Vector3 amount) => mExtents += amount * 0.5f;
         public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
         public bool Intersects(Bounds o) { Vector3 a = min, b = max, c = o.min, d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
-        public float SqrDistance(Vector3 p) { Vector3 c = Vector3.Max(min, Vector3.Min(max, p)); return (c - p).sqrMagnitude; }
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-        // Slab test; distance is from the ray origin (0 when it starts inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float tmin = 0f, tmax = float.MaxValue;
-            Vector3 a = min, b = max, o = ray.origin, d = ray.direction;
-            distance = 0f;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Mathf.Abs(d[i]) < 1e-8f) { if (o[i] < a[i] || o[i] > b[i]) return false; continue; }
-                float t1 = (a[i] - o[i]) / d[i], t2 = (b[i] - o[i]) / d[i];
-                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                tmin = Mathf.Max(tmin, t1); tmax = Mathf.Min(tmax, t2);
-                if (tmin > tmax) return false;
-            }
-            distance = tmin;
-            return true;
-        }
         public static bool operator ==(Bounds a, Bounds b) => a.mCenter == b.mCenter && a.mExtents == b.mExtents;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
         public override bool Equals(object o) => o is Bounds b && b == this;
@@ -96,11 +73,8 @@ namespace UnityEngine
         public Plane(Vector3 a, Vector3 b, Vector3 c) { mNormal = Vector3.Cross(b - a, c - a).normalized; mDistance = -Vector3.Dot(mNormal, a); }
         public Vector3 normal { get => mNormal; set => mNormal = value; }
         public float distance { get => mDistance; set => mDistance = value; }
-        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) { this = new Plane(inNormal, inPoint); }
-        public void Set3Points(Vector3 a, Vector3 b, Vector3 c) { this = new Plane(a, b, c); }
         public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(mNormal, p) + mDistance;
         public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
-        public bool SameSide(Vector3 a, Vector3 b) => GetSide(a) == GetSide(b);
         public bool Raycast(Ray ray, out float enter)
         {
             float vdot = Vector3.Dot(ray.direction, mNormal), ndot = -Vector3.Dot(ray.origin, mNormal) - mDistance;

@@ -34,7 +34,6 @@ namespace UnityEngine
         public static float Exp(float p) => (float)System.Math.Exp(p);
         public static float Log(float f) => (float)System.Math.Log(f);
         public static float Log(float f, float p) => (float)System.Math.Log(f, p);
-        public static float Log10(float f) => (float)System.Math.Log10(f);
         public static float Ceil(float f) => (float)System.Math.Ceiling(f);
         public static float Floor(float f) => (float)System.Math.Floor(f);
         public static float Round(float f) => (float)System.Math.Round(f);
@@ -46,14 +45,10 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-        public static float LerpAngle(float a, float b, float t) { float d = Repeat(b - a, 360f); if (d > 180f) d -= 360f; return a + d * Clamp01(t); }
         public static float MoveTowards(float cur, float target, float maxDelta) => Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
-        public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
         public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
         public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
-        public static float DeltaAngle(float cur, float target) { float d = Repeat(target - cur, 360f); if (d > 180f) d -= 360f; return d; }
     }
 
     public static class Random

@@ -22,14 +22,6 @@ namespace UnityEngine
             float h = angle * Mathf.Deg2Rad * 0.5f, s = Mathf.Sin(h);
             return new Quaternion(n.x * s, n.y * s, n.z * s, Mathf.Cos(h));
         }
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-            angle = 2f * Mathf.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-            float s = Mathf.Sqrt(1f - q.w * q.w);
-            axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
-        }
         public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
         public Vector3 eulerAngles
@@ -60,8 +52,6 @@ namespace UnityEngine
             return FromMatrix(r.x, u.x, f.x, r.y, u.y, f.y, r.z, u.z, f.z);
         }
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
         // From a rotation matrix given row by row.
         internal static Quaternion FromMatrix(float m00, float m01, float m02, float m10, float m11, float m12, float m20, float m21, float m22)
@@ -89,7 +79,6 @@ namespace UnityEngine
             }
             return AngleAxis(Mathf.Atan2(axis.magnitude, d) * Mathf.Rad2Deg, axis);
         }
-        public void SetFromToRotation(Vector3 from, Vector3 to) { this = FromToRotation(from, to); }
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         public static Quaternion Normalize(Quaternion q)
@@ -115,11 +104,6 @@ namespace UnityEngine
             if (d > 0.9995f) return LerpUnclamped(a, b, t);
             float th = Mathf.Acos(d), s = Mathf.Sin(th), wa = Mathf.Sin((1f - t) * th) / s, wb = Mathf.Sin(t * th) / s;
             return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegrees)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : Slerp(from, to, Mathf.Min(1f, maxDegrees / angle));
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(

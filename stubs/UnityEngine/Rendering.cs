@@ -10,8 +10,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
         public int lightmapIndex { get; set; } = -1;
-        public bool castShadows { get; set; } = true;
-        public bool receiveShadows { get; set; } = true;
         public Material[] sharedMaterials { get => (Material[])mMaterials.Clone(); set { mMaterials = value != null ? (Material[])value.Clone() : new Material[0]; mInstanced = false; } }
         public Material sharedMaterial { get => mMaterials.Length > 0 ? mMaterials[0] : null; set { if (mMaterials.Length == 0) mMaterials = new Material[1]; mMaterials[0] = value; mInstanced = false; } }
         // Reading material(s) gives this renderer its own copies, as the engine does.
@@ -71,9 +69,7 @@ namespace UnityEngine
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector2[] uv2 { get; set; } = new Vector2[0];
-        public Color[] colors { get; set; } = new Color[0];
         public int[] triangles { get; set; } = new int[0];
-        public int vertexCount => mVertices.Length;
         public Bounds bounds { get; set; }
         public void RecalculateBounds()
         {
@@ -82,7 +78,6 @@ namespace UnityEngine
             foreach (Vector3 v in mVertices) b.Encapsulate(v);
             bounds = b;
         }
-        public void Clear() { mVertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; uv2 = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
         internal Mesh Copy() { Mesh m = (Mesh)MemberwiseClone(); m.name = name + " Instance"; return m; }
         // Local bounds carried to world space through a transform (its eight corners).
         internal static Bounds Transformed(Bounds local, Transform t)
@@ -125,13 +120,9 @@ namespace UnityEngine
         }
         public void CopyPropertiesFromMaterial(Material m) { Props.Clear(); foreach (var kv in m.mProps) mProps[kv.Key] = kv.Value; }
         public Shader shader { get => mShader; set { mShader = value; if (value != null && string.IsNullOrEmpty(name)) name = value.name; } }
-        public int renderQueue { get; set; } = 2000;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
         T Get<T>(string key, T dflt) => mProps.TryGetValue(key, out object v) && v is T t ? t : dflt;
-        public bool HasProperty(string name) => mProps.ContainsKey(name) || mProps.ContainsKey(name + "#offset") || mProps.ContainsKey(name + "#scale");
         public void SetColor(string name, Color c) => Props[name] = c;
         public Color GetColor(string name) => mProps.TryGetValue(name, out object v) ? (v is Color c ? c : v is Vector4 w ? (Color)w : Color.white) : Color.white;
         public void SetVector(string name, Vector4 v) => Props[name] = v;
@@ -142,21 +133,14 @@ namespace UnityEngine
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public void SetTextureOffset(string name, Vector2 v) => Props[name + "#offset"] = v;
         public Vector2 GetTextureOffset(string name) => Get(name + "#offset", Vector2.zero);
-        public void SetTextureScale(string name, Vector2 v) => Props[name + "#scale"] = v;
-        public Vector2 GetTextureScale(string name) => Get(name + "#scale", Vector2.one);
         public bool SetPass(int pass) => true;
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -164,28 +148,17 @@ namespace UnityEngine
         Color[] mPixels;
         int mW, mH;
         public Texture2D(int width, int height) { Resize(width, height); }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { this.format = format; }
-        public TextureFormat format { get; private set; } = TextureFormat.ARGB32;
         public override int width { get => mW; set { } }
         public override int height { get => mH; set { } }
         public bool Resize(int width, int height) { mW = width; mH = height; mPixels = new Color[System.Math.Max(0, width * height)]; return true; }
-        public bool Resize(int width, int height, TextureFormat format, bool mipmap) { this.format = format; return Resize(width, height); }
         // Coordinates wrap around, as with a repeating texture.
         int Index(int x, int y) => (y % mH + mH) % mH * mW + (x % mW + mW) % mW;
         public void SetPixel(int x, int y, Color c) { if (mW > 0 && mH > 0) mPixels[Index(x, y)] = c; }
         public Color GetPixel(int x, int y) => mW > 0 && mH > 0 ? mPixels[Index(x, y)] : Color.clear;
-        public Color[] GetPixels() => (Color[])mPixels.Clone();
-        public void SetPixels(Color[] colors) { System.Array.Copy(colors, mPixels, System.Math.Min(colors.Length, mPixels.Length)); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
     }
 
-    public class RenderTexture : Texture
-    {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public int depth { get; set; }
-        public static RenderTexture active { get; set; }
-    }
 
     public enum LightType { Spot, Directional, Point }
 
@@ -195,8 +168,6 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
-        public int cullingMask { get; set; } = -1;
     }
 
     public class LightmapData
@@ -213,9 +184,6 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
     }
 
     public class Projector : Behaviour
@@ -224,7 +192,6 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.1f;
         public float farClipPlane { get; set; } = 100f;
         public float fieldOfView { get; set; } = 60f;
-        public int ignoreLayers { get; set; }
     }
 
     public class Flare : Object { }
@@ -232,14 +199,12 @@ namespace UnityEngine
     public class LensFlare : Behaviour
     {
         public Flare flare { get; set; }
-        public float brightness { get; set; } = 1f;
         public Color color { get; set; } = Color.white;
     }
 
     // Unity's image effect (Standard Assets): only its switch matters here.
     public class MotionBlur : MonoBehaviour
     {
-        public float blurAmount = 0.8f;
     }
 
     public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
@@ -256,16 +221,10 @@ namespace UnityEngine
     // Immediate-mode drawing: accepted and dropped.
     public static class GL
     {
-        public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1;
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Color(Color c) { }
         public static void Vertex(Vector3 v) { }
-        public static void Vertex3(float x, float y, float z) { }
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
-        public static void LoadOrtho() { }
-        public static void MultMatrix(Matrix4x4 m) { }
     }
 
     // Editor gizmos: accepted and dropped.
