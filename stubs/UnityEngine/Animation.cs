@@ -49,7 +49,7 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public AnimationCullingType cullingType { get; set; }
 
-        public AnimationState this[string name] => mStates.FirstOrDefault(s => s.name == name);
+        public AnimationState this[string name] => mStates.FirstOrDefault(s => s.name == name) ?? (clip != null && clip.name == name ? State(name) : null);
         public IEnumerator GetEnumerator() => mStates.ToList().GetEnumerator();
         public AnimationClip GetClip(string name) => this[name]?.clip;
         public void AddClip(AnimationClip clip, string newName)
@@ -61,7 +61,7 @@ namespace UnityEngine
         // The state of that name; a state without clip (length 0) is made for a name not yet known.
         AnimationState State(string name)
         {
-            AnimationState s = this[name];
+            AnimationState s = mStates.FirstOrDefault(x => x.name == name);
             if (s == null && name != null) { s = new AnimationState(clip != null && clip.name == name ? clip : null, name) { wrapMode = wrapMode }; mStates.Add(s); }
             return s;
         }

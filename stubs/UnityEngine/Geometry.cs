@@ -19,10 +19,10 @@ namespace UnityEngine
         public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
         public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
         // Setting a side moves only that side.
-        public float xMin { get => Mathf.Min(mX, mX + mW); set { float xm = xMax; mX = value; mW = xm - mX; } }
-        public float yMin { get => Mathf.Min(mY, mY + mH); set { float ym = yMax; mY = value; mH = ym - mY; } }
-        public float xMax { get => Mathf.Max(mX, mX + mW); set => mW = value - mX; }
-        public float yMax { get => Mathf.Max(mY, mY + mH); set => mH = value - mY; }
+        public float xMin { get => mX; set { float xm = xMax; mX = value; mW = xm - mX; } }
+        public float yMin { get => mY; set { float ym = yMax; mY = value; mH = ym - mY; } }
+        public float xMax { get => mX + mW; set => mW = value - mX; }
+        public float yMax { get => mY + mH; set => mH = value - mY; }
         public void Set(float x, float y, float width, float height) { mX = x; mY = y; mW = width; mH = height; }
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);

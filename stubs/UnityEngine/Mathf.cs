@@ -10,7 +10,7 @@ namespace UnityEngine
         public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public static readonly float Epsilon = float.Epsilon;
+        public const float Epsilon = float.Epsilon;
 
         public static float Sin(float f) => (float)System.Math.Sin(f);
         public static float Cos(float f) => (float)System.Math.Cos(f);
