@@ -27,6 +27,9 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 
     public virtual bool controlIsEnabled { get { return mEnabled; } set { mEnabled = value; } }
 
+    // The list item container this control belongs to, if any.
+    public UIListItemContainer Container { get; set; }
+
     public override void Hide(bool tf)
     {
         base.Hide(tf);

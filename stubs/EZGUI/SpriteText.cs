@@ -27,7 +27,12 @@ public class SpriteText : MonoBehaviour, IUseCamera
 
     public Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
 
-    public void Hide(bool tf) { mHidden = tf; }
+    public void Hide(bool tf)
+    {
+        mHidden = tf;
+        Renderer r = GetComponent<Renderer>();
+        if (r != null) r.enabled = !tf;
+    }
     public bool IsHidden() { return mHidden; }
 
     // Localized texts take the UIManager's answer for their key, now and when the language changes.
@@ -47,6 +52,6 @@ public class SpriteText : MonoBehaviour, IUseCamera
 
     void OnDestroy()
     {
-        if (!string.IsNullOrEmpty(localizationKey)) UIManager.instance.unregisterLocalized(this);
+        if (UIManager.exists) UIManager.instance.unregisterLocalized(this);
     }
 }

@@ -32,7 +32,13 @@ public abstract class SpriteRoot : MonoBehaviour, IUseCamera
     public void SetPixelDimensions(Vector2 size) { mPixelDimensions = size; UpdateUVs(); }
 
     public Texture texture { get { return mTexture; } }
-    public void SetTexture(Texture t) { mTexture = t; UpdateUVs(); }
+    public void SetTexture(Texture t)
+    {
+        mTexture = t;
+        Renderer r = GetComponent<Renderer>();
+        if (r != null && r.material != null) r.material.mainTexture = t;
+        UpdateUVs();
+    }
 
     // The texture area drawn: the pixel dimensions over the texture's size.
     public Rect UVs { get { return mUVs; } }
@@ -44,7 +50,12 @@ public abstract class SpriteRoot : MonoBehaviour, IUseCamera
             mUVs = new Rect(0f, 0f, Mathf.Min(1f, mPixelDimensions.x / mTexture.width), Mathf.Min(1f, mPixelDimensions.y / mTexture.height));
     }
 
-    public virtual void Hide(bool tf) { mHidden = tf; }
+    public virtual void Hide(bool tf)
+    {
+        mHidden = tf;
+        Renderer r = GetComponent<Renderer>();
+        if (r != null) r.enabled = !tf;
+    }
     public bool IsHidden() { return mHidden; }
 }
 

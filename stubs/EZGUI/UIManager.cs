@@ -30,6 +30,8 @@ public class UIManager : MonoBehaviour
         }
     }
 
+    public static bool exists { get { return sInstance != null; } }
+
     void Awake()
     {
         if (sInstance == null) sInstance = this;
