@@ -1,0 +1,7 @@
+namespace UI
+{
+	// The game's button: EZGUI's, whose CONTROL_STATE (with NEW_ACTIVE and NEW_UNAVAILABLE) it shares.
+	public class UIButton : global::UIButton
+	{
+	}
+}

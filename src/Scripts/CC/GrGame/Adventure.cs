@@ -1,0 +1,126 @@
+using UnityEngine;
+
+public class Adventure : MainGame
+{
+    private GrPenManager mPenManager;
+    private string mDebugAnimalName;
+
+    public Adventure()
+    {
+        mPenManager = new GrPenManager();
+
+        mState = eState.Preload;
+    }
+
+    ~Adventure()
+    {
+    }
+
+    public override void onAllAssetsLoaded()
+    {
+        base.onAllAssetsLoaded();
+
+        if (GrSingleton<GrTutorialManager>.instance.active && GrSingleton<GrTutorialManager>.instance.CurrentTutorial != null)
+        {
+            mPenManager.createAnimalForTutorial(mAnimalManager);
+        }
+        else if (Main.instance.playerProfile.currentMission != null)
+        {
+            mPenManager.createMissionAnimals(mAnimalManager);
+        }
+        else
+        {
+            mPenManager.initializePens(mAnimalManager);
+        }
+        mAnimalManager.setCollision(false);
+    }
+
+    public override void render3d()
+    {
+        base.render3d();
+
+        mPenManager.renderPens();
+    }
+
+    public override void destroy()
+    {
+        base.destroy();
+
+        if (mPenManager != null)
+        {
+            mPenManager.destroy();
+            mPenManager = null;
+        }
+    }
+
+    // the mating call: animals run back towards their pens
+    public override void extendTime()
+    {
+        base.extendTime();
+
+        mPathManager.revesePaths(true);
+        mAnimalManager.doMatingCall();
+        if (mAnimalManager.isMatingActive)
+        {
+            setState(eState.MatingCall);
+        }
+        else
+        {
+            mPathManager.revesePaths(false);
+        }
+    }
+
+    public GrPen getPenById(int id)
+    {
+        return mPenManager.getPenById(id);
+    }
+
+    public GrPenManager penManager
+    {
+        get { return mPenManager; }
+    }
+
+    // debug: lists the pens in the hud to spawn the animal in
+    public void showPensForAnimal(string animalName)
+    {
+        if (GrSingleton<GrAnimalFactory>.instance.getAnimalData(animalName) == null)
+        {
+            GrDebug.warning("Unknown animal: " + animalName);
+            return;
+        }
+        mDebugAnimalName = animalName;
+        mInGameHud.createPenListButtons(mPenManager);
+    }
+
+    public void spawnAnimalInPen(int id)
+    {
+        GrPen pen = getPenById(id);
+        if (pen == null || string.IsNullOrEmpty(mDebugAnimalName))
+        {
+            return;
+        }
+        GrAnimal animal = mPenManager.createAnimal(pen, mAnimalManager, mDebugAnimalName);
+        mShaderManager.setShaderStateToAnimal(animal);
+        animal.setCollision(false);
+    }
+
+    public void spawnAnimalsInAll()
+    {
+        GrPen[] pens = mPenManager.pens;
+        for (int i = 0; i < pens.Length; i++)
+        {
+            spawnAnimalInPen(pens[i].getInstanceId());
+        }
+    }
+
+    protected override void setupResultsSequence()
+    {
+        mResults.clear();
+        mResults.addResults(ResultsSequence.eResultsType.Adventure);
+        mResults.addResults(ResultsSequence.eResultsType.RareHuntTrophy);
+        mResults.addResults(ResultsSequence.eResultsType.Challenge);
+        mResults.addResults(ResultsSequence.eResultsType.TrophyComplete);
+        mResults.addResults(ResultsSequence.eResultsType.LevelUp);
+        base.setupResultsSequence();
+    }
+}
