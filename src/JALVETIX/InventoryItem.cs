@@ -178,7 +178,7 @@ public class InventoryItem: IComparable
 		return mSlot.getItemIndex( this );
 	}
 	
-	public int CompareTo( Object other ) 
+	public int CompareTo( object other ) 
 	{
 		int ha = GetHashCode();
 		int hb = other.GetHashCode();

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// The user-interface event hub: handlers register per callback, controls (by their control id) and the console fire them.
+public class GrGuiController
+{
+    public enum eCallback
+    {
+        Command,
+        Fire,
+        Zoom,
+        Reload,
+        Pause,
+        ChangeWeapon,
+        ChangeCamera,
+        RenderMode,
+        Inventory,
+        ShowChallenge,
+        BuyItem,
+        BuyBank,
+        BuyIap,
+        EquipItem,
+        UpgradeItem,
+        FEBank,
+        FEPack,
+        FERareHunt,
+        FacebookPost,
+        TwitterPost,
+        SaveScreenShot,
+        ExitScreenShot,
+        SendToFaceBook,
+        SendToTwitter,
+        ExitFaceBook,
+        ExitTwitter,
+        PlayhavenMoreGames,
+    }
+
+    public delegate void Callback(string arg);
+
+    private static GrGuiController sInstance;
+    private Dictionary<eCallback, List<Callback>> mCallbacks = new Dictionary<eCallback, List<Callback>>();
+
+    public static GrGuiController instance
+    {
+        get
+        {
+            if (sInstance == null)
+            {
+                sInstance = new GrGuiController();
+            }
+            return sInstance;
+        }
+    }
+
+    public static bool exists()
+    {
+        return sInstance != null;
+    }
+
+    public static GameObject getListButtonPrefab()
+    {
+        return Resources.Load("Core/GUI/Generic/UiPrefabListButton") as GameObject;
+    }
+
+    public void registerCallback(eCallback cb, Callback callback)
+    {
+        List<Callback> list;
+        if (!mCallbacks.TryGetValue(cb, out list))
+        {
+            list = new List<Callback>();
+            mCallbacks.Add(cb, list);
+        }
+        if (!list.Contains(callback))
+        {
+            list.Add(callback);
+        }
+    }
+
+    public void unregisterCallback(eCallback cb, Callback callback)
+    {
+        List<Callback> list;
+        if (mCallbacks.TryGetValue(cb, out list))
+        {
+            list.Remove(callback);
+        }
+    }
+
+    // Fires every handler of a callback with its argument (a typed command, an item id...).
+    public void onCallback(eCallback cb, string arg)
+    {
+        List<Callback> list;
+        if (mCallbacks.TryGetValue(cb, out list))
+        {
+            foreach (Callback callback in list.ToArray())
+            {
+                callback(arg);
+            }
+        }
+    }
+
+    // A control's id ("GUI_BUY_ITEM", "GUI_FE_BANK"...) names its callback; false if none does.
+    public bool onCallback(string controlId, string arg)
+    {
+        eCallback cb;
+        string name = controlId == "GUI_FE_RAREHUNT_TIMER" ? "FERareHunt" : (controlId ?? "").Replace("GUI_", "").Replace("_", "");
+        if (name.Length == 0 || !Enum.TryParse<eCallback>(name, true, out cb) || !Enum.IsDefined(typeof(eCallback), cb))
+        {
+            return false;
+        }
+        onCallback(cb, arg);
+        return true;
+    }
+}
