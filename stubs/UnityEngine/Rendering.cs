@@ -221,6 +221,7 @@ namespace UnityEngine
     // Immediate-mode drawing: accepted and dropped.
     public static class GL
     {
+        public const int LINES = 1, QUADS = 7;
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Color(Color c) { }
