@@ -1,7 +1,6 @@
 // Replacement for the EZGUI package: controls (UIButton, UIStateToggleBtn, UIRadioBtn, UIProgressBar, ProgressMeterRadial, UISprite) and their base.
 using System.Collections.Generic;
 using UnityEngine;
-using EZGUI;
 
 // A sprite that takes input: enabled state, text, input and value-changed delegates.
 public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
@@ -9,8 +8,8 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
     SpriteText mSpriteText;
     string mText = "";
     bool mEnabled = true;
-    protected List<EZInputDelegate> mInputDelegates = new List<EZInputDelegate>();
-    protected List<EZValueChangedDelegate> mChangeDelegates = new List<EZValueChangedDelegate>();
+    EZInputDelegate mInputDelegates;
+    EZValueChangedDelegate mChangeDelegates;
 
     // The control's text object: the one set, or the first SpriteText among its children.
     public SpriteText spriteText
@@ -36,19 +35,19 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
         if (spriteText != null) spriteText.Hide(tf);
     }
 
-    public void SetInputDelegate(EZInputDelegate del) { mInputDelegates.Clear(); AddInputDelegate(del); }
-    public void AddInputDelegate(EZInputDelegate del) { if (del != null) mInputDelegates.Add(del); }
-    public void RemoveInputDelegate(EZInputDelegate del) { mInputDelegates.Remove(del); }
-    public void SetValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates.Clear(); AddValueChangedDelegate(del); }
-    public void AddValueChangedDelegate(EZValueChangedDelegate del) { if (del != null) mChangeDelegates.Add(del); }
-    public void RemoveValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates.Remove(del); }
+    public void SetInputDelegate(EZInputDelegate del) { mInputDelegates = del; }
+    public void AddInputDelegate(EZInputDelegate del) { mInputDelegates += del; }
+    public void RemoveInputDelegate(EZInputDelegate del) { mInputDelegates -= del; }
+    public void SetValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates = del; }
+    public void AddValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates += del; }
+    public void RemoveValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates -= del; }
 
     // One pointer event on this control: the input delegates first, then the control's own handling.
     public virtual void OnInput(ref POINTER_INFO ptr)
     {
         if (!controlIsEnabled) return;
         ptr.targetObj = this;
-        InputChain.Run(mInputDelegates, ref ptr);
+        if (mInputDelegates != null) mInputDelegates(ref ptr);
         HandleInput(ref ptr);
     }
 
@@ -65,7 +64,7 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 
     protected void ValueChanged()
     {
-        foreach (EZValueChangedDelegate del in mChangeDelegates.ToArray()) del(this);
+        if (mChangeDelegates != null) mChangeDelegates(this);
     }
 }
 

@@ -1,5 +1,4 @@
 // Replacement for the EZGUI package: pointer events, input and value-changed delegates, the control interfaces.
-using System.Collections.Generic;
 using UnityEngine;
 
 // One pointer (mouse or finger) event, as controls and pointer listeners receive it.
@@ -36,17 +35,4 @@ public interface IUIListObject : IUIObject
 public interface IUseCamera
 {
     Camera RenderCamera { get; set; }
-}
-
-namespace EZGUI
-{
-    // Which controls are tapped through a host or test: the input delegates and listeners of one event, in order.
-    public static class InputChain
-    {
-        public static void Run(List<EZInputDelegate> delegates, ref POINTER_INFO ptr)
-        {
-            foreach (EZInputDelegate d in delegates.ToArray())
-                d(ref ptr);
-        }
-    }
 }

@@ -1,6 +1,7 @@
 // Replacement for the EZGUI package: the scroll list (UIScrollList) and its items (UIListItem, UIListItemContainer).
 using System.Collections.Generic;
 using UnityEngine;
+using EZGUI;
 
 // A vertical list of items: created from prefabs or added, laid out top-down, scrolled and selected.
 public class UIScrollList : MonoBehaviour
@@ -9,7 +10,8 @@ public class UIScrollList : MonoBehaviour
     public GameObject[] sceneItems = new GameObject[0];
     public float itemSpacing;
 
-    readonly List<IUIListObject> mItems = new List<IUIListObject>();
+    // Held as MonoBehaviours (every list object is one), so that a copied list gets its own list.
+    List<MonoBehaviour> mItems = new List<MonoBehaviour>();
     IUIListObject mSelected;
     float mScroll;
     float mExtents;
@@ -21,7 +23,7 @@ public class UIScrollList : MonoBehaviour
     }
 
     public int Count { get { return mItems.Count; } }
-    public IUIListObject GetItem(int index) { return index >= 0 && index < mItems.Count ? mItems[index] : null; }
+    public IUIListObject GetItem(int index) { return index >= 0 && index < mItems.Count ? mItems[index] as IUIListObject : null; }
 
     // Total length of the laid-out items.
     public float ContentExtents { get { return mExtents; } }
@@ -53,8 +55,8 @@ public class UIScrollList : MonoBehaviour
     public void InsertItem(IUIListObject item, int index)
     {
         if (item == null) return;
-        mItems.Remove(item);
-        mItems.Insert(Mathf.Clamp(index, 0, mItems.Count), item);
+        mItems.Remove(item as MonoBehaviour);
+        mItems.Insert(Mathf.Clamp(index, 0, mItems.Count), item as MonoBehaviour);
         item.transform.parent = transform;
         item.SetList(this);
         RepositionItems();
@@ -64,7 +66,7 @@ public class UIScrollList : MonoBehaviour
 
     public void RemoveItem(IUIListObject item, bool destroy)
     {
-        if (item == null || !mItems.Remove(item)) return;
+        if (item == null || !mItems.Remove(item as MonoBehaviour)) return;
         if (mSelected == item) mSelected = null;
         item.SetList(null);
         item.OnRemovedFromList();
@@ -74,7 +76,7 @@ public class UIScrollList : MonoBehaviour
 
     public void ClearList(bool destroy)
     {
-        while (mItems.Count > 0) RemoveItem(mItems[mItems.Count - 1], destroy);
+        while (mItems.Count > 0) RemoveItem(mItems[mItems.Count - 1] as IUIListObject, destroy);
         mScroll = 0f;
     }
 
@@ -84,9 +86,9 @@ public class UIScrollList : MonoBehaviour
         float y = 0f;
         for (int i = 0; i < mItems.Count; i++)
         {
-            IUIListObject item = mItems[i];
+            IUIListObject item = (IUIListObject)mItems[i];
             item.Index = i;
-            float h = ItemHeight(item);
+            float h = ListLayout.ItemHeight(item);
             Vector3 p = item.transform.localPosition;
             item.transform.localPosition = new Vector3(p.x, -y - h / 2f, p.z);
             y += h + (i < mItems.Count - 1 ? itemSpacing : 0f);
@@ -94,21 +96,13 @@ public class UIScrollList : MonoBehaviour
         mExtents = y;
     }
 
-    static float ItemHeight(IUIListObject item)
-    {
-        UIListItemContainer c = item as UIListItemContainer;
-        if (c != null) return Mathf.Abs(c.TopLeftEdge.y - c.BottomRightEdge.y);
-        SpriteRoot s = item as SpriteRoot;
-        return s != null ? s.height : 0f;
-    }
-
     // Scrolls so the item is at the top (at once: the time is the animation's).
     public void ScrollToItem(IUIListObject item, float scrollTime)
     {
-        int i = mItems.IndexOf(item);
+        int i = mItems.IndexOf(item as MonoBehaviour);
         if (i < 0) return;
         float top = 0f;
-        for (int j = 0; j < i; j++) top += ItemHeight(mItems[j]) + itemSpacing;
+        for (int j = 0; j < i; j++) top += ListLayout.ItemHeight((IUIListObject)mItems[j]) + itemSpacing;
         ScrollPosition = mExtents > 0f ? top / mExtents : 0f;
     }
 
@@ -117,7 +111,7 @@ public class UIScrollList : MonoBehaviour
     public IUIListObject SelectedItem
     {
         get { return mSelected; }
-        set { mSelected = value != null && mItems.Contains(value) ? value : null; }
+        set { mSelected = value != null && mItems.Contains(value as MonoBehaviour) ? value : null; }
     }
 
     public void SetSelectedItem(int index) { SelectedItem = GetItem(index); }
@@ -199,4 +193,19 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
     }
 
     public bool IsHidden() { return mHidden; }
+}
+
+namespace EZGUI
+{
+    // Layout of list items: an item's height is its sprite's, or a container's outer edges' span.
+    public static class ListLayout
+    {
+        public static float ItemHeight(IUIListObject item)
+        {
+            UIListItemContainer c = item as UIListItemContainer;
+            if (c != null) return Mathf.Abs(c.TopLeftEdge.y - c.BottomRightEdge.y);
+            SpriteRoot s = item as SpriteRoot;
+            return s != null ? s.height : 0f;
+        }
+    }
 }

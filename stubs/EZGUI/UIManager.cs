@@ -13,7 +13,7 @@ public class UIManager : MonoBehaviour
     // Volume of the UI's sounds.
     public float volume = 1f;
 
-    List<PointerInfoDelegate> mPtrListeners = new List<PointerInfoDelegate>();
+    PointerInfoDelegate mPtrListeners;
     List<SpriteText> mLocalized = new List<SpriteText>();
     Dictionary<int, bool> mPointerHitUI = new Dictionary<int, bool>();
     LocalizeDelegate mLocalize;
@@ -42,8 +42,8 @@ public class UIManager : MonoBehaviour
         if (sInstance == this) sInstance = null;
     }
 
-    public void AddMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners.Add(del); }
-    public void RemoveMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners.Remove(del); }
+    public void AddMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners += del; }
+    public void RemoveMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners -= del; }
 
     // Hands one pointer event to its target control (if any), then to the pointer listeners.
     public void DispatchPointer(POINTER_INFO ptr)
@@ -51,7 +51,7 @@ public class UIManager : MonoBehaviour
         mPointerHitUI[ptr.id] = ptr.targetObj != null;
         AutoSpriteControlBase control = ptr.targetObj as AutoSpriteControlBase;
         if (control != null) control.OnInput(ref ptr);
-        foreach (PointerInfoDelegate del in mPtrListeners.ToArray()) del(ptr);
+        if (mPtrListeners != null) mPtrListeners(ptr);
     }
 
     // Whether the last event of this pointer hit a UI control.
