@@ -15,6 +15,7 @@ namespace UnityEngine
         public override string name { get { return mGameObject != null ? mGameObject.name : base.name; } set { if (mGameObject != null) mGameObject.name = value; else base.name = value; } }
         public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
         public bool CompareTag(string tag) { return mGameObject.CompareTag(tag); }
+        public bool active { get { return mGameObject.active; } set { mGameObject.active = value; } }
         public Renderer renderer { get { return mGameObject.GetComponent<Renderer>(); } }
         public Animation animation { get { return mGameObject.GetComponent<Animation>(); } }
         public Collider collider { get { return mGameObject.GetComponent<Collider>(); } }
