@@ -14,15 +14,12 @@ namespace UnityEngine
 
         public T Call<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args)); }
         public void Call(string methodName, params object[] args) { Answer(methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args)); }
-        public void CallStatic(string methodName, params object[] args) { Answer(methodName, args); }
         public T Get<T>(string fieldName)
         {
             if (mFields.TryGetValue(fieldName, out object v)) return As<T>(v);
             Debug.Log("AndroidJavaObject: no field " + mClass + "." + fieldName);
             return default(T);
         }
-        public void Set<T>(string fieldName, T value) { mFields[fieldName] = value; }
         public T GetStatic<T>(string fieldName)
         {
             if (mClass == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity") return As<T>(new AndroidJavaObject("android.app.Activity"));

@@ -9,19 +9,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
-    {
-        public AddComponentMenu(string menuName) { }
+        internal readonly Type mType;
+        public RequireComponent(Type requiredComponent) { mType = requiredComponent; }
     }
 }

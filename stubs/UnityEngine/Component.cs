@@ -14,7 +14,6 @@ namespace UnityEngine
         public Transform transform { get { return mGameObject?.transform; } }
         public override string name { get { return mGameObject != null ? mGameObject.name : base.name; } set { if (mGameObject != null) mGameObject.name = value; else base.name = value; } }
         public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
-        public bool CompareTag(string tag) { return mGameObject.CompareTag(tag); }
         public bool active { get { return mGameObject.active; } set { mGameObject.active = value; } }
         public Renderer renderer { get { return mGameObject.GetComponent<Renderer>(); } }
         public Animation animation { get { return mGameObject.GetComponent<Animation>(); } }
@@ -27,20 +26,11 @@ namespace UnityEngine
         public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return mGameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return mGameObject.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return mGameObject.GetComponents(type); }
-        public T[] GetComponents<T>() where T : Component { return mGameObject.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type) { return mGameObject.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() where T : Component { return mGameObject.GetComponentInChildren<T>(); }
-        public Component[] GetComponentsInChildren(Type type) { return mGameObject.GetComponentsInChildren(type); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return mGameObject.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() where T : Component { return mGameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 
-        public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { mGameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { mGameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { mGameObject.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { mGameObject.BroadcastMessage(methodName, parameter); }
     }
 
     public class Behaviour : Component
@@ -65,8 +55,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> mCoroutines = new List<Coroutine>();
         internal readonly List<StandIn.Invocation> mInvokes = new List<StandIn.Invocation>();
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
@@ -76,7 +64,6 @@ namespace UnityEngine
             if (!found) Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
             return null;
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
         public void StopCoroutine(string methodName) { foreach (Coroutine c in mCoroutines.Where(c => c.mMethod == methodName)) c.mDone = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in mCoroutines.Where(c => c.mStack.Contains(routine))) c.mDone = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.mDone = true; }

@@ -34,7 +34,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get { return mTag; } set { mTag = value ?? "Untagged"; } }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool CompareTag(string tag) { return mTag == tag; }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
@@ -74,7 +73,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+                if (r.mType != null && GetComponent(r.mType) == null) AddComponent(r.mType);
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.mGameObject = this;
             mComponents.Add(c);
@@ -88,7 +87,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
         public Component GetComponent(string type) { return mComponents.FirstOrDefault(c => c.GetType().Name == type && !c.mDestroyed); }
         public Component[] GetComponents(Type type) { return mComponents.Where(c => type.IsInstanceOfType(c) && !c.mDestroyed).ToArray(); }
-        public T[] GetComponents<T>() where T : Component { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 
         IEnumerable<GameObject> Branch(bool includeInactive)
         {
@@ -97,16 +95,10 @@ namespace UnityEngine
             foreach (Transform child in transform.mChildren.ToArray())
                 foreach (GameObject g in child.gameObject.Branch(includeInactive)) yield return g;
         }
-        public Component GetComponentInChildren(Type type) { return Branch(false).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null); }
-        public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Branch(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray(); }
+        public T GetComponentInChildren<T>() where T : Component { return (T)Branch(false).Select(g => g.GetComponent(typeof(T))).FirstOrDefault(c => c != null); }
         public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return Branch(includeInactive).SelectMany(g => g.GetComponents(typeof(T))).Cast<T>().ToArray(); }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool found = false;
@@ -115,13 +107,6 @@ namespace UnityEngine
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            foreach (GameObject g in Branch(false).ToArray()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains('/'))
@@ -138,7 +123,6 @@ namespace UnityEngine
             return StandIn.Live().FirstOrDefault(g => g.name == name);
         }
         public static GameObject FindGameObjectWithTag(string tag) { return StandIn.Live().FirstOrDefault(g => g.mTag == tag); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return StandIn.Live().Where(g => g.mTag == tag).ToArray(); }
     }
 

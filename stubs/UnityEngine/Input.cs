@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Menu = 319, LeftControl = 306, RightControl = 305, LeftShift = 304, RightShift = 303 }
+    public enum KeyCode { None, Escape, Menu, LeftControl }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { Default }
 
     public struct Touch
     {
@@ -36,9 +36,6 @@ namespace UnityEngine
         public static bool GetKeyDown(string name) { return GetKeyDown(Key(name)); }
         public static bool GetKeyUp(string name) { return GetKeyUp(Key(name)); }
         static KeyCode Key(string name) { return Enum.TryParse(name.Replace(" ", ""), true, out KeyCode k) ? k : KeyCode.None; }
-        public static bool anyKey { get { return sPressed.Count > 0; } }
-        public static bool anyKeyDown { get { return sPressed.Count > 0; } }
-        public static string inputString { get { return ""; } }
 
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
@@ -46,28 +43,19 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static float GetAxis(string axisName) { return 0f; }
         public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
         public static Touch GetTouch(int index) { throw new IndexOutOfRangeException("Index out of bounds."); }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 acceleration { get { return Vector3.zero; } }
         public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
     }
 
     public class TouchScreenKeyboard
     {
-        public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default); }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
         {
             return new TouchScreenKeyboard { text = text ?? "", active = true };
-        }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
-        {
-            return Open(text, keyboardType);
         }
         public string text { get; set; }
         public bool active { get; set; }
         public bool done { get; internal set; }
         public bool wasCanceled { get; internal set; }
-        public static bool hideInput { get; set; }
     }
 }

@@ -34,7 +34,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) StandIn.ScheduleDestroy(obj, t); }
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { StandIn.DestroyNow(obj, true); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { StandIn.DestroyNow(obj, true); }
 
@@ -46,7 +45,6 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return StandIn.Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return StandIn.Clone(original, position, rotation); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)StandIn.Clone(original, null, null); }
 
         public static Object FindObjectOfType(Type type) { return StandIn.FindObjects(type).FirstOrDefault(); }
         public static Object[] FindObjectsOfType(Type type) { return StandIn.FindObjects(type).ToArray(); }
@@ -54,6 +52,5 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object { return StandIn.FindObjects(typeof(T)).Cast<T>().ToArray(); }
     }
 
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+    public enum HideFlags { None = 0, HideAndDontSave = 1 }
 }

@@ -66,14 +66,6 @@ namespace UnityEngine
             }
             return sLoaded[key] = o;
         }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string dir = Path.Combine(StandIn.ResourcesRoot, path);
-            if (!Directory.Exists(dir)) return new Object[0];
-            return Directory.GetFiles(dir).Select(f => Load(Path.Combine(path, Path.GetFileNameWithoutExtension(f)), systemTypeInstance))
-                .Where(x => x != null).ToArray();
-        }
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { mDone = true }; }
 
@@ -111,6 +103,10 @@ namespace UnityEngine
             o.name = name;
             return o;
         }
-        internal static void Reset() { sLoaded.Clear(); }
+        internal static void Reset()
+        {
+            foreach (Object o in sLoaded.Values) StandIn.DestroyNow(o, false);
+            sLoaded.Clear();
+        }
     }
 }

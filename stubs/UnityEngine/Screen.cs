@@ -8,7 +8,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
 
     public struct Resolution
     {
@@ -20,7 +20,6 @@ namespace UnityEngine
     public sealed class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
@@ -29,17 +28,13 @@ namespace UnityEngine
         public static int width { get { return sWidth; } }
         public static int height { get { return sHeight; } }
         public static Resolution currentResolution { get { return new Resolution { width = sWidth, height = sHeight, refreshRate = 60 }; } }
-        public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static bool autorotateToPortrait { get; set; }
         public static bool autorotateToPortraitUpsideDown { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; }
         public static float dpi { get { return 160f; } }
-        public static bool showCursor { get; set; }
-        public static bool lockCursor { get; set; }
-        public static bool fullScreen { get; set; } = true;
     }
 
     public static class SystemInfo
@@ -52,9 +47,5 @@ namespace UnityEngine
         }
         // Nothing is drawn here: no graphics device.
         public static string graphicsDeviceName { get { return "None"; } }
-        public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static int graphicsMemorySize { get { return 0; } }
     }
 }

@@ -63,6 +63,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            foreach (GameObject g in sObjects.ToArray()) if (g.transform.parent == null) DestroyNow(g, true);
             foreach (GameObject g in sObjects.ToArray()) Forget(g);
             sObjects.Clear();
             sRunning.Clear();

@@ -4,14 +4,13 @@ namespace UnityEngine
     public static class Time
     {
         static float sTimeScale = 1f;
-        internal static float sTime, sDelta, sSmooth, sLevelLoad;
+        internal static float sTime, sDelta, sSmooth;
         internal static int sFrame;
         internal static readonly System.Diagnostics.Stopwatch sClock = System.Diagnostics.Stopwatch.StartNew();
 
         public static float time { get { return sTime; } }
         public static float deltaTime { get { return sDelta; } }
         public static float smoothDeltaTime { get { return sSmooth; } }
-        public static float timeSinceLevelLoad { get { return sTime - sLevelLoad; } }
         public static float realtimeSinceStartup { get { return (float)sClock.Elapsed.TotalSeconds; } }
         public static float timeScale { get { return sTimeScale; } set { sTimeScale = value < 0f ? 0f : value; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -26,7 +25,7 @@ namespace UnityEngine
         }
         internal static void Reset()
         {
-            sTime = sDelta = sSmooth = sLevelLoad = 0f;
+            sTime = sDelta = sSmooth = 0f;
             sFrame = 0;
             sTimeScale = 1f;
             fixedDeltaTime = 0.02f;

@@ -15,8 +15,7 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get { return mParent; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
-        public void SetParent(Transform p, bool worldPositionStays)
+        void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == mParent) return;
             Vector3 pos = position, scale = lossyScale;
@@ -37,7 +36,6 @@ namespace UnityEngine
         public Transform GetChild(int index) { return mChildren[index]; }
         public IEnumerator GetEnumerator() { return mChildren.ToList().GetEnumerator(); }
         public void DetachChildren() { foreach (Transform c in mChildren.ToArray()) c.parent = null; }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.mParent) if (t == p) return true; return false; }
         public Transform Find(string name)
         {
             Transform t = this;
@@ -60,7 +58,7 @@ namespace UnityEngine
             get { return mParent == null ? localRotation : mParent.rotation * localRotation; }
             set { localRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
         }
-        public Vector3 lossyScale { get { return mParent == null ? localScale : Vector3.Scale(mParent.lossyScale, localScale); } }
+        internal Vector3 lossyScale { get { return mParent == null ? localScale : Vector3.Scale(mParent.lossyScale, localScale); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
@@ -90,7 +88,6 @@ namespace UnityEngine
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo)
