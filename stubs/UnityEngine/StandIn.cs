@@ -47,7 +47,7 @@ namespace UnityEngine
             MonoBehaviour[] scripts = Scripts();
             foreach (MonoBehaviour mb in scripts)
                 if (Runs(mb) && !mb.mStarted) { mb.mStarted = true; Call(mb, "Start"); }
-            for (sFixed += Time.deltaTime; sFixed >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; sFixed -= Time.fixedDeltaTime)
+            for (sFixed += Math.Min(Time.deltaTime, 1f / 3f); sFixed >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; sFixed -= Time.fixedDeltaTime)
                 Each(scripts, "FixedUpdate");
             Each(scripts, "Update");
             RunCoroutines(false);
@@ -98,8 +98,7 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> Live() { return sObjects.Where(g => g.mActive && !g.mDestroyed).ToArray(); }
         internal static IEnumerable<Object> FindObjects(Type type)
         {
-            if (type.IsAssignableFrom(typeof(GameObject)) && !type.IsAssignableFrom(typeof(Component)) || type == typeof(GameObject))
-                return Live();
+            if (type == typeof(GameObject)) return Live();
             return Live().SelectMany(g => g.mComponents).Where(c => type.IsInstanceOfType(c) && !c.mDestroyed);
         }
 
