@@ -4,7 +4,7 @@ using System.Xml;
 using UnityEngine;
 using MiniJSON;
 
-using debug = Debug;
+using debug = UnityEngine.Debug;
 
 public class GrFaceBookStatusMessages : GrSingleton<GrFaceBookStatusMessages>
 {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using MiniJSON;
 
-using debug = Debug;
+using debug = UnityEngine.Debug;
 using SynergyIntegration;
 
 public class GrFaceBook : GrSingleton<GrFaceBook>
