@@ -24,6 +24,12 @@ public static class GrXml
 		return null;
 	}
 	
+	// Without a default value: null, 0 or false when the child is missing.
+	public static string getString( XmlNode node, string key ) { return getString( node, key, null ); }
+	public static uint getUint( XmlNode node, string key ) { return getUint( node, key, 0 ); }
+	public static float getFloat( XmlNode node, string key ) { return getFloat( node, key, 0.0f ); }
+	public static bool getBool( XmlNode node, string key ) { return getBool( node, key, false ); }
+
 	// Returns the inner xml of the child node with the given key, or the default value if there is none.
 	public static string getString( XmlNode node, string key, string defaultValue )
 	{

@@ -48,6 +48,9 @@ public struct PopupResponse
 	public string buttonParam;
 
 	public int response;
+
+	public static readonly PopupResponse No = 0, Yes = 1, Ok = 1, Unknown = 2;
+	public static class eResponse { public const int Cancel = 0, OK = 1, Yes = 1; }
 };
 
 public class PopupBase
@@ -97,7 +100,7 @@ public class PopupBase
 		mManaged = true;
 	}
 	
-	public virtual void setCallback(OnResponse callback, string identifier, string extraInfo)
+	public virtual void setCallback(OnResponse callback, string identifier = "", string extraInfo = "")
 	{
 		mCallback = callback;
 		mCallbackIdentifier = identifier;

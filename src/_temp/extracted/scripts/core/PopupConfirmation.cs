@@ -5,6 +5,8 @@ using UnityEngine;
 /// </summary>
 public class PopupConfirmation : PopupBase
 {
+    public enum Response { No, Yes, Backup }
+
     public Popup_GUI mGUI;
 
     protected PopupConfirmation (GameObject obj) : base(obj)

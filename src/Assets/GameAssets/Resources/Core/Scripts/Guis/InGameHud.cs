@@ -961,7 +961,7 @@ public class InGameHud
     {
         MainGame game = Main.instance.currentGameMode as MainGame;
 
-        if (response.response != ePopupButtons.One)
+        if (response.response != PopupResponse.eResponse.Cancel)
         {
             Main.instance.ForceQuit();
         }
