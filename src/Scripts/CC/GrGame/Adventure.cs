@@ -10,6 +10,12 @@ public class Adventure : MainGame
         mPenManager = new GrPenManager();
 
         mState = eState.Preload;
+
+        if (GrSingleton<GrTutorialManager>.instance.active)
+        {
+            mPenManager.addResourcesForTutorial(mAnimalManager);
+            GrSingleton<GrResourceManager>.instance.loadAll();
+        }
     }
 
     ~Adventure()
@@ -20,7 +26,7 @@ public class Adventure : MainGame
     {
         base.onAllAssetsLoaded();
 
-        if (GrSingleton<GrTutorialManager>.instance.active && GrSingleton<GrTutorialManager>.instance.CurrentTutorial != null)
+        if (GrSingleton<GrTutorialManager>.instance.active)
         {
             mPenManager.createAnimalForTutorial(mAnimalManager);
         }
@@ -120,7 +126,8 @@ public class Adventure : MainGame
         mResults.addResults(ResultsSequence.eResultsType.RareHuntTrophy);
         mResults.addResults(ResultsSequence.eResultsType.Challenge);
         mResults.addResults(ResultsSequence.eResultsType.TrophyComplete);
-        mResults.addResults(ResultsSequence.eResultsType.LevelUp);
+        mResults.addResults(ResultsSequence.eResultsType.FacebookOption);
+        mResults.addResults(ResultsSequence.eResultsType.TwitterOption);
         base.setupResultsSequence();
     }
 }
