@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The weapon swap button's icon: one texture per gun hud icon name.
+// The weapon swap button's icon, set by the gun's hud icon: one of its named states, else a texture resource path.
 public class WeaponIcon : MonoBehaviour
 {
     public string[] states;
@@ -9,14 +9,15 @@ public class WeaponIcon : MonoBehaviour
 
     public void setState(string state)
     {
-        if (states == null || icons == null || icon == null)
+        if (icon == null || string.IsNullOrEmpty(state))
         {
             return;
         }
-        int index = System.Array.IndexOf(states, state);
-        if (index >= 0 && index < icons.Length)
+        int index = (states != null) ? System.Array.IndexOf(states, state) : -1;
+        Texture texture = (index >= 0 && icons != null && index < icons.Length) ? icons[index] : Resources.Load(state) as Texture;
+        if (texture != null)
         {
-            icon.material.mainTexture = icons[index];
+            icon.material.mainTexture = texture;
         }
     }
 }
