@@ -35,7 +35,7 @@ public static class AInAppPurchase
         string request = "standin-" + (++sNextRequest);
         string state = TestOnlyNextPurchaseSucceeds ? "PURCHASED" : "FAILED";
         TestOnlyNextPurchaseSucceeds = false;
-        Debug.Log("AInAppPurchase.RequestPurchase(" + productId + "): no store here, answered " + state);
+        Debug.Log("AInAppPurchase.RequestPurchase(" + productId + "): " + (state == "FAILED" ? "no store here, failed" : "purchased (test only)"));
         string response = request + "|" + state + "|" + productId + "|inapp|";
         sUnconfirmed[request] = response;
         Send("onPurchaseStateChange", response);
