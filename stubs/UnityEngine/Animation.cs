@@ -11,7 +11,6 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
     }
 
@@ -50,21 +49,19 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public AnimationCullingType cullingType { get; set; }
 
-        public AnimationState this[string name] => mStates.FirstOrDefault(s => s.name == name);
+        public AnimationState this[string name] => mStates.FirstOrDefault(s => s.name == name) ?? (clip != null && clip.name == name ? State(name) : null);
         public IEnumerator GetEnumerator() => mStates.ToList().GetEnumerator();
-        public int GetClipCount() => mStates.Count;
         public AnimationClip GetClip(string name) => this[name]?.clip;
         public void AddClip(AnimationClip clip, string newName)
         {
-            RemoveClip(newName);
+            mStates.RemoveAll(s => s.name == newName);
             mStates.Add(new AnimationState(clip, newName) { wrapMode = clip != null && clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
         }
-        public void RemoveClip(string clipName) => mStates.RemoveAll(s => s.name == clipName);
 
         // The state of that name; a state without clip (length 0) is made for a name not yet known.
         AnimationState State(string name)
         {
-            AnimationState s = this[name];
+            AnimationState s = mStates.FirstOrDefault(x => x.name == name);
             if (s == null && name != null) { s = new AnimationState(clip != null && clip.name == name ? clip : null, name) { wrapMode = wrapMode }; mStates.Add(s); }
             return s;
         }
@@ -111,19 +108,6 @@ namespace UnityEngine
         public Keyframe this[int i] => mKeys[i];
         public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
         public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            if (mKeys.Any(k => k.time == key.time)) return -1;
-            mKeys.Add(key); mKeys = mKeys.OrderBy(k => k.time).ToList();
-            return mKeys.IndexOf(key);
-        }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-        {
-            float s = t1 != t0 ? (v1 - v0) / (t1 - t0) : 0f;
-            return new AnimationCurve(new Keyframe(t0, v0, 0f, s), new Keyframe(t1, v1, s, 0f));
-        }
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 
         static float Wrap(float t, float start, float end, WrapMode mode)
         {
