@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// The hud's magazine: one icon per bullet, spent bullets hidden.
+// The hud's magazine: one icon per bullet; spent ones (and those past the gun's capacity) made clear,
+// which leaves showing and hiding the whole hud to the hud.
 public class BulletContainer : MonoBehaviour
 {
     public Renderer[] bullets;
@@ -36,7 +37,9 @@ public class BulletContainer : MonoBehaviour
         {
             if (bullets[i] != null)
             {
-                bullets[i].enabled = i < mBulletCount;
+                Color color = bullets[i].material.color;
+                color.a = (i < mBulletCount) ? 1.0f : 0.0f;
+                bullets[i].material.color = color;
             }
         }
     }

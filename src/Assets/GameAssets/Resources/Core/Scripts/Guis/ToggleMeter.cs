@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// A hud button with a meter that empties as the query says (xray battery, combo time, consumable).
+// A hud button with a meter filled as its query says (xray battery, combo time, consumable left).
 public class ToggleMeter : MonoBehaviour
 {
     public delegate bool PercentageQuery(out float percentage);
@@ -39,16 +39,14 @@ public class ToggleMeter : MonoBehaviour
             return;
         }
 
+        // the query answers true once it is done (an item used up, a value that stops changing):
+        // the meter keeps that last value, lets the query go and shows its default icon again
         float percentage;
-        if (percentageQuery(out percentage))
+        bool done = percentageQuery(out percentage);
+        mPercentage = Mathf.Clamp01(percentage);
+        if (done)
         {
-            mPercentage = Mathf.Clamp01(percentage);
-        }
-        else
-        {
-            // finished: back to the default icon until a new query is set
             percentageQuery = null;
-            mPercentage = 0.0f;
             mIcon = null;
             refreshIcon();
         }
