@@ -6,7 +6,7 @@ public class UIManager : MonoBehaviour
 {
     public delegate void PointerInfoDelegate(POINTER_INFO ptr);
     public delegate string LocalizeDelegate(string localizationKey);
-    public delegate void InvokeDelegate(string controlId, string argument);
+    public delegate bool InvokeDelegate(string controlId, string argument);
 
     static UIManager sInstance;
 
@@ -78,11 +78,12 @@ public class UIManager : MonoBehaviour
         foreach (SpriteText text in mLocalized.ToArray()) text.onLocalized();
     }
 
-    // The invoke callback receives the controlId (and argument) of tapped buttons and the game's own requests.
+    // The invoke callback receives the controlId (and argument) of tapped buttons and the game's own requests
+    // ("GUI_LOADSCENE"...); it answers whether it handled the id.
     public void setInvokeCallback(InvokeDelegate del) { mInvoke = del; }
 
-    public void runInvokeCallback(string controlId, string argument)
+    public bool runInvokeCallback(string controlId, string argument)
     {
-        if (mInvoke != null) mInvoke(controlId, argument);
+        return mInvoke != null && mInvoke(controlId, argument);
     }
 }
