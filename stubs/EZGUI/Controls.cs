@@ -171,6 +171,7 @@ public class UIRadioBtn : AutoSpriteControlBase
         get { return mValue; }
         set
         {
+            Awake();
             if (mValue == value) return;
             mValue = value;
             if (value)

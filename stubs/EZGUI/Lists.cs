@@ -45,7 +45,6 @@ public class UIScrollList : MonoBehaviour
     public IUIListObject AddItem(GameObject go)
     {
         IUIListObject item = go == null ? null : go.GetComponent(typeof(IUIListObject)) as IUIListObject;
-        if (item == null) item = go?.GetComponent<UIListItemContainer>() ?? (IUIListObject)go?.GetComponent<UIListItem>();
         if (item != null) AddItem(item);
         return item;
     }
