@@ -80,6 +80,7 @@ public class UIButton : AutoSpriteControlBase
     public string controlIdArgument = "";
 
     CONTROL_STATE mState = CONTROL_STATE.NORMAL;
+    CONTROL_STATE mRestState = CONTROL_STATE.NORMAL;   // the state to go back to when a press ends
     CONTROL_STATE mVisualOverride = (CONTROL_STATE)(-1);
     Delegate mDelegate;
     string mDelegateParam;
@@ -106,15 +107,15 @@ public class UIButton : AutoSpriteControlBase
         {
             case POINTER_INFO.INPUT_EVENT.PRESS:
             case POINTER_INFO.INPUT_EVENT.DRAG:
-                mState = CONTROL_STATE.ACTIVE;
+                if (mState != CONTROL_STATE.ACTIVE) { mRestState = mState; mState = CONTROL_STATE.ACTIVE; }
                 break;
             case POINTER_INFO.INPUT_EVENT.RELEASE:
             case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
             case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
-                mState = CONTROL_STATE.NORMAL;
+                if (mState == CONTROL_STATE.ACTIVE) mState = mRestState;
                 break;
             case POINTER_INFO.INPUT_EVENT.TAP:
-                mState = CONTROL_STATE.NORMAL;
+                if (mState == CONTROL_STATE.ACTIVE) mState = mRestState;
                 OnTapped();
                 break;
         }
