@@ -28,13 +28,13 @@ namespace UnityEngine
         {
             get
             {
-                float m12 = 2f * (y * z - w * x), m02 = 2f * (x * z + w * y), m22 = 1f - 2f * (x * x + y * y);
-                float m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (x * x + z * z);
-                float m00 = 1f - 2f * (y * y + z * z), m20 = 2f * (x * z - w * y);
-                float ex = Mathf.Asin(Mathf.Clamp(-m12, -1f, 1f)), ey, ez;
-                if (Mathf.Abs(m12) < 0.9999f) { ey = Mathf.Atan2(m02, m22); ez = Mathf.Atan2(m10, m11); }
-                else { ey = Mathf.Atan2(-m20, m00); ez = 0f; }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
+                double X = x, Y = y, Z = z, W = w;
+                double m12 = 2 * (Y * Z - W * X), m02 = 2 * (X * Z + W * Y), m22 = 1 - 2 * (X * X + Y * Y);
+                double m10 = 2 * (X * Y + W * Z), m11 = 1 - 2 * (X * X + Z * Z), m00 = 1 - 2 * (Y * Y + Z * Z), m20 = 2 * (X * Z - W * Y);
+                double cx = System.Math.Sqrt(m02 * m02 + m22 * m22), ex = System.Math.Atan2(-m12, cx), ey, ez;
+                if (cx > 3e-4) { ey = System.Math.Atan2(m02, m22); ez = System.Math.Atan2(m10, m11); }
+                else { ey = System.Math.Atan2(-m20, m00); ez = 0; }
+                return new Vector3(Wrap((float)(ex * Mathf.Rad2Deg)), Wrap((float)(ey * Mathf.Rad2Deg)), Wrap((float)(ez * Mathf.Rad2Deg)));
             }
             set { this = Euler(value); }
         }
