@@ -6,14 +6,14 @@ public class UIManager : MonoBehaviour
 {
     public delegate void PointerInfoDelegate(POINTER_INFO ptr);
     public delegate string LocalizeDelegate(string localizationKey);
-    public delegate void InvokeDelegate(string controlId, string argument);
+    public delegate bool InvokeDelegate(string controlId, string argument);
 
     static UIManager sInstance;
 
     // Volume of the UI's sounds.
     public float volume = 1f;
 
-    List<PointerInfoDelegate> mPtrListeners = new List<PointerInfoDelegate>();
+    PointerInfoDelegate mPtrListeners;
     List<SpriteText> mLocalized = new List<SpriteText>();
     Dictionary<int, bool> mPointerHitUI = new Dictionary<int, bool>();
     LocalizeDelegate mLocalize;
@@ -42,8 +42,8 @@ public class UIManager : MonoBehaviour
         if (sInstance == this) sInstance = null;
     }
 
-    public void AddMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners.Add(del); }
-    public void RemoveMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners.Remove(del); }
+    public void AddMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners += del; }
+    public void RemoveMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners -= del; }
 
     // Hands one pointer event to its target control (if any), then to the pointer listeners.
     public void DispatchPointer(POINTER_INFO ptr)
@@ -51,7 +51,7 @@ public class UIManager : MonoBehaviour
         mPointerHitUI[ptr.id] = ptr.targetObj != null;
         AutoSpriteControlBase control = ptr.targetObj as AutoSpriteControlBase;
         if (control != null) control.OnInput(ref ptr);
-        foreach (PointerInfoDelegate del in mPtrListeners.ToArray()) del(ptr);
+        if (mPtrListeners != null) mPtrListeners(ptr);
     }
 
     // Whether the last event of this pointer hit a UI control.
@@ -78,11 +78,12 @@ public class UIManager : MonoBehaviour
         foreach (SpriteText text in mLocalized.ToArray()) text.onLocalized();
     }
 
-    // The invoke callback receives the controlId (and argument) of tapped buttons and the game's own requests.
+    // The invoke callback receives the controlId (and argument) of tapped buttons and the game's own requests
+    // ("GUI_LOADSCENE"...); it answers whether it handled the id.
     public void setInvokeCallback(InvokeDelegate del) { mInvoke = del; }
 
-    public void runInvokeCallback(string controlId, string argument)
+    public bool runInvokeCallback(string controlId, string argument)
     {
-        if (mInvoke != null) mInvoke(controlId, argument);
+        return mInvoke != null && mInvoke(controlId, argument);
     }
 }
