@@ -11,9 +11,8 @@ public static class TwitterManager
     public static event Action<string> tweetUnauthorize;
     public static event Action<string> twitterUnavailable;
 
-    internal static void Raise(Action<string> handler, string output) { if (handler != null) handler(output); }
-    internal static void RaiseTweetCancelled(string output) { Raise(tweetCancelled, output); }
-    internal static void RaiseTwitterUnavailable(string output) { Raise(twitterUnavailable, output); }
+    internal static void RaiseTweetCancelled(string output) { if (tweetCancelled != null) tweetCancelled(output); }
+    internal static void RaiseTwitterUnavailable(string output) { if (twitterUnavailable != null) twitterUnavailable(output); }
 }
 
 public static class TwitterBinding
