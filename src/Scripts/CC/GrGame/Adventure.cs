@@ -11,7 +11,7 @@ public class Adventure : MainGame
 
         mState = eState.Preload;
 
-        if (GrSingleton<GrTutorialManager>.instance.active)
+        if (hasTutorialAnimals())
         {
             mPenManager.addResourcesForTutorial(mAnimalManager);
             GrSingleton<GrResourceManager>.instance.loadAll();
@@ -26,7 +26,7 @@ public class Adventure : MainGame
     {
         base.onAllAssetsLoaded();
 
-        if (GrSingleton<GrTutorialManager>.instance.active)
+        if (hasTutorialAnimals())
         {
             mPenManager.createAnimalForTutorial(mAnimalManager);
         }
@@ -55,7 +55,6 @@ public class Adventure : MainGame
         if (mPenManager != null)
         {
             mPenManager.destroy();
-            mPenManager = null;
         }
     }
 
@@ -117,6 +116,13 @@ public class Adventure : MainGame
         {
             spawnAnimalInPen(pens[i].getInstanceId());
         }
+    }
+
+    // a tutorial that places its own animals in the pens
+    private bool hasTutorialAnimals()
+    {
+        GrTutorial tutorial = GrSingleton<GrTutorialManager>.instance.CurrentTutorial;
+        return tutorial != null && tutorial.TutorialData.animals.Count > 0;
     }
 
     protected override void setupResultsSequence()
