@@ -10,6 +10,12 @@ public class Adventure : MainGame
         mPenManager = new GrPenManager();
 
         mState = eState.Preload;
+
+        if (hasTutorialAnimals())
+        {
+            mPenManager.addResourcesForTutorial(mAnimalManager);
+            GrSingleton<GrResourceManager>.instance.loadAll();
+        }
     }
 
     ~Adventure()
@@ -20,7 +26,7 @@ public class Adventure : MainGame
     {
         base.onAllAssetsLoaded();
 
-        if (GrSingleton<GrTutorialManager>.instance.active && GrSingleton<GrTutorialManager>.instance.CurrentTutorial != null)
+        if (hasTutorialAnimals())
         {
             mPenManager.createAnimalForTutorial(mAnimalManager);
         }
@@ -49,7 +55,6 @@ public class Adventure : MainGame
         if (mPenManager != null)
         {
             mPenManager.destroy();
-            mPenManager = null;
         }
     }
 
@@ -113,6 +118,13 @@ public class Adventure : MainGame
         }
     }
 
+    // a tutorial that places its own animals in the pens
+    private bool hasTutorialAnimals()
+    {
+        GrTutorial tutorial = GrSingleton<GrTutorialManager>.instance.CurrentTutorial;
+        return tutorial != null && tutorial.TutorialData.animals.Count > 0;
+    }
+
     protected override void setupResultsSequence()
     {
         mResults.clear();
@@ -120,7 +132,8 @@ public class Adventure : MainGame
         mResults.addResults(ResultsSequence.eResultsType.RareHuntTrophy);
         mResults.addResults(ResultsSequence.eResultsType.Challenge);
         mResults.addResults(ResultsSequence.eResultsType.TrophyComplete);
-        mResults.addResults(ResultsSequence.eResultsType.LevelUp);
+        mResults.addResults(ResultsSequence.eResultsType.FacebookOption);
+        mResults.addResults(ResultsSequence.eResultsType.TwitterOption);
         base.setupResultsSequence();
     }
 }
