@@ -47,9 +47,16 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return StandIn.Clone(original, position, rotation); }
 
         public static Object FindObjectOfType(Type type) { return StandIn.FindObjects(type).FirstOrDefault(); }
-        public static Object[] FindObjectsOfType(Type type) { return StandIn.FindObjects(type).ToArray(); }
+        // The array is of the asked type, as callers cast it (e.g. `as GameObject[]`).
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            Object[] found = StandIn.FindObjects(type).ToArray();
+            Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
+        }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return StandIn.FindObjects(typeof(T)).Cast<T>().ToArray(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
     }
 
     public enum HideFlags { None = 0, HideAndDontSave = 1 }
