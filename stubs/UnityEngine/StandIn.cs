@@ -287,12 +287,16 @@ namespace UnityEngine
             foreach (Transform child in src.transform.mChildren) CopyBranch(child.gameObject, g.transform, map);
             return g;
         }
+        // An engine component is copied whole; a script, as the engine serializes it: its public fields
+        // (not [NonSerialized], delegates or dictionaries); its other fields keep the copy's own initial values.
         static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
         {
             if (src is Behaviour b) ((Behaviour)dst).enabled = b.enabled;
+            bool script = src is MonoBehaviour;
             for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    f.SetValue(dst, Remap(f.GetValue(src), map));
+                    if (!script || f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !typeof(IDictionary).IsAssignableFrom(f.FieldType))
+                        f.SetValue(dst, Remap(f.GetValue(src), map));
         }
         static object Remap(object v, Dictionary<Object, Object> map)
         {
