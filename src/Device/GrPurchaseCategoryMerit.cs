@@ -43,7 +43,7 @@ public class GrPurchaseCategoryMerit : GrMerits
             {
                 if ( PurchaseType == InventoryItem.eType.Weapon )
                 {                    
-                    if (Category == GrGunData.eGunType.Invalid)
+                    if (Category == GrGunData.eGunType.None)
                     {
                         TotalPurchaseCount += 1;
                     }
@@ -68,7 +68,7 @@ public class GrPurchaseCategoryMerit : GrMerits
                    PurchaseType == InventoryItem.eType.Glasses)
                 {
                     
-                    if (Category == GrGunData.eGunType.Invalid)
+                    if (Category == GrGunData.eGunType.None)
                     {
                         if(item.fullId == mItemName || mItemName.ToLower () == "any" || mItemName ==  string.Empty)
                         {

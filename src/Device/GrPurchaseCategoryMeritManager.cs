@@ -42,7 +42,7 @@ public class GrPurchaseCategoryMeritManager : GrMeritManagerBase
         if ( purchaseMerit.PurchaseType == InventoryItem.eType.Weapon )
         {
             
-            if ( purchaseMerit.Category == GrGunData.eGunType.Invalid )
+            if ( purchaseMerit.Category == GrGunData.eGunType.None )
             {
                 // our local list contains this merit add it.
                 if(mCompletedMeritsList.ContainsKey (purchaseMerit.MeritName))

@@ -740,7 +740,7 @@ public class FrontEndViewHunt : FrontEndView
         mPopup = PopupConfirmation.create("Core/Prefabs/PopupMediumItem"); 
 		if (mPopup != null)
 		{
-			if (req.type == GrEquipReq.eType.Required)
+			if (req.type == GrEquipReq.Type.Requirement)
 			{
 				mPopup.setItemName(GrUtils.getLocalizedString("core:key_required") + " " + storeItem.displayName);
 				mPopup.setCallback(huntRequirementCallback, storeItem.fullId, null);

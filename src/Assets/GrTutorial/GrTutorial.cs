@@ -143,7 +143,7 @@ public class GrTutorial
 
         mData.ShowChallenge = mData.TutorialElements[mActiveTutorialElementId].ShowChallenge;
         // pickups are disabled until a pickup rule is active
-        if ((Globals.sGameMode != Globals.EGameMode.Carnival) &&
+        if ((Globals.sGameMode != Globals.EGameMode.FrontEnd) &&
             (Globals.sGameMode != Globals.EGameMode.Lodge) && (game != null) && (game.pickUpManager != null))
         {
             game.pickUpManager.activateColliders(false);
@@ -176,7 +176,7 @@ public class GrTutorial
         GameMode gm = Main.instance.currentGameMode;
 
         // add the main button or disable added buttons
-        if (gm != null && Globals.sGameMode == Globals.EGameMode.Carnival)
+        if (gm != null && Globals.sGameMode == Globals.EGameMode.FrontEnd)
         {
             if (currentButtonName != "Next")
             {
@@ -412,7 +412,7 @@ public class GrTutorial
 			float upperScree = height - 30;
 			float lowerScreen = -height + 30;	
 			
-			if(mData.Mode == Globals.EGameMode.Carnival)
+			if(mData.Mode == Globals.EGameMode.FrontEnd)
 			{
 				if(pos.y > upperScree || pos.y < lowerScreen)
 				{
@@ -694,7 +694,7 @@ public class GrTutorial
         }
         else
         {
-            if (Globals.sGameMode == Globals.EGameMode.Tutorial || Globals.sGameMode == Globals.EGameMode.Carnival)
+            if (Globals.sGameMode == Globals.EGameMode.Tutorial || Globals.sGameMode == Globals.EGameMode.FrontEnd)
             {
                 setFinished();
             }

@@ -456,9 +456,9 @@ public class GrAvatar
 	private bool isAnySlotEmpty()
 	{
 		int[] requiredSlotIndexList = new int[] { 
-				(int)AvatarSlot.BODY, 
+				(int)AvatarSlot.SHIRT, 
 				(int)AvatarSlot.NECK, 
-				(int)AvatarSlot.HEAD, 
+				(int)AvatarSlot.FACE, 
 				(int)AvatarSlot.LEGS, 
 				(int)AvatarSlot.FEET };
 

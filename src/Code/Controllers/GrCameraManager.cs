@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 public class GrCameraManager : GrSingleton<GrCameraManager>
 {		
+	public enum eCameraType { GAME = 0, DEBUG = 1, FRONTEND = 2, MODELVIEW = 3 }
 	GrIntDict<GrCamera>	mCameras;
 	GrCamera			mCurrent;
 	int					mCurrentId;

@@ -131,7 +131,7 @@ public class GrPushNotificationManager : GrSingleton<GrPushNotificationManager>
                 {
                     if (notificationData.notificationType == NotificationType.rare_hunt)
                     {
-                        if ((int)Globals.sGameMode == (int)Globals.EGameMode.SinglePlayer)
+                        if ((int)Globals.sGameMode == (int)Globals.EGameMode.FrontEnd)
                         {
                             Main.instance.playerProfile.missionManager.createRareHunt(notificationData.data.mRareHuntMissionName, true);
                             removeFirstNotification();

@@ -54,7 +54,7 @@ public class GrPlayHaven
     {
         if (mPlayerLevelChanged)
         {
-           if(Globals.sGameMode == Globals.EGameMode.Lodge || Globals.sGameMode == Globals.EGameMode.Hunt )    
+           if(Globals.sGameMode == Globals.EGameMode.Lodge || Globals.sGameMode == Globals.EGameMode.Adventure )    
             {
                 mPlayerLevelChanged = false;
                 onLevelUp ();

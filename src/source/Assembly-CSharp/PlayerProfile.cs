@@ -945,7 +945,7 @@ public class PlayerProfile
             GrMissionManager.isHunt(mission.missionType) && 
             !mission.mission.rule.isTutorial)
         {
-            int myresult = endState == MainGame.eEndState.SUCCESS ? 1 : -1;
+            int myresult = endState == MainGame.eEndState.Success ? 1 : -1;
 
             if (Math.Sign(mMissionSuccessStreak) != Math.Sign(myresult))
             {
@@ -963,11 +963,11 @@ public class PlayerProfile
 
                 GrSettingsBool settings = null;
 
-                if (rareHuntWasPlayed && endState == MainGame.eEndState.SUCCESS)
+                if (rareHuntWasPlayed && endState == MainGame.eEndState.Success)
                 {
                     settings = Main.instance.settings.getBool("rare_hunt_roll_reset_on_success");
                 }
-                else if(rareHuntWasPlayed && endState != MainGame.eEndState.SUCCESS)
+                else if(rareHuntWasPlayed && endState != MainGame.eEndState.Success)
                 {
                     settings = Main.instance.settings.getBool("rare_hunt_roll_reset_on_fail");
                 }

@@ -11,8 +11,8 @@ public class ModelViewer : GameMode
 		
 		
 		GrCameraManager cm = GrCameraManager.getInstance();
-		cm.add( (int)Globals.eCameras.ModelView, mModelViewCamera );
-		cm.setActive( (int)Globals.eCameras.ModelView );
+		cm.add( (int)GrCameraManager.eCameraType.MODELVIEW, mModelViewCamera );
+		cm.setActive( (int)GrCameraManager.eCameraType.MODELVIEW );
 		
 		// initialize the ModelSelect class partf of this mode
 		ModelSelect ms = ModelSelect.instance;

@@ -379,7 +379,7 @@ public class GrTutorialData
         int count = 0;
         for (int i = 0; i < mTutorialElements.Count; i++)
         {
-            if (mTutorialElements[i].RuleType == GrMeritsManager.MeritType.Static)
+            if (mTutorialElements[i].RuleType == GrMeritsManager.MeritType.KillCount)
             {
                 count++;
             }

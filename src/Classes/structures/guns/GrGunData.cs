@@ -25,7 +25,8 @@ public class GrGunData
         SemiAutomatic       = 1,
         NormalBow           = 2,
         CrossBow            = 3,
-        Count               = 4
+        Shotgun             = 4,
+        Count               = 5
     }
 
     private string mName;

@@ -123,7 +123,7 @@ public class GrChallengeGroupManager : GrSingleton<GrChallengeGroupManager>
             }
         }
 
-        Debug.Log("Number of active Challenges are :" + lActiveMerits.Count.ToString());
+        UnityEngine.Debug.Log("Number of active Challenges are :" + lActiveMerits.Count.ToString());
         if (lActiveMerits.Count != GrGameConstants.kTotalNumberOfActiveChallenges)
         {
             GrDebug.warning("Challenges broken!!!");

@@ -52,7 +52,7 @@ internal class RareHuntListItem:HuntListItem
 						string equipString = string.Empty;
 
                         // hunt_requires = 0, hunt_suggested = 1
-                        if ( req.type == GrEquipReq.eType.Required ) {
+                        if ( req.type == GrEquipReq.Type.Requirement ) {
 							visibilityType = 0;
 							equipString += GrUtils.getLocalizedString("core:hunt_requires");
 							} 
@@ -62,7 +62,7 @@ internal class RareHuntListItem:HuntListItem
 							}
 
 						if( item.parent != null ) {
-							StoreItemBase equipParent = manager.getItemById(item.parent.fullId);
+							StoreItem equipParent = manager.getItemById(item.parent.fullId);
 							if( equipParent != null ) {
 								equipString += equipParent.displayName + GrUtils.getLocalizedString("core:hunt_with");
 							}

@@ -29,7 +29,7 @@ internal class StoreListItemBank:StoreListItem
 
                 if (panel.buy != null)
                 {
-                    if ( bankItem.priceType == StoreConstants.ePriceType.RealMoney ) {
+                    if ( bankItem.priceType == BankItem.EPriceType.iap ) {
                         panel.buy.controlId = "GUI_BUY_IAP";
                         panel.buy.controlIdArgument = bankItem.fullId;
                     }

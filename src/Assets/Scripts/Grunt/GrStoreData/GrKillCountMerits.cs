@@ -351,7 +351,7 @@ public class GrKillCountMerits : GrMerits
         bool allValidated = getAllConditionsValidated( animal, count );
         
         if ( getAnimalExists( animal, AnyKill ) &&
-            Precision == GrMissionManager.ePrecision.None)
+            Precision == GrMissionManager.ePrecision.AnyWhere)
         {
             // increase count without checking the precision param as we will check it when the bullet is hit to a particular object.
 

@@ -7,6 +7,7 @@ public class GrFlurry
     private const string kStageServer = "YOUR_FLURRY_STAGE_API_KEY";
     private const string kLiveServer  = "YOUR_FLURRY_LIVE_API_KEY";
 
+	public enum eParameterKeys { Action }
 	//---------------------------------------------------------------------
 	/// Event types that we are catching and sending to Flurry
 	///
@@ -126,7 +127,7 @@ public class GrFlurry
 
 	public static int getPurchaseLocation( Globals.EGameMode currentGameMode )
 	{
-		return ( currentGameMode == Globals.EGameMode.Arcade ) ? 0 : 1;
+		return ( currentGameMode == Globals.EGameMode.FrontEnd ) ? 0 : 1;
 	}
 	//---------------------------------------------------------------------
 

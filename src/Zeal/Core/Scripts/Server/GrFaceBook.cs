@@ -98,7 +98,7 @@ public class GrFaceBook : GrSingleton<GrFaceBook>
 			{
 				if (mMessageQueue.Count > 0 &&  mCurrentTime > mTargetTimeInMinutes.value * 60.0f)
 				{
-					if (Globals.sGameMode == Globals.EGameMode.Arcade || Globals.sGameMode == Globals.EGameMode.Lodge)
+					if (Globals.sGameMode == Globals.EGameMode.FrontEnd || Globals.sGameMode == Globals.EGameMode.Lodge)
 					{	
 						postStatus(mMessageQueue[0]);
 						if ( Application.platform != RuntimePlatform.Android )

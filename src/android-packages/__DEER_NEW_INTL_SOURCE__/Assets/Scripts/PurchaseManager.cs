@@ -601,7 +601,7 @@ public class PurchaseManager
 
     void onPurchaseDone(StoreItem.PurchaseResult purchaseResult, StoreItem item)
     {
-        if (purchaseResult == StoreItem.PurchaseResult.Succeeded)
+        if (purchaseResult == StoreItem.PurchaseResult.Success)
         {
             if (item.inventoryType == InventoryItem.eType.Weapon)
             {
@@ -852,7 +852,7 @@ public class PurchaseManager
         BankItem bankItem = mBankItemMan.getItemByIap(bankId);
         if (bankItem != null)
         {
-            if (bankItem.priceType == BankItem.EPriceType.real)
+            if (bankItem.priceType == BankItem.EPriceType.iap)
             {
                 onBuyIap(bankId);
             }

@@ -387,7 +387,7 @@ public class GrIap : GrSingleton<GrIap>
         mConnecting = true;
     }
     //-------------------------------------------------------------------------
-    public void showCompletePopup(string message, string productItentifier)
+    public void showCompletePopup(string message, string productItentifier = "")
     {
         if(AJavaTools.Properties.GetBuildType().Equals("amazon"))
         {

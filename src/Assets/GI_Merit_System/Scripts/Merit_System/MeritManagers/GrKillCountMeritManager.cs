@@ -51,7 +51,7 @@ public class GrKillCountMeritManager : GrMeritManagerBase
 		List<GrMissionManager.ePrecision> precisionList = animal.precisionList;
 		bool allConditionsValidated = killMerit.getAllConditionsValidated(animal, count);
 		
-		if (killMerit.getAnimalExists(animal, killMerit.AnyKill) && killMerit.Precision == GrMissionManager.ePrecision.Any)
+		if (killMerit.getAnimalExists(animal, killMerit.AnyKill) && killMerit.Precision == GrMissionManager.ePrecision.AnyWhere)
 		{
 			if (mCompletedMeritsList.ContainsKey(killMerit.MeritName))
 			{

@@ -128,7 +128,7 @@ public class GrTwitter : GrSingleton<GrTwitter>
 		
 			if( mMessageQueue.Count > 0 && mCurrentTime > (mTargetTimeInMinutes.value * 60) )
 			{
-				if(Globals.sGameMode == Globals.EGameMode.Init || Globals.sGameMode == Globals.EGameMode.Lodge)
+				if(Globals.sGameMode == Globals.EGameMode.FrontEnd || Globals.sGameMode == Globals.EGameMode.Lodge)
 				{
 					postStatus(mMessageQueue[0]);
 					if( Application.platform != RuntimePlatform.IPhonePlayer )

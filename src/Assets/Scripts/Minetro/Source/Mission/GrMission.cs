@@ -461,7 +461,7 @@ public class GrMission
             }
 
             // Add Precision number the animals must meet to count the kill
-            if ((precision != GrMissionManager.ePrecision.None))
+            if ((precision != GrMissionManager.ePrecision.AnyWhere))
             {
                 //"You must take 1 Deer down with a Perfect kill."
                 if (numAnimalsToKill == 1)

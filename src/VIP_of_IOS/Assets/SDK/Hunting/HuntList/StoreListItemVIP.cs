@@ -31,10 +31,10 @@ internal class StoreListItemVIP:StoreListItem
 	
 	private void buttonDelegate( UIButton button, string param )
 	{
-        if(ca.id.Contains("gold") ) {
+        if(item.id.Contains("gold") ) {
             GrSingleton<GrIap>.instance.buyProduct(Main.instance.getSubscriptionProductId("gold"), new GrIap.BuyCallback(GrSingleton<GrIap>.instance.onBuyIapResult), "subscription");
         }
-		else if(ca.id.Contains("silver") ) {
+		else if(item.id.Contains("silver") ) {
             GrSingleton<GrIap>.instance.buyProduct(Main.instance.getSubscriptionProductId("silver"), new GrIap.BuyCallback(GrSingleton<GrIap>.instance.onBuyIapResult), "subscription");
 		}
 		else {

@@ -351,7 +351,7 @@ public class Store_ItemPannel : MonoBehaviour
 		{
 			Invoke( "BackPanelToggle", Time.fixedDeltaTime );
 			
-            if ( GrSingleton<GrTutorialManager>.instance.active == true && (Globals.sGameMode == GameMode.GM_STATEGY))
+            if ( GrSingleton<GrTutorialManager>.instance.active == true && (Globals.sGameMode == Globals.EGameMode.FrontEnd))
             {
                 GrSingleton<GrTutorialManager>.instance.CurrentTutorial.HideReticle = true;
             }
@@ -374,7 +374,7 @@ public class Store_ItemPannel : MonoBehaviour
             UIButton gunPanelButton = gunPanel.UpgradeButton;
             GrSingleton<GrOnScreenButtonInfo>.instance.addButtonInfo(gunPanelButton.name, gunPanelButton.transform.position, gunPanelButton.width, gunPanelButton.height, gunPanelButton.gameObject);
 		
-            if ( GrSingleton<GrTutorialManager>.instance.active == true && (Globals.sGameMode == GameMode.GM_STATEGY))
+            if ( GrSingleton<GrTutorialManager>.instance.active == true && (Globals.sGameMode == Globals.EGameMode.FrontEnd))
             {
                 GrSingleton<GrTutorialManager>.instance.CurrentTutorial.HideReticle = false;
             }

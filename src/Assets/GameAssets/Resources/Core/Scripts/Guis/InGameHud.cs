@@ -1213,7 +1213,7 @@ public class InGameHud
                     mUIFireButton.SetControlState(UIButton.CONTROL_STATE.DISABLED);
                 }
             }
-            else if (mUIFireButton != null && mGun.getState() == GrGun.eState.Ready && mUIFireButton.controlState == UIButton.CONTROL_STATE.DISABLED)
+            else if (mUIFireButton != null && mGun.getState() == GrGun.eState.Idle && mUIFireButton.controlState == UIButton.CONTROL_STATE.DISABLED)
             {
                 mUIFireButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
             }
@@ -2120,7 +2120,7 @@ public class InGameHud
                     {
                         // Player hit a single animal and they are losing health so display nothing for the name.
                     }
-                    else if (mission.killType == GrMissionManager.ePrecision.None ||
+                    else if (mission.killType == GrMissionManager.ePrecision.AnyWhere ||
                              mHoverPrecisionList.Contains(mission.killType))
                     {
                         mCrossHairColor = Color.green;
@@ -2299,7 +2299,7 @@ public class InGameHud
             GrInGameMission mission = Main.instance.playerProfile.currentMission;
             string additionalInfo = string.Empty;
             if (mGun.getData().type == GrGunData.eGunType.Bow &&
-                mGun.getState() == GrGun.eState.Ready)
+                mGun.getState() == GrGun.eState.Idle)
             {
                 GrGameCamera cam = GrSingleton<GrCameraManager>.instance.getActive() as GrGameCamera;
                 int distance = (int)Vector3.Distance(cam.position, animal.position);
@@ -2674,7 +2674,7 @@ public class InGameHud
     private void onBuyIapResult(string iapId, GrIap.ePurchaseState state)
     {
         GuiStoreUtils.onBuyIapResult(Main.instance.purchaseManager.bankItemManager.getItemByIap(iapId), state);
-        if (mInventory != null && state == GrIap.ePurchaseState.SUCCESS)
+        if (mInventory != null && state == GrIap.ePurchaseState.Success)
         {
             if (mInventory.isModeRestricted())
             {
@@ -3392,7 +3392,7 @@ public class InGameHud
         if (game.getState() == MainGame.eState.Running)
         {
 
-            if (mGun != null && !mGun.isFired() && !mFired && mGun.getState() == GrGun.eState.Ready)
+            if (mGun != null && !mGun.isFired() && !mFired && mGun.getState() == GrGun.eState.Idle)
             {
                 var gunType = mGun.getData().type;
                 var gunFireType = mGun.getData().fireType;
@@ -3416,7 +3416,7 @@ public class InGameHud
         }
 
         GrGameCamera camera = (GrGameCamera)GrSingleton<GrCameraManager>.instance.getActive();
-        if (!mIsZoom && mGun.getState() != GrGun.eState.Ready || camera.moveSpeed != 0.0f)
+        if (!mIsZoom && mGun.getState() != GrGun.eState.Idle || camera.moveSpeed != 0.0f)
         {
             mZoomButton.SetToggleState(mIsZoom ? "Active" : "Normal");
             return;
