@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The user-interface event hub: handlers register per callback, controls (by their control id) and the console fire them.
+// The user-interface event hub: handlers register per callback; tapped controls (through UIManager's invoke callback,
+// by their control id) and the console's typed commands (Command) fire them.
 public class GrGuiController
 {
     public enum eCallback
@@ -40,6 +41,11 @@ public class GrGuiController
 
     private static GrGuiController sInstance;
     private Dictionary<eCallback, List<Callback>> mCallbacks = new Dictionary<eCallback, List<Callback>>();
+
+    private GrGuiController()
+    {
+        UIManager.instance.setInvokeCallback(onControl);
+    }
 
     public static GrGuiController instance
     {
@@ -99,16 +105,20 @@ public class GrGuiController
         }
     }
 
-    // A control's id ("GUI_BUY_ITEM", "GUI_FE_BANK"...) names its callback; false if none does.
-    public bool onCallback(string controlId, string arg)
+    // Tapped controls and the game's own requests arrive by control id ("GUI_BUY_ITEM", "GUI_FE_BANK"...): the id names
+    // the callback; GUI_LOADSCENE loads the scene its argument names.
+    private void onControl(string controlId, string arg)
     {
-        eCallback cb;
-        string name = controlId == "GUI_FE_RAREHUNT_TIMER" ? "FERareHunt" : (controlId ?? "").Replace("GUI_", "").Replace("_", "");
-        if (name.Length == 0 || !Enum.TryParse<eCallback>(name, true, out cb) || !Enum.IsDefined(typeof(eCallback), cb))
+        if (controlId == "GUI_LOADSCENE")
         {
-            return false;
+            Main.instance.loadScene(arg);
+            return;
         }
-        onCallback(cb, arg);
-        return true;
+        eCallback cb;
+        string name = controlId == "GUI_FE_RAREHUNT_TIMER" ? "FERareHunt" : controlId.Replace("GUI_", "").Replace("_", "");
+        if (Enum.TryParse<eCallback>(name, true, out cb) && Enum.IsDefined(typeof(eCallback), cb))
+        {
+            onCallback(cb, arg);
+        }
     }
 }

@@ -549,7 +549,7 @@ public class FrontEndViewStore : FrontEndView
 				case InventoryItem.eType.IRed:
 				case InventoryItem.eType.IKnife:
 					container = addListItem(mFEIO.listItem);
-					res = new StoreListItemXRay(container, item);
+					res = new UI.StoreListItemXRay(container, item);
 					break;
 				case InventoryItem.eType.Consumable:
 					container = addListItem(mFEIO.listItem);
@@ -620,7 +620,7 @@ public class FrontEndViewStore : FrontEndView
 		if (item.id.Contains("gwallet_")) // only add VIP package on Android
 		{
 			// Android is platform specific.
-			if (Main.instance.getDeviceStatus() == Main.DeviceStatus.GOOGLE_STORE)
+			if (Main.instance.getDeviceStatus() == DeviceStatus.GOOGLE_STORE)
 			{
 				if (item.id.Contains("gwallet_tapjoy_combo"))
 				{	
@@ -642,7 +642,7 @@ public class FrontEndViewStore : FrontEndView
 		}
 		else
 		{
-			if (bIsTapjoy && (Main.instance.getDeviceStatus() == Main.DeviceStatus.GOOGLE_STORE))
+			if (bIsTapjoy && (Main.instance.getDeviceStatus() == DeviceStatus.GOOGLE_STORE))
 			{
 				return;
 			}

@@ -79,7 +79,7 @@ public class PlayerVisionManager
         }
         this.mCurrentTime = this.mMaxTime;
         object[] args = new object[] { "EVENT_Xray_Refill", (int) num, 1 };
-        Main.instance.flurry.logEvent(GrFlurry.eEvent.HardCurrencyTransaction, args);
+        Main.instance.flurry.logEvent(GrFlurry.eEvent.HardCurrencyTransaction, (string)args[0], (int)args[1], (int)args[2]);
         if (num > 0)
         {
             Main.instance.playerProfile.consumeHardCurrency(num, "Battery Refill", "DEBIT_IN_APP_PURCHASE");
