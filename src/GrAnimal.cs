@@ -1686,7 +1686,7 @@ public class GrAnimal
 			{
 				foreach (GrPath p in paths)
 				{
-					p.reverse();
+					p.reverse(false);
 				}
 	
 				paths = pathManager.getLinkPaths();

@@ -272,7 +272,7 @@ public class InventoryItem: IComparable
 	}	
 	
 	
-	public InventoryItem getEquippedItem( eType slotType, int index )
+	public InventoryItem getEquippedItem( eType slotType, int index = 0 )
 	{
 		if ( mEquipSlotDict == null ) return null;
 		

@@ -450,7 +450,7 @@ public class GrTutorial
         }
 	}
 	
-	public void showReticle(bool show, string scrollTarget)
+	public void showReticle(bool show, string scrollTarget = "")
 	{
         if (mReticlePrefab == null) { return; }
         mDelayToActivateCursor += Time.deltaTime;

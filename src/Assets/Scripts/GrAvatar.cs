@@ -197,6 +197,10 @@ public class GrAvatar
 		mGameObject.setVisible( b );
 	}
 
+	public void playAnimation( string animName ) { playAnimation( animName, 0.0f, false ); }
+
+	public void playAnimation( string animName, float fadein, bool loop ) { playAnimation( animName, fadein, true, loop ? WrapMode.Loop : WrapMode.Once ); }
+
 	public void playAnimation( string animName, float fadein, bool checkOverride, WrapMode wrapMode )
 	{
 		if ( mGameObject != null )

@@ -210,8 +210,8 @@ public class GrMeritsManager : GrSingleton< GrMeritsManager >
 		}
 	}
 	
-	public void updatePlayerMerit(GrAnimal animal, MeritType meritType, InventoryItem item, GrPickUpItem pickUpItem, 
-		GrConsumedItem consumedItem, int count)
+	public void updatePlayerMerit(GrAnimal animal, MeritType meritType, InventoryItem item = null, GrPickUpItem pickUpItem = null, 
+		GrConsumedItem consumedItem = null, int count = 0)
 	{
 		List< GrMerits > meritsDefinition = GrMeritsXMLReader.instance.getListOfTargetMerits();
 		

@@ -146,7 +146,7 @@ public class EquipSlot
 		return mItems[which].id;
 	}
 	
-	public InventoryItem getItem(int which)
+	public InventoryItem getItem(int which = 0)
 	{
 		if(which >= mItems.Length)
 		{
