@@ -34,7 +34,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) StandIn.ScheduleDestroy(obj, t); }
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { StandIn.DestroyNow(obj, true); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { StandIn.DestroyNow(obj, true); }
 
@@ -46,14 +45,19 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return StandIn.Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return StandIn.Clone(original, position, rotation); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)StandIn.Clone(original, null, null); }
 
         public static Object FindObjectOfType(Type type) { return StandIn.FindObjects(type).FirstOrDefault(); }
-        public static Object[] FindObjectsOfType(Type type) { return StandIn.FindObjects(type).ToArray(); }
+        // The array is of the asked type, as callers cast it (e.g. `as GameObject[]`).
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            Object[] found = StandIn.FindObjects(type).ToArray();
+            Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
+        }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return StandIn.FindObjects(typeof(T)).Cast<T>().ToArray(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
     }
 
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+    public enum HideFlags { None = 0, HideAndDontSave = 1 }
 }

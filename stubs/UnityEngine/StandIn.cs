@@ -29,6 +29,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> sMethods = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
         static int sLogDepth;
+        static float sFixed;
 
         internal sealed class Invocation
         {
@@ -46,6 +47,8 @@ namespace UnityEngine
             MonoBehaviour[] scripts = Scripts();
             foreach (MonoBehaviour mb in scripts)
                 if (Runs(mb) && !mb.mStarted) { mb.mStarted = true; Call(mb, "Start"); }
+            for (sFixed += Math.Min(Time.deltaTime, 1f / 3f); sFixed >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; sFixed -= Time.fixedDeltaTime)
+                Each(scripts, "FixedUpdate");
             Each(scripts, "Update");
             RunCoroutines(false);
             foreach (MonoBehaviour mb in scripts) RunInvokes(mb);
@@ -60,10 +63,12 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            foreach (GameObject g in sObjects.ToArray()) if (g.transform.parent == null) DestroyNow(g, true);
             foreach (GameObject g in sObjects.ToArray()) Forget(g);
             sObjects.Clear();
             sRunning.Clear();
             sDestroys.Clear();
+            sFixed = 0f;
             Resources.Reset();
             Time.Reset();
             Input.Reset();
@@ -93,8 +98,7 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> Live() { return sObjects.Where(g => g.mActive && !g.mDestroyed).ToArray(); }
         internal static IEnumerable<Object> FindObjects(Type type)
         {
-            if (type.IsAssignableFrom(typeof(GameObject)) && !type.IsAssignableFrom(typeof(Component)) || type == typeof(GameObject))
-                return Live();
+            if (type == typeof(GameObject)) return Live();
             return Live().SelectMany(g => g.mComponents).Where(c => type.IsInstanceOfType(c) && !c.mDestroyed);
         }
 
@@ -283,12 +287,16 @@ namespace UnityEngine
             foreach (Transform child in src.transform.mChildren) CopyBranch(child.gameObject, g.transform, map);
             return g;
         }
+        // An engine component is copied whole; a script, as the engine serializes it: its public fields
+        // (not [NonSerialized], delegates or dictionaries); its other fields keep the copy's own initial values.
         static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
         {
             if (src is Behaviour b) ((Behaviour)dst).enabled = b.enabled;
+            bool script = src is MonoBehaviour;
             for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    f.SetValue(dst, Remap(f.GetValue(src), map));
+                    if (!script || f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !typeof(IDictionary).IsAssignableFrom(f.FieldType))
+                        f.SetValue(dst, Remap(f.GetValue(src), map));
         }
         static object Remap(object v, Dictionary<Object, Object> map)
         {
