@@ -106,19 +106,21 @@ public class GrGuiController
     }
 
     // Tapped controls and the game's own requests arrive by control id ("GUI_BUY_ITEM", "GUI_FE_BANK"...): the id names
-    // the callback; GUI_LOADSCENE loads the scene its argument names.
-    private void onControl(string controlId, string arg)
+    // the callback; GUI_LOADSCENE loads the scene its argument names. False when the id names nothing.
+    private bool onControl(string controlId, string arg)
     {
         if (controlId == "GUI_LOADSCENE")
         {
             Main.instance.loadScene(arg);
-            return;
+            return true;
         }
         eCallback cb;
         string name = controlId == "GUI_FE_RAREHUNT_TIMER" ? "FERareHunt" : controlId.Replace("GUI_", "").Replace("_", "");
-        if (Enum.TryParse<eCallback>(name, true, out cb) && Enum.IsDefined(typeof(eCallback), cb))
+        if (!Enum.TryParse<eCallback>(name, true, out cb) || !Enum.IsDefined(typeof(eCallback), cb))
         {
-            onCallback(cb, arg);
+            return false;
         }
+        onCallback(cb, arg);
+        return true;
     }
 }

@@ -77,7 +77,7 @@ public static class GuiStoreUtils
 				}
 			}
 		}
-		foreach (Component component in obj.GetComponentsInChildren(typeof(Component)))
+		foreach (MonoBehaviour component in obj.GetComponentsInChildren<MonoBehaviour>())
 		{
 			IUseCamera user = component as IUseCamera;
 			if (user != null)
