@@ -43,7 +43,7 @@ public class HuntListItemMission : HuntListItem
             StoreItem item = (req != null) ? Main.instance.purchaseManager.storeItemManager.getItemById(req.equipment) : null;
             if (item != null)
             {
-                requiredColor = (req.type == GrEquipReq.eType.Required) ? 0 : 1;
+                requiredColor = (req.type == GrEquipReq.Type.Requirement) ? 0 : 1;
                 required = GrUtils.getLocalizedString(requiredColor == 0 ? "core:hunt_requires" : "core:hunt_suggested") + item.displayName;
             }
         }
