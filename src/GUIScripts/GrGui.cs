@@ -83,7 +83,7 @@ public class GrGui : GrSingleton<GrGui>
         }
     }
 
-    public void removePopup(GrGuiPopup popup)
+    private void removePopup(GrGuiPopup popup)
     {
         if (mPopups.Remove(popup))
         {

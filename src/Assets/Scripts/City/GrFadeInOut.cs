@@ -38,7 +38,6 @@ public class GrFadeInOut : MonoBehaviour
     public void SetScreenOverlayColor(Color color)
     {
         mColor = color;
-        mState = eState.Idle;
     }
 
     public eState getState()
