@@ -40,12 +40,8 @@ public class GrGuiController
     public delegate void Callback(string arg);
 
     private static GrGuiController sInstance;
+    private static UIManager sUiManager;
     private Dictionary<eCallback, List<Callback>> mCallbacks = new Dictionary<eCallback, List<Callback>>();
-
-    private GrGuiController()
-    {
-        UIManager.instance.setInvokeCallback(onControl);
-    }
 
     public static GrGuiController instance
     {
@@ -54,6 +50,12 @@ public class GrGuiController
             if (sInstance == null)
             {
                 sInstance = new GrGuiController();
+            }
+            // the scene's UIManager hands over the controls' ids
+            if (UIManager.exists && sUiManager != UIManager.instance)
+            {
+                sUiManager = UIManager.instance;
+                sUiManager.setInvokeCallback(sInstance.onControl);
             }
             return sInstance;
         }
@@ -100,12 +102,19 @@ public class GrGuiController
         {
             foreach (Callback callback in list.ToArray())
             {
+                // a handler of a destroyed object is dropped
+                UnityEngine.Object owner = callback.Target as UnityEngine.Object;
+                if (owner is UnityEngine.Object && owner == null)
+                {
+                    list.Remove(callback);
+                    continue;
+                }
                 callback(arg);
             }
         }
     }
 
-    // Tapped controls and the game's own requests arrive by control id ("GUI_BUY_ITEM", "GUI_FE_BANK"...): the id names
+    // Tapped controls and the game's own requests arrive (UIManager's invoke callback) by control id ("GUI_BUY_ITEM", "GUI_FE_BANK"...): the id names
     // the callback; GUI_LOADSCENE loads the scene its argument names. False when the id names nothing.
     private bool onControl(string controlId, string arg)
     {
