@@ -102,20 +102,23 @@ public class GrGuiController
         {
             foreach (Callback callback in list.ToArray())
             {
-                // a handler of a destroyed object is dropped
+                // handlers unregistered meanwhile are skipped, those of destroyed objects dropped
                 UnityEngine.Object owner = callback.Target as UnityEngine.Object;
                 if (owner is UnityEngine.Object && owner == null)
                 {
                     list.Remove(callback);
-                    continue;
                 }
-                callback(arg);
+                if (list.Contains(callback))
+                {
+                    callback(arg);
+                }
             }
         }
     }
 
-    // Tapped controls and the game's own requests arrive (UIManager's invoke callback) by control id ("GUI_BUY_ITEM", "GUI_FE_BANK"...): the id names
-    // the callback; GUI_LOADSCENE loads the scene its argument names. False when the id names nothing.
+    // Tapped controls and the game's own requests arrive through UIManager's invoke callback by control id
+    // ("GUI_BUY_ITEM", "GUI_FE_BANK"...): the id names the callback; GUI_LOADSCENE loads the scene its argument
+    // names. False when the id names nothing.
     private bool onControl(string controlId, string arg)
     {
         if (controlId == "GUI_LOADSCENE")
