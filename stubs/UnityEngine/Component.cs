@@ -27,6 +27,7 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component { return mGameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return mGameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() where T : Component { return mGameObject.GetComponentInChildren<T>(); }
+        public Component[] GetComponentsInChildren(Type type) { return mGameObject.GetComponentsInChildren(type); }
         public T[] GetComponentsInChildren<T>() where T : Component { return mGameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 

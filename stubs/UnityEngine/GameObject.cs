@@ -96,6 +96,7 @@ namespace UnityEngine
                 foreach (GameObject g in child.gameObject.Branch(includeInactive)) yield return g;
         }
         public T GetComponentInChildren<T>() where T : Component { return (T)Branch(false).Select(g => g.GetComponent(typeof(T))).FirstOrDefault(c => c != null); }
+        public Component[] GetComponentsInChildren(Type type) { return Branch(false).SelectMany(g => g.GetComponents(type)).ToArray(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return Branch(includeInactive).SelectMany(g => g.GetComponents(typeof(T))).Cast<T>().ToArray(); }
 
