@@ -12,14 +12,10 @@ public class RankBadgeControl : MonoBehaviour
     public int maxRank = 9999;
     public bool waitingForData;
 
-    private int mRank;
-    private int mBadge;
-    private int mDecoration;
     private float mWaitTime;
 
     public string Catagory
     {
-        get { return catagoryText != null ? catagoryText.Text : string.Empty; }
         set
         {
             if (catagoryText != null)
@@ -31,28 +27,24 @@ public class RankBadgeControl : MonoBehaviour
 
     public int Rank
     {
-        get { return mRank; }
         set
         {
-            mRank = value;
             waitingForData = false;
-            if (rankText != null && mRank > 0)
+            if (rankText != null && value > 0)
             {
-                rankText.Text = (restrictRank && mRank > maxRank) ? maxRank + "+" : mRank.ToString();
+                rankText.Text = (restrictRank && value > maxRank) ? maxRank + "+" : value.ToString();
             }
         }
     }
 
     public int Badge
     {
-        get { return mBadge; }
-        set { mBadge = value; show(badges, value); }
+        set { show(badges, value); }
     }
 
     public int Decoration
     {
-        get { return mDecoration; }
-        set { mDecoration = value; show(decorations, value); }
+        set { show(decorations, value); }
     }
 
     private void show(GameObject[] objects, int index)

@@ -19,7 +19,6 @@ public class UIDeltaBar : MonoBehaviour
 
     public float Value
     {
-        get { return mTarget; }
         set { mTarget = Mathf.Clamp01(value); }
     }
 
