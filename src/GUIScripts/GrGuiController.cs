@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The user-interface event hub: handlers register per callback, controls (by their control id) and the console fire them.
+// The user-interface event hub: handlers register per callback; tapped controls (through UIManager's invoke callback,
+// by their control id) and the console's typed commands (Command) fire them.
 public class GrGuiController
 {
     public enum eCallback
@@ -39,6 +40,7 @@ public class GrGuiController
     public delegate void Callback(string arg);
 
     private static GrGuiController sInstance;
+    private static UIManager sUiManager;
     private Dictionary<eCallback, List<Callback>> mCallbacks = new Dictionary<eCallback, List<Callback>>();
 
     public static GrGuiController instance
@@ -48,6 +50,12 @@ public class GrGuiController
             if (sInstance == null)
             {
                 sInstance = new GrGuiController();
+            }
+            // the scene's UIManager hands over the controls' ids
+            if (UIManager.exists && sUiManager != UIManager.instance)
+            {
+                sUiManager = UIManager.instance;
+                sUiManager.setInvokeCallback(sInstance.onControl);
             }
             return sInstance;
         }
@@ -94,17 +102,33 @@ public class GrGuiController
         {
             foreach (Callback callback in list.ToArray())
             {
-                callback(arg);
+                // handlers unregistered meanwhile are skipped, those of destroyed objects dropped
+                UnityEngine.Object owner = callback.Target as UnityEngine.Object;
+                if (owner is UnityEngine.Object && owner == null)
+                {
+                    list.Remove(callback);
+                }
+                if (list.Contains(callback))
+                {
+                    callback(arg);
+                }
             }
         }
     }
 
-    // A control's id ("GUI_BUY_ITEM", "GUI_FE_BANK"...) names its callback; false if none does.
-    public bool onCallback(string controlId, string arg)
+    // Tapped controls and the game's own requests arrive through UIManager's invoke callback by control id
+    // ("GUI_BUY_ITEM", "GUI_FE_BANK"...): the id names the callback; GUI_LOADSCENE loads the scene its argument
+    // names. False when the id names nothing.
+    private bool onControl(string controlId, string arg)
     {
+        if (controlId == "GUI_LOADSCENE")
+        {
+            Main.instance.loadScene(arg);
+            return true;
+        }
         eCallback cb;
-        string name = controlId == "GUI_FE_RAREHUNT_TIMER" ? "FERareHunt" : (controlId ?? "").Replace("GUI_", "").Replace("_", "");
-        if (name.Length == 0 || !Enum.TryParse<eCallback>(name, true, out cb) || !Enum.IsDefined(typeof(eCallback), cb))
+        string name = controlId == "GUI_FE_RAREHUNT_TIMER" ? "FERareHunt" : controlId.Replace("GUI_", "").Replace("_", "");
+        if (!Enum.TryParse<eCallback>(name, true, out cb) || !Enum.IsDefined(typeof(eCallback), cb))
         {
             return false;
         }
