@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Debug (log lines go to StandIn.Log and Application's log callback).
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -18,7 +19,8 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception)
         {
-            StandIn.Emit(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? "");
+            string trace = string.Join("\n", (exception.StackTrace ?? "").Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_")));
+            StandIn.Emit(exception.GetType().Name + ": " + exception.Message, LogType.Exception, trace);
         }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         // Pausing the editor has no meaning here: the request is only logged.
