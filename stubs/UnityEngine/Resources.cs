@@ -12,12 +12,10 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        byte[] mBytes = new byte[0];
-        public TextAsset() { }
+        readonly byte[] mBytes;
         internal TextAsset(string name, byte[] bytes) { this.name = name; mBytes = bytes; }
         public byte[] bytes { get { return mBytes; } }
         public string text { get { return new UTF8Encoding(false).GetString(mBytes).TrimStart('\uFEFF'); } }
-        public override string ToString() { return text; }
     }
 
     public static class Resources
