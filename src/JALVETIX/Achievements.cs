@@ -35,7 +35,7 @@ public class Achievements : GrSingleton<Achievements>
 	public Achievements()
 	{
 		byte[] buffer = GrUtils.loadFile(kFileName);
-		if (buffer == null)
+		if (buffer == null || !GrXml.isValidXml(buffer))
 			return;
 		XmlDocument doc = new XmlDocument();
 		doc.LoadXml(Encoding.UTF8.GetString(buffer));
