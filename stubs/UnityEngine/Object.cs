@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the base Object (identity, destroyed-is-null, Instantiate, Destroy, Find).
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Screen (a fixed landscape size the host may set), SystemInfo and device enums.
 using System;
-using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
