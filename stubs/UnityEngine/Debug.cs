@@ -12,25 +12,18 @@ namespace UnityEngine
         public static bool isDebugBuild { get { return false; } }
 
         public static void Log(object message) { StandIn.Emit(Str(message), LogType.Log); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { StandIn.Emit(Str(message), LogType.Warning); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { StandIn.Emit(Str(message), LogType.Error); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception)
         {
             string trace = string.Join("\n", (exception.StackTrace ?? "").Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_")));
             StandIn.Emit(exception.GetType().Name + ": " + exception.Message, LogType.Exception, trace);
         }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
         // Pausing the editor has no meaning here: the request is only logged.
         public static void Break() { StandIn.Emit("Debug.Break", LogType.Log); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 
         static string Str(object message) { return message == null ? "Null" : message.ToString(); }
     }
