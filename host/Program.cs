@@ -37,23 +37,49 @@ public static class GameHost
         StandIn.Frame(0.0f);
 
         GameObject main = new GameObject("Main");
-        GameObject uiManager = new GameObject("UiManager");
-        uiManager.transform.parent = main.transform;
-        uiManager.AddComponent<UIManager>();
-        GameObject bundleManager = new GameObject("BundleManager");
-        bundleManager.transform.parent = main.transform;
-        bundleManager.AddComponent<BundleManager>();
+        child(main, "UiManager").AddComponent<UIManager>();
+        child(main, "BundleManager").AddComponent<BundleManager>();
         main.AddComponent<Main>();
 
+        // the loading screen that Main.Start finds by name, with the texts it fills
+        GameObject loadingRoot = new GameObject("LoadingRoot");
+        LoadingScreen_MainGUIO loading = loadingRoot.AddComponent<LoadingScreen_MainGUIO>();
+        loading.titleText = child(loadingRoot, "TitleText").AddComponent<SpriteText>();
+        loading.flavorText = child(loadingRoot, "FlavorText").AddComponent<SpriteText>();
+        loading.tipText = child(loadingRoot, "TipText").AddComponent<SpriteText>();
+        loading.loadingBar = child(loadingRoot, "LoadingBar").AddComponent<UIProgressBar>();
+        RareHuntSearchUI search = child(loadingRoot, "RareHuntSearch").AddComponent<RareHuntSearchUI>();
+        search.centeredText = child(search.gameObject, "CenteredText").AddComponent<SpriteText>();
+        search.iconText = child(search.gameObject, "IconText").AddComponent<SpriteText>();
+        search.icon = child(search.gameObject, "Icon").AddComponent<SimpleSprite>();
+
         GameObject root = new GameObject("FE_Bootup_Root");
-        new GameObject("UpdateSystemRoot").transform.parent = root.transform;
-        new GameObject("Bootup").AddComponent<Bootup>();
+        child(root, "UpdateSystemRoot");
+        GameObject bootup = new GameObject("Bootup");
+        child(bootup, "ConfigList").AddComponent<UIScrollList>();
+        child(bootup, "Title").AddComponent<SpriteText>();
+        bootup.AddComponent<Bootup>();
+    }
+
+    static GameObject child(GameObject parent, string name)
+    {
+        GameObject gameObject = new GameObject(name);
+        gameObject.transform.parent = parent.transform;
+        return gameObject;
     }
 
     // What the console's entry does with a typed line.
     public static void type(string line)
     {
-        GrGuiController.instance.onCallback(GrGuiController.eCallback.Command, line);
+        try
+        {
+            GrGuiController.instance.onCallback(GrGuiController.eCallback.Command, line);
+        }
+        catch (Exception e)
+        {
+            // as the engine does with an exception in a script's callback
+            Debug.LogException(e);
+        }
     }
 
     // The first scene is left once the boot is done; the console takes input from then on.
