@@ -8,7 +8,7 @@ public class GrSettingsPopup
         List<GrSettingsItem> items = settings.getList();
         foreach (GrSettingsItem item in items)
         {
-            item.debugPrint();
+            GrSingleton<GrConsole>.instance.addMessage(GrConsole.eType.Message, string.Format("{0} = {1}", item.id, item.value));
         }
     }
 }

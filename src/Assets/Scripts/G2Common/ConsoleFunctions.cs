@@ -304,7 +304,7 @@ public class ConsoleFunctions
     {
         if (args.Length != 3)
         {
-            return string.Format("Expected {0} <name> <value>.", args[0], args[1], args[2]);
+            return string.Format("Expected {0} <name> <value>.", args[0]);
         }
         string name = args[1];
 
@@ -333,7 +333,7 @@ public class ConsoleFunctions
     {
         if (args.Length != 3)
         {
-            return string.Format("Expected {0} <name> <value>.", args[0], args[1], args[2]);
+            return string.Format("Expected {0} <name> <value>.", args[0]);
         }
         string name = args[1];
         
@@ -363,7 +363,7 @@ public class ConsoleFunctions
     {
         if (args.Length != 3)
         {
-            return string.Format("Expected {0} <name> <value>.", args[0], args[1], args[2]);
+            return string.Format("Expected {0} <name> <value>.", args[0]);
         }
         string name = args[1];
         

@@ -1,0 +1,385 @@
+// Tests of the player's progression: energy, results, level up, daily bonus, options, notifications,
+// save and load, localization, and the console's currency, XP, energy, profile and settings commands.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using UnityEngine;
+using Xunit;
+
+[Collection("game")]
+public class ProgressionTests
+{
+    readonly Game game;
+
+    public ProgressionTests(Game game)
+    {
+        this.game = game;
+    }
+
+    static EnergyManager energy { get { return Game.profile.energyManager; } }
+    static XpManager xp { get { return Game.profile.xpManager; } }
+
+    // The prefab's blank stand-in gets a named child, as the prefab would have.
+    static GameObject addPart(string prefab, string name)
+    {
+        GameObject part = new GameObject(name);
+        part.transform.parent = ((GameObject)Resources.Load(prefab, typeof(UnityEngine.Object))).transform;
+        return part;
+    }
+
+    // A new boot leaves the old game to the garbage collector, and some of the game's finalizers look up
+    // the running game's profile (Main.instance.playerProfile), which is missing while the new one boots:
+    // the old game is kept reachable so that they never run.
+    static readonly System.Collections.Generic.List<object> sOldGames = new System.Collections.Generic.List<object>();
+    void boot(string path)
+    {
+        sOldGames.Add(Main.instance);
+        sOldGames.Add(GrSingleton<GrFaceBookStatusMessages>.instance);
+        sOldGames.Add(GrSingleton<GrChallengeGroupManager>.instance);
+        game.boot(path);
+    }
+
+    string autoBin { get { return Directory.GetFiles(game.DataPath, "auto.bin", SearchOption.AllDirectories).Single(); } }
+
+    // Job 3: energy refills with the time since the profile was saved, and the bank sells a refill for gold.
+    [Fact]
+    public void EnergyRefillsOverTimeAndIsBoughtInTheBank()
+    {
+        game.type("noenergy");
+        game.type("prsave");
+        long hourAgo = DateTime.Now.AddHours(-1).Ticks;
+        File.WriteAllText(autoBin, Regex.Replace(File.ReadAllText(autoBin), "<date_ticks>\\d+</date_ticks>", "<date_ticks>" + hourAgo + "</date_ticks>"));
+        game.type("prload");
+        GrSettings settings = Main.instance.settings;
+        int refill = 3600 / settings.getInt("EnergyTimeInterval").value * settings.getInt("EnergyPerInterval").value;
+        Assert.Equal((uint)Math.Min(refill, energy.capacity), energy.energy);
+
+        game.type("noenergy");
+        uint gold = Game.profile.hardCurrency;
+        game.fire(GrGuiController.eCallback.BuyBank, "BANK_ENERGY_REFILL");
+        Assert.Equal(gold - 5, Game.profile.hardCurrency);
+        Assert.Equal(Math.Min(20u, energy.capacity), energy.energy);
+    }
+
+    // Energy rules: no more can be consumed than there is, and the bank refuses a refill when energy is
+    // full or gold is short.
+    [Fact]
+    public void EnergyTooLowIsNotConsumedAndTheBankRefillNeedsRoomAndGold()
+    {
+        game.type("noenergy");
+        game.type("addenergy 3");
+        game.type("consumeenergy 5");
+        Assert.Equal(3u, energy.energy);
+
+        game.type("fullenergy");
+        uint gold = Game.profile.hardCurrency;
+        game.fire(GrGuiController.eCallback.BuyBank, "BANK_ENERGY_REFILL");
+        Assert.Equal(gold, Game.profile.hardCurrency);
+
+        game.type("noenergy");
+        game.type("setgold 4");
+        game.fire(GrGuiController.eCallback.BuyBank, "BANK_ENERGY_REFILL");
+        Assert.Equal(0u, energy.energy);
+        Assert.Equal(4u, Game.profile.hardCurrency);
+    }
+
+    // Job 10: a completed mission pays its XP, cash and gold; a failed hunt pays a part of it.
+    [Fact]
+    public void CompletedMissionPaysItsRewardAndFailedHuntPaysPart()
+    {
+        GrMission mission = Game.profile.missionManager.gerCurrentFreeHuntList().getAllMissions()[0];
+        GrMissionReward reward = mission.getMissionReward();
+        uint rewardCash = reward.CashReward, rewardGold = reward.GoldReward, rewardXp = reward.XPReward;
+        GrInGameMission failed = new GrInGameMission(mission);
+        Assert.InRange(failed.getCashReward(), 1, (int)rewardCash - 1);
+        Assert.InRange(failed.getXpReward(), 1, (int)rewardXp - 1);
+
+        uint cash = Game.profile.softCurrency, gold = Game.profile.hardCurrency, totalXp = Game.profile.totalXp;
+        mission.setCompleted();
+        Assert.Equal(cash + rewardCash, Game.profile.softCurrency);
+        Assert.Equal(gold + rewardGold, Game.profile.hardCurrency);
+        Assert.Equal(totalXp + rewardXp, xp.totalXp);
+    }
+
+    // Job 11: XP past the level's total raises the level, which refills energy to the new, larger
+    // capacity, replaces finished hunts with the new level's missions and flags the level-up reward.
+    [Fact]
+    public void LevelUpRefillsEnergyRenewsMissionsAndFlagsTheReward()
+    {
+        GrMissionList hunts = Game.profile.missionManager.getCurrentMissionList();
+        GrMission finished = hunts.getAllMissions()[0];
+        finished.setCompleted();
+        game.type("noenergy");
+        uint level = xp.currentLevel, capacity = energy.capacity;
+
+        game.type("addxp " + (xp.levelXpTotal - xp.currentLevelXp));
+
+        Assert.Equal(level + 1, xp.currentLevel);
+        Assert.True(energy.capacity > capacity);
+        Assert.Equal(energy.capacity, energy.energy);
+        Assert.DoesNotContain(finished, hunts.getAllMissions());
+        Assert.NotEmpty(hunts.getAllMissions());
+        Assert.True(GrSingleton<GrChallengeGroupManager>.instance.PlayerLevelChanged);
+        Assert.True(GrSingleton<GrLevelUpReward>.instance.getHardCurrencyReward() > 0);
+    }
+
+    // Job 18: the daily bonus pays once a day, the next day's bonus on consecutive days, and restarts
+    // after a gap. The popup's prefab is not shipped: its named parts are put on the stand-in's blank.
+    [Fact]
+    public void DailyBonusPaysOncePerDayGrowsOnConsecutiveDaysAndRestartsAfterAGap()
+    {
+        foreach (string part in new[] { "RewardCursor", "Reward1", "Reward2", "Reward3", "Reward4", "Reward5" })
+            addPart("Core/Prefabs/PopupDailyBonus", part);
+        for (int day = 1; day <= 5; day++)
+            foreach (string part in new[] { "Count", "DayLable", "DayNum" })
+                addPart("Core/Prefabs/DailyBonusReward" + day, part).AddComponent<SpriteText>();
+        PlayerProfile profile = Game.profile;
+        DailyBonusManager bonus = profile.dailyBonusManager;
+        profile.setDailyBonusDay(0);
+        uint cash = profile.softCurrency;
+
+        bonus.checkForBonus();
+        Assert.Equal(1u, profile.dailyBonusDay);
+        Assert.Equal(cash + 100, profile.softCurrency);
+
+        bonus.checkForBonus();
+        Assert.Equal(cash + 100, profile.softCurrency);
+
+        bonus.initialTime = DateTime.Now.AddDays(-1);
+        bonus.checkForBonus();
+        Assert.Equal(2u, profile.dailyBonusDay);
+        Assert.Equal(cash + 300, profile.softCurrency);
+
+        bonus.initialTime = DateTime.Now.AddDays(-3);
+        bonus.checkForBonus();
+        Assert.Equal(1u, profile.dailyBonusDay);
+        Assert.Equal(cash + 400, profile.softCurrency);
+        game.frames(2);
+    }
+
+    // Job 24: the options screen's toggles switch music, sound effects and notifications; OK saves them.
+    [Fact]
+    public void OptionsTogglesChangeMusicSfxNotificationsAndOkSavesThem()
+    {
+        GameObject root = new GameObject("Options");
+        Option_Menu menu = root.AddComponent<Option_Menu>();
+        menu.musicToggle = new GameObject("Music").AddComponent<UIStateToggleBtn>();
+        menu.sfxToggle = new GameObject("Sfx").AddComponent<UIStateToggleBtn>();
+        menu.notification = new GameObject("Notification").AddComponent<UIStateToggleBtn>();
+        menu.okButton = new GameObject("Ok").AddComponent<UIButton>();
+        game.frames(1);
+        GrAudioManager audio = GrSingleton<GrAudioManager>.instance;
+        float music = audio.MusicVolume, sfx = audio.SFXVolume;
+        bool notifications = Game.profile.getScheduleNotifications;
+
+        menu.musicToggle.Tap();
+        menu.sfxToggle.Tap();
+        menu.notification.Tap();
+        menu.okButton.Tap();
+
+        Assert.Equal(1 - music, audio.MusicVolume);
+        Assert.Equal(1 - sfx, audio.SFXVolume);
+        Assert.NotEqual(notifications, Game.profile.getScheduleNotifications);
+        XmlDocument saved = new XmlDocument();
+        saved.Load(autoBin);
+        Assert.Equal((1 - music).ToString(), saved["profile"]["music"].InnerText);
+        Assert.Equal((1 - sfx).ToString(), saved["profile"]["sfx"].InnerText);
+
+        menu.musicToggle.Tap();
+        menu.sfxToggle.Tap();
+        menu.notification.Tap();
+        menu.okButton.Tap();
+        UnityEngine.Object.Destroy(root);
+    }
+
+    // Job 25: saving schedules the energy-full and daily-bonus notifications only when they are on;
+    // a pushed instant reward is paid to the player.
+    [Fact]
+    public void SaveSchedulesLocalNotificationsWhenOnAndPushRewardsArePaid()
+    {
+        PlayerProfile profile = Game.profile;
+        bool was = profile.getScheduleNotifications;
+        game.type("noenergy");
+        if (profile.dailyBonusDay == 0)
+            profile.setDailyBonusDay(1);
+        profile.dailyBonusManager.initialTime = DateTime.Now;
+
+        profile.setScheduledNotifications(1);
+        string on = game.type("prsave");
+        profile.setScheduledNotifications(0);
+        string off = game.type("prsave");
+        profile.setScheduledNotifications(was ? 1u : 0u);
+
+        Assert.Contains("Energy: Notification scheduled for", on);
+        Assert.Contains("DailyBonus: Daily Bonus Notification scheduled for", on);
+        Assert.Equal(2, Regex.Matches(on, "ANotificationManager: in \\d+s").Count);
+        Assert.DoesNotContain("ANotificationManager: in ", off);
+
+        uint cash = profile.softCurrency, totalXp = profile.totalXp, en = energy.energy;
+        XmlDocument push = new XmlDocument();
+        push.LoadXml("<notification_list><notification><type>instant_reward</type><xp>7</xp><softcurrency>50</softcurrency>" +
+                     "<hardcurrency>0</hardcurrency><energy>2</energy></notification></notification_list>");
+        GrSingleton<GrPushNotificationManager>.instance.parseObjects(push.DocumentElement);
+        game.frames(2);
+        Assert.Equal(cash + 50, profile.softCurrency);
+        Assert.Equal(totalXp + 7, profile.totalXp);
+        Assert.Equal(en + 2, energy.energy);
+        Assert.Null(GrSingleton<GrPushNotificationManager>.instance.getFirstNotification());
+    }
+
+    // Job 26: the profile and the user settings saved are what a new boot on the same data folder loads.
+    [Fact]
+    public void SavedProfileAndSettingsAreLoadedOnANewBoot()
+    {
+        game.type("setcash 4321");
+        game.type("setgold 77");
+        game.type("addxp 30");
+        game.type("noenergy");
+        game.type("addenergy 3");
+        game.type("setint hard_currency_popupvalue 31");
+        uint totalXp = Game.profile.totalXp;
+        Main.instance.settings.save();
+        game.type("prsave");
+
+        boot(game.DataPath);
+
+        Assert.Equal(4321u, Game.profile.softCurrency);
+        Assert.Equal(77u, Game.profile.hardCurrency);
+        Assert.Equal(totalXp, Game.profile.totalXp);
+        Assert.Equal(3u, energy.energy);
+        Assert.Equal(31, Main.instance.settings.getInt("hard_currency_popupvalue").value);
+        game.type("setint hard_currency_popupvalue 20");
+        Main.instance.settings.save();
+    }
+
+    // A missing profile (fresh folder) and a damaged auto.bin both give the default profile.
+    [Fact]
+    public void MissingOrDamagedProfileFileLoadsTheDefaultProfile()
+    {
+        string path = Game.freshDataPath();
+        int mark = game.Log.Count;
+        boot(path);
+        Assert.Contains(game.Log.Skip(mark), l => l.Contains("DefaultPlayerProfile.xml"));
+        uint defaultCash = Game.profile.softCurrency;
+        game.type("addcash 500");
+        game.type("prsave");
+
+        File.WriteAllBytes(autoBin, new byte[] { 0x3c, 0xff, 0x00, 0x13, 0x8a, 0x3e, 0x3c, 0x2f });
+        boot(path);
+
+        Assert.Equal(defaultCash, Game.profile.softCurrency);
+    }
+
+    // Job 27: the console's `loc` switches the language the texts are looked up in, and test mode.
+    [Fact]
+    public void LocCommandSwitchesLanguageAndTestMode()
+    {
+        GrLocalizationManager loc = GrSingleton<GrLocalizationManager>.instance;
+        game.type("loc keys");
+        game.frames(20);
+        Assert.Equal("core:animal_wolf", GrUtils.getLocalizedString("core:animal_wolf"));
+
+        game.type("loc English");
+        game.frames(20);
+        Assert.Equal("Wolf", GrUtils.getLocalizedString("core:animal_wolf"));
+        game.type("loc test");
+        Assert.Equal("*Wolf*", GrUtils.getLocalizedString("core:animal_wolf"));
+        game.type("loc test");
+
+        game.type("loc Klingon");
+        Assert.Equal(SystemLanguage.English, loc.currentLanguage);
+        Assert.Contains("NOT FOUND", GrUtils.getLocalizedString("core:no_such_key"));
+    }
+
+    [Fact]
+    public void ConsoleCurrencyCommandsSetAndAddCashAndGold()
+    {
+        game.type("setcash 1234");
+        game.type("addcash 66");
+        game.type("setgold 40");
+        game.type("addgold 2");
+        Assert.Equal(1300u, Game.profile.softCurrency);
+        Assert.Equal(42u, Game.profile.hardCurrency);
+    }
+
+    [Fact]
+    public void ConsoleLevelUpAndLevelDownCommands()
+    {
+        uint level = xp.currentLevel;
+        game.type("levelup");
+        Assert.Equal(level + 1, xp.currentLevel);
+        game.type("leveldown");
+        Assert.Equal(level, xp.currentLevel);
+    }
+
+    [Fact]
+    public void ConsoleEnergyCommands()
+    {
+        game.type("fullenergy");
+        Assert.Equal(energy.capacity, energy.energy);
+        game.type("consumeenergy 3");
+        Assert.Equal(energy.capacity - 3, energy.energy);
+        game.type("noenergy");
+        game.type("addenergy 2");
+        Assert.Equal(2u, energy.energy);
+        Assert.Contains("Energy: Energy:2 Capacity:" + energy.capacity, game.type("enprint"));
+    }
+
+    [Fact]
+    public void ConsoleProfileCommandsSaveLoadResetAndPrint()
+    {
+        game.type("setcash 2468");
+        game.type("prsave");
+        Assert.Contains("<SoftCurrency>2468</SoftCurrency>", File.ReadAllText(autoBin));
+        game.type("setcash 1");
+        game.type("prload");
+        Assert.Equal(2468u, Game.profile.softCurrency);
+
+        game.type("prreset");
+        game.frames(5);
+        Assert.Equal(1000u, Game.profile.softCurrency);
+        Assert.Contains("SoftCurrency", game.type("prprint public"));
+        Assert.DoesNotContain("[Exception]", game.type("prclear stats"));
+    }
+
+    // Settings: the set commands change a setting the game reads (energy capacity is recalculated);
+    // `settings` lists them.
+    [Fact]
+    public void ConsoleSettingsCommandsChangeWhatTheGameReads()
+    {
+        GrSettings settings = Main.instance.settings;
+        int baseCapacity = settings.getInt("EnergyBaseCapacity").value;
+        uint capacity = energy.capacity;
+        game.type("setint EnergyBaseCapacity " + (baseCapacity + 5));
+        game.frames(1);
+        Assert.Equal(capacity + 5, energy.capacity);
+        game.type("setint EnergyBaseCapacity " + baseCapacity);
+        game.frames(1);
+        Assert.Equal(capacity, energy.capacity);
+
+        game.type("setbool rare_hunt_roll_reset_on_fail true");
+        Assert.True(settings.getBool("rare_hunt_roll_reset_on_fail").value);
+        game.type("setbool rare_hunt_roll_reset_on_fail false");
+        game.type("setfloat DailyBonusMultiplierInc 0.75");
+        Assert.Equal(0.75f, settings.getFloat("DailyBonusMultiplierInc").value);
+        game.type("setfloat DailyBonusMultiplierInc 0.5");
+        Assert.Contains("EnergyBaseCapacity = " + baseCapacity, game.type("settings"));
+    }
+
+    // Wrong commands and arguments are reported by the console and change nothing.
+    [Fact]
+    public void ConsoleReportsUnknownCommandsAndBadArguments()
+    {
+        Assert.Contains("Error: Command 'nosuchcommand' not found.", game.type("nosuchcommand"));
+        Assert.Contains("Error: Command 'loc' - Expected loc <language>.", game.type("loc"));
+        Assert.Contains("Error: Command 'setint' - Expected setint <name> <value>.", game.type("setint EnergyBaseCapacity"));
+        Assert.Contains("Cannot find setting: NoSuchSetting", game.type("setint NoSuchSetting 3"));
+        Assert.Contains("Cannot convert EnergyBaseCapacity", game.type("setint EnergyBaseCapacity lots"));
+        Assert.Contains("Cannot convert tutorials", game.type("setbool tutorials maybe"));
+        uint cash = Game.profile.softCurrency;
+        Assert.Contains("FormatException", game.type("addcash lots"));
+        Assert.Equal(cash, Game.profile.softCurrency);
+    }
+}
