@@ -1,6 +1,6 @@
 using System;
 using LitJson;
-using PushNotification;
+using static PushNotification;
 
 public class GrPushNotificationData
 {
