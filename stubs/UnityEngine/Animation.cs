@@ -52,11 +52,6 @@ namespace UnityEngine
         public AnimationState this[string name] => mStates.FirstOrDefault(s => s.name == name) ?? (clip != null && clip.name == name ? State(name) : null);
         public IEnumerator GetEnumerator() => mStates.ToList().GetEnumerator();
         public AnimationClip GetClip(string name) => this[name]?.clip;
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            mStates.RemoveAll(s => s.name == newName);
-            mStates.Add(new AnimationState(clip, newName) { wrapMode = clip != null && clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
-        }
 
         // The state of that name; a state without clip (length 0) is made for a name not yet known.
         AnimationState State(string name)

@@ -21,8 +21,6 @@ namespace UnityEngine
         public void Play() { mPlaying = true; }
         public void Stop() { mPlaying = false; time = 0f; }
         public void Pause() { mPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
         // A temporary object with a source playing the clip, as the engine makes.
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
@@ -34,11 +32,5 @@ namespace UnityEngine
             s.clip = clip; s.volume = volume; s.Play();
             Destroy(go, clip.length);
         }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

@@ -66,12 +66,6 @@ namespace UnityEngine
         }
         public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
         public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
-        public Ray ViewportPointToRay(Vector3 v)
-        {
-            Vector3 o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
-            return new Ray(o, orthographic ? Rot * Vector3.forward : o - Pos);
-        }
-        public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
 
         // Left, right, bottom, top, near and far, their normals pointing inside.
         internal Plane[] FrustumPlanes()

@@ -15,7 +15,6 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
     }
 
     public class Collider : Component
