@@ -20,7 +20,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly Dictionary<string, Object> sLoaded = new Dictionary<string, Object>();
+        static readonly Dictionary<string, List<Object>> sLoaded = new Dictionary<string, List<Object>>();
 
         // An untyped load is asked for the type the caller casts it to (castclass/isinst right after the call).
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -50,8 +50,10 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type systemTypeInstance)
         {
-            string key = path + "|" + systemTypeInstance.FullName;
-            if (sLoaded.TryGetValue(key, out Object o) && o) return o;
+            // One asset per path and type: every load of a path gets the same object, as from an asset bundle.
+            if (!sLoaded.TryGetValue(path, out List<Object> loaded)) sLoaded[path] = loaded = new List<Object>();
+            Object o = loaded.FirstOrDefault(x => x && systemTypeInstance.IsInstanceOfType(x));
+            if (o != null) return o;
             string file = FindFile(path);
             if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
                 o = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
@@ -62,7 +64,8 @@ namespace UnityEngine
                 o = Placeholder(Path.GetFileName(path), systemTypeInstance);
                 Debug.Log("Resources.Load: '" + path + "' is not shipped; a blank " + o.GetType().Name + " stands in for it.");
             }
-            return sLoaded[key] = o;
+            if (o != null) loaded.Add(o);
+            return o;
         }
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { mDone = true }; }
@@ -103,7 +106,7 @@ namespace UnityEngine
         }
         internal static void Reset()
         {
-            foreach (Object o in sLoaded.Values) StandIn.DestroyNow(o, false);
+            foreach (Object o in sLoaded.Values.SelectMany(l => l)) StandIn.DestroyNow(o, false);
             sLoaded.Clear();
         }
     }

@@ -243,6 +243,14 @@ namespace UnityEngine
             (obj as Component)?.mGameObject?.mComponents.Remove((Component)obj);
         }
 
+        // A branch put under a prefab template leaves the scene with it.
+        internal static void SetAside(GameObject g)
+        {
+            g.mPrefab = true;
+            sObjects.Remove(g);
+            foreach (Transform child in g.transform.mChildren) SetAside(child.gameObject);
+        }
+
         // Instantiate: a copy of the object's branch, references inside it remapped to the copy.
         internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {

@@ -23,6 +23,7 @@ namespace UnityEngine
             mParent?.mChildren.Remove(this);
             mParent = p;
             p?.mChildren.Add(this);
+            if (p != null && p.mGameObject.mPrefab) StandIn.SetAside(mGameObject);
             if (!worldPositionStays) return;
             position = pos;
             rotation = rot;
