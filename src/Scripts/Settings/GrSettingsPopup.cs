@@ -5,10 +5,10 @@ public class GrSettingsPopup
 {
     public void show(GrSettings settings)
     {
-        List<GrSettingsItem> items = settings.getList();
-        foreach (GrSettingsItem item in items)
+        GrConsole console = GrSingleton<GrConsole>.instance;
+        foreach (GrSettingsItem item in settings.getList())
         {
-            item.debugPrint();
+            console.addMessage(GrConsole.eType.Message, string.Format("{0} = {1}\n", item.id, item.value));
         }
     }
 }
