@@ -103,22 +103,23 @@ namespace UnityEngine
         }
 
         // Script callbacks, found by name as the engine does.
-        static MethodInfo Method(Type type, string name)
+        // Without an argument only a method without parameters; with one, preferably the method taking it.
+        static MethodInfo Method(Type type, string name, bool withArg)
         {
-            if (sMethods.TryGetValue((type, name), out MethodInfo m)) return m;
+            if (sMethods.TryGetValue((type, name + withArg), out MethodInfo m)) return m;
             for (Type t = type; t != null && m == null && t != typeof(MonoBehaviour); t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                     .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethodDefinition)
-                     .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
-            return sMethods[(type, name)] = m;
+                     .Where(x => x.Name == name && x.GetParameters().Length <= (withArg ? 1 : 0) && !x.IsGenericMethodDefinition)
+                     .OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
+            return sMethods[(type, name + withArg)] = m;
         }
         internal static object Invoke(MonoBehaviour mb, string name, object arg, out bool found)
         {
-            MethodInfo m = Method(mb.GetType(), name);
+            MethodInfo m = Method(mb.GetType(), name, arg != null);
             found = m != null;
             if (m == null) return null;
             ParameterInfo[] ps = m.GetParameters();
-            object[] args = ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
+            object[] args = ps.Length == 0 ? null : new[] { arg };
             try { return m.Invoke(mb, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
@@ -210,7 +211,7 @@ namespace UnityEngine
             {
                 if (i.Due > Time.time || !mb.mInvokes.Contains(i)) continue;
                 if (i.Repeat > 0f) i.Due += i.Repeat; else if (i.Repeat == 0f) i.Due = Time.time + 0.0001f; else mb.mInvokes.Remove(i);
-                Call(mb, i.Method);
+                if (!Call(mb, i.Method)) Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + i.Method + " couldn't be called.");
             }
         }
 
