@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml;
 using UnityEngine;
@@ -29,15 +30,17 @@ public class ProgressionTests
         return part;
     }
 
-    // A new boot leaves the old game to the garbage collector, and some of the game's finalizers look up
-    // the running game's profile (Main.instance.playerProfile), which is missing while the new one boots:
-    // the old game is kept reachable so that they never run.
+    // A new boot here is in the same process, unlike the device's: the old game is kept reachable, as some
+    // of the game's finalizers look up the running game's profile (Main.instance.playerProfile), missing
+    // while the new one boots; and Main's static "plugins initialized" flag starts over, as in a new
+    // process, or the new Main would skip creating GameCenter, Facebook and PlayHaven.
     static readonly System.Collections.Generic.List<object> sOldGames = new System.Collections.Generic.List<object>();
     void boot(string path)
     {
         sOldGames.Add(Main.instance);
         sOldGames.Add(GrSingleton<GrFaceBookStatusMessages>.instance);
         sOldGames.Add(GrSingleton<GrChallengeGroupManager>.instance);
+        typeof(Main).GetField("sPluginsInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         game.boot(path);
     }
 
