@@ -78,22 +78,19 @@ public class ProgressionTests
         Assert.Equal(energy.capacity, energy.energy);
     }
 
-    // Job 10: a completed mission pays its XP, cash and gold; a failed hunt pays a part of it.
+    // Job 10: a completed mission pays its XP, cash and gold (a failed hunt's part: HuntTests).
     [Fact]
-    public void CompletedMissionPaysItsRewardAndFailedHuntPaysPart()
+    public void CompletedMissionPaysItsXpCashAndGold()
     {
         GrMission mission = Game.profile.missionManager.gerCurrentFreeHuntList().getAllMissions()[0];
         GrMissionReward reward = mission.getMissionReward();
         uint rewardCash = reward.CashReward, rewardGold = reward.GoldReward, rewardXp = reward.XPReward;
-        GrInGameMission failed = new GrInGameMission(mission);
-        Assert.InRange(failed.getCashReward(), 1, (int)rewardCash - 1);
-        Assert.InRange(failed.getXpReward(), 1, (int)rewardXp - 1);
-
         uint cash = Game.profile.softCurrency, gold = Game.profile.hardCurrency, totalXp = Game.profile.totalXp;
         mission.setCompleted();
         Assert.Equal(cash + rewardCash, Game.profile.softCurrency);
         Assert.Equal(gold + rewardGold, Game.profile.hardCurrency);
         Assert.Equal(totalXp + rewardXp, xp.totalXp);
+        Assert.True(rewardCash > 0 && rewardGold > 0 && rewardXp > 0);
     }
 
     // Job 11: XP past the level's total raises the level, which refills energy to the new, larger
@@ -157,11 +154,17 @@ public class ProgressionTests
     public void OptionsTogglesChangeMusicSfxNotificationsAndOkSavesThem()
     {
         GameObject root = new GameObject("Options");
+        T control<T>(string name) where T : Component
+        {
+            GameObject child = new GameObject(name);
+            child.transform.parent = root.transform;
+            return child.AddComponent<T>();
+        }
         Option_Menu menu = root.AddComponent<Option_Menu>();
-        menu.musicToggle = new GameObject("Music").AddComponent<UIStateToggleBtn>();
-        menu.sfxToggle = new GameObject("Sfx").AddComponent<UIStateToggleBtn>();
-        menu.notification = new GameObject("Notification").AddComponent<UIStateToggleBtn>();
-        menu.okButton = new GameObject("Ok").AddComponent<UIButton>();
+        menu.musicToggle = control<UIStateToggleBtn>("Music");
+        menu.sfxToggle = control<UIStateToggleBtn>("Sfx");
+        menu.notification = control<UIStateToggleBtn>("Notification");
+        menu.okButton = control<UIButton>("Ok");
         game.frames(1);
         GrAudioManager audio = GrSingleton<GrAudioManager>.instance;
         float music = audio.MusicVolume, sfx = audio.SFXVolume;
@@ -329,9 +332,13 @@ public class ProgressionTests
 
         game.type("prreset");
         game.frames(5);
-        Assert.Equal(1000u, Game.profile.softCurrency);
+        XmlDocument defaults = new XmlDocument();
+        defaults.Load(Path.Combine(GameHost.findResources(), "Core/Config/Default/DefaultPlayerProfile.xml"));
+        Assert.Equal(defaults["profile"]["data"]["uint"]["SoftCurrency"].InnerText, Game.profile.softCurrency.ToString());
         Assert.Contains("SoftCurrency", game.type("prprint public"));
-        Assert.DoesNotContain("[Exception]", game.type("prclear stats"));
+        string clear = game.type("prclear stats");
+        Assert.Contains("Executing: prclear stats.", clear);
+        Assert.DoesNotContain("[Exception]", clear);
     }
 
     // Settings: the set commands change a setting the game reads (energy capacity is recalculated);
