@@ -125,7 +125,14 @@ public static class GameHost
             else if (bootDone() && lines.IsEmpty)
                 Thread.Sleep((int)(FrameStep * 1000));
         }
-        PlayerPrefs.Save();
+        // the player leaves: the device pauses the app and sends it to the background (where the game saves), then it quits
+        GameObject main = GameObject.Find("Main");
+        if (main != null && !StandIn.QuitRequested)
+        {
+            main.SendMessage("OnApplicationPause", true, SendMessageOptions.DontRequireReceiver);
+            main.SendMessage("OnApplicationEnterBackground", null, SendMessageOptions.DontRequireReceiver);
+            Application.Quit();
+        }
         return 0;
     }
 }
