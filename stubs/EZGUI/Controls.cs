@@ -37,10 +37,8 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 
     public void SetInputDelegate(EZInputDelegate del) { mInputDelegates = del; }
     public void AddInputDelegate(EZInputDelegate del) { mInputDelegates += del; }
-    public void RemoveInputDelegate(EZInputDelegate del) { mInputDelegates -= del; }
     public void SetValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates = del; }
     public void AddValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates += del; }
-    public void RemoveValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates -= del; }
 
     // One pointer event on this control: the input delegates first, then the control's own handling.
     public virtual void OnInput(ref POINTER_INFO ptr)
@@ -88,7 +86,6 @@ public class UIButton : AutoSpriteControlBase
     public CONTROL_STATE controlState { get { return mState; } }
 
     // The state shown: the override if one is set, else the control state.
-    public CONTROL_STATE visualState { get { return (int)mVisualOverride >= 0 ? mVisualOverride : mState; } }
 
     public virtual void SetControlState(CONTROL_STATE s) { mState = s; }
     public void SetVisualStateOverride(CONTROL_STATE s) { mVisualOverride = s; }

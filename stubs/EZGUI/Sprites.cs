@@ -15,7 +15,6 @@ public abstract class SpriteRoot : MonoBehaviour, IUseCamera
     protected bool mHidden;
 
     public virtual Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
-    public void SetCamera(Camera c) { RenderCamera = c; }
 
     public virtual void SetSize(float w, float h) { width = w; height = h; }
 

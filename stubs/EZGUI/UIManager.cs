@@ -43,7 +43,6 @@ public class UIManager : MonoBehaviour
     }
 
     public void AddMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners += del; }
-    public void RemoveMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners -= del; }
 
     // Hands one pointer event to its target control (if any), then to the pointer listeners.
     public void DispatchPointer(POINTER_INFO ptr)
