@@ -190,10 +190,9 @@ public class ProgressionTests
         UnityEngine.Object.Destroy(root);
     }
 
-    // Job 25: saving schedules the energy-full and daily-bonus notifications only when they are on;
-    // a pushed instant reward is paid to the player.
+    // Job 25: saving schedules the energy-full and daily-bonus notifications only when they are on.
     [Fact]
-    public void SaveSchedulesLocalNotificationsWhenOnAndPushRewardsArePaid()
+    public void SaveSchedulesLocalNotificationsOnlyWhenTheyAreOn()
     {
         PlayerProfile profile = Game.profile;
         bool was = profile.getScheduleNotifications;
@@ -212,17 +211,38 @@ public class ProgressionTests
         Assert.Contains("DailyBonus: Daily Bonus Notification scheduled for", on);
         Assert.Equal(2, Regex.Matches(on, "ANotificationManager: in \\d+s").Count);
         Assert.DoesNotContain("ANotificationManager: in ", off);
+    }
 
+    // Job 25: a pushed instant reward is paid at once; a pushed mission reward with the next completed mission.
+    [Fact]
+    public void PushedRewardsArePaidInstantlyOrWithTheNextCompletedMission()
+    {
+        PlayerProfile profile = Game.profile;
+        GrPushNotificationManager pushes = GrSingleton<GrPushNotificationManager>.instance;
         uint cash = profile.softCurrency, totalXp = profile.totalXp, en = energy.energy;
-        XmlDocument push = new XmlDocument();
-        push.LoadXml("<notification_list><notification><type>instant_reward</type><xp>7</xp><softcurrency>50</softcurrency>" +
-                     "<hardcurrency>0</hardcurrency><energy>2</energy></notification></notification_list>");
-        GrSingleton<GrPushNotificationManager>.instance.parseObjects(push.DocumentElement);
+        pushes.parseObjects(pushed("instant_reward", 7, 50, 2));
         game.frames(2);
         Assert.Equal(cash + 50, profile.softCurrency);
         Assert.Equal(totalXp + 7, profile.totalXp);
         Assert.Equal(en + 2, energy.energy);
-        Assert.Null(GrSingleton<GrPushNotificationManager>.instance.getFirstNotification());
+        Assert.Null(pushes.getFirstNotification());
+
+        pushes.parseObjects(pushed("mission_reward", 0, 40, 0));
+        game.frames(2);
+        GrMission mission = profile.missionManager.gerCurrentFreeHuntList().getAllMissions()[0];
+        cash = profile.softCurrency + mission.getMissionReward().CashReward;
+        mission.setCompleted();
+        Assert.Equal(cash + 40, profile.softCurrency);
+        Assert.Null(pushes.getFirstNotification());
+    }
+
+    // A push notification's data as the profile keeps it.
+    static XmlNode pushed(string type, int xp, int cash, int energy)
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml(string.Format("<notification_list><notification><type>{0}</type><xp>{1}</xp><softcurrency>{2}</softcurrency>" +
+                                  "<hardcurrency>0</hardcurrency><energy>{3}</energy></notification></notification_list>", type, xp, cash, energy));
+        return doc.DocumentElement;
     }
 
     // Job 26: the profile and the user settings saved are what a new boot on the same data folder loads.
