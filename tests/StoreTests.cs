@@ -1,0 +1,301 @@
+// Store, packs, bank, ads and offers, in-hunt inventory, vision batteries, pickups; the inventory and IAP console groups.
+using System.Xml;
+using UnityEngine;
+using Xunit;
+
+[Collection("game")]
+public class StoreTests
+{
+    readonly Game game;
+
+    public StoreTests(Game game)
+    {
+        this.game = game;
+    }
+
+    static PlayerProfile p { get { return Game.profile; } }
+    static InventoryManager inv { get { return Game.profile.inventoryManager; } }
+    static PurchaseManager pm { get { return Main.instance.purchaseManager; } }
+
+    // Runs frames until the bundle jobs queued (config loads) are done.
+    void settle()
+    {
+        for (int i = 0; i < 300 && BundleManager.instance.isBusy(); i++)
+            game.frames(1);
+    }
+
+    string buy(string id) { return game.fire(GrGuiController.eCallback.BuyItem, id); }
+
+    [Fact]
+    public void StoreBuysWithCashAndGoldUpgradesEquipsAndSaves()
+    {
+        game.type("addcash 2000");
+        game.type("addgold 20");
+        if (inv.getItem("ITEM_HAT_CAMO") == null)
+        {
+            uint cash = p.softCurrency;
+            buy("ITEM_HAT_CAMO");
+            Assert.Equal(cash - 300, p.softCurrency);
+            Assert.True(inv.isItemEquipped("ITEM_HAT_CAMO"));
+        }
+        uint gold = p.hardCurrency;
+        int calls = inv.getItem("ITEM_CONSUMABLE_MATINGCALL")?.quantity ?? 0;
+        buy("ITEM_CONSUMABLE_MATINGCALL");
+        Assert.Equal(gold - 2, p.hardCurrency);
+        Assert.Equal(calls + 1, inv.getItem("ITEM_CONSUMABLE_MATINGCALL").quantity);
+
+        // An upgrade of the rifle (the upgrade popup's choice goes to the same purchase), then back to its basic finish.
+        if (inv.getItem("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1") == null)
+        {
+            uint cash = p.softCurrency;
+            buy("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1");
+            Assert.Equal(cash - 500, p.softCurrency);
+            Assert.True(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1"));
+        }
+        game.fire(GrGuiController.eCallback.EquipItem, "ITEM_WEAPON_RIFLE_BOLT|basic~0");
+        Assert.True(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|basic"));
+        Assert.False(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1"));
+
+        game.type("prload");
+        Assert.NotNull(inv.getItem("ITEM_HAT_CAMO"));
+        Assert.NotNull(inv.getItem("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1"));
+        Assert.Equal(calls + 1, inv.getItem("ITEM_CONSUMABLE_MATINGCALL").quantity);
+        Assert.True(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|basic"));
+    }
+
+    [Fact]
+    public void StoreRefusesWhenCashOrGoldIsShort()
+    {
+        uint cash = p.softCurrency, gold = p.hardCurrency;
+        game.type("setcash 50");
+        game.type("setgold 1");
+        buy("ITEM_SHIRT_CAMO");
+        Assert.Null(inv.getItem("ITEM_SHIRT_CAMO"));
+        Assert.Equal(50u, p.softCurrency);
+        Assert.NotNull(pm.popup); // the not-enough-cash popup, whose button leads to the bank
+        pm.dismissPopup();
+        buy("ITEM_XRAY_UPGRADE_1");
+        Assert.Null(inv.getItem("ITEM_XRAY_UPGRADE_1"));
+        Assert.Equal(1u, p.hardCurrency);
+        pm.dismissPopup();
+        game.fire(GrGuiController.eCallback.BuyBank, "BANK_COINS_1000");
+        Assert.Equal(50u, p.softCurrency);
+        Assert.Equal(1u, p.hardCurrency);
+        pm.dismissPopup();
+        game.type("setcash " + cash);
+        game.type("setgold " + gold);
+    }
+
+    [Fact]
+    public void StoreRefusesAnItemAboveThePlayersLevel()
+    {
+        Assert.True(p.xpManager.currentLevel < 3);
+        game.type("addgold 30");
+        uint gold = p.hardCurrency;
+        buy("ITEM_WEAPON_BOW_MADMAN");
+        Assert.Null(inv.getItem("ITEM_WEAPON_BOW_MADMAN"));
+        Assert.Equal(gold, p.hardCurrency);
+        Assert.NotNull(pm.popup);
+        pm.dismissPopup();
+    }
+
+    [Fact]
+    public void StoreBuyingAnOwnedItemEquipsItWithoutCharging()
+    {
+        game.type("addcash 300");
+        if (inv.getItem("ITEM_HAT_CAMO") == null)
+            buy("ITEM_HAT_CAMO");
+        game.fire(GrGuiController.eCallback.EquipItem, "ITEM_HAT_NONE~0");
+        Assert.False(inv.isItemEquipped("ITEM_HAT_CAMO"));
+        uint cash = p.softCurrency;
+        buy("ITEM_HAT_CAMO");
+        Assert.Equal(cash, p.softCurrency);
+        Assert.Equal(1, inv.getItem("ITEM_HAT_CAMO").quantity);
+        Assert.True(inv.isItemEquipped("ITEM_HAT_CAMO"));
+    }
+
+    [Fact]
+    public void UnknownItemIdsChangeNothing()
+    {
+        uint cash = p.softCurrency, gold = p.hardCurrency;
+        string log = buy("ITEM_NOPE")
+            + game.fire(GrGuiController.eCallback.EquipItem, "ITEM_NOPE~0")
+            + game.fire(GrGuiController.eCallback.BuyBank, "BANK_NOPE");
+        Assert.Null(inv.getItem("ITEM_NOPE"));
+        Assert.Null(pm.popup);
+        Assert.Equal(cash, p.softCurrency);
+        Assert.Equal(gold, p.hardCurrency);
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void LimitedTimePackIsOfferedFromLevelTwoAndBillingRefusalGivesNothing()
+    {
+        StorePack pack = pm.storePackManager.getPack("PACK_Beginner");
+        Assert.Equal(1u, p.xpManager.currentLevel);
+        Assert.False(pack.isValid(false));
+        game.type("levelup");
+        try
+        {
+            Assert.True(pack.isValid(false));
+            Assert.Same(pack, pm.storePackManager.getValidItem(true, false));
+            Assert.True(pm.canBuyIap(pack.purchaseId));
+            // The pack popup's buy button (onBuyItemPackIap): the billing stand-in answers unpaid.
+            uint gold = p.hardCurrency;
+            GuiStoreUtils.purchaseIAP(pack.purchaseId, pm.onBuyItemPackIapResult);
+            game.frames(1);
+            Assert.Null(inv.getItem("ITEM_WEAPON_10_Gauge_Varia"));
+            Assert.Equal(gold, p.hardCurrency);
+            Assert.True(GrSingleton<GrIap>.instance.isPopupBusy()); // "transaction failed"
+        }
+        finally
+        {
+            GrSingleton<GrIap>.instance.dismissPopup();
+            game.type("leveldown");
+        }
+    }
+
+    [Fact]
+    public void BankSellsGoldByIapAndCoinsAndEnergyForGold()
+    {
+        settle();
+        uint gold = p.hardCurrency;
+        AInAppPurchase.TestOnlyNextPurchaseSucceeds = true;
+        game.fire(GrGuiController.eCallback.BuyIap, "com.zenmetor.deerhuntnew.bucks_50");
+        GrSingleton<GrIap>.instance.dismissPopup();
+        Assert.Equal(gold + 50, p.hardCurrency);
+
+        uint cash = p.softCurrency;
+        game.fire(GrGuiController.eCallback.BuyBank, "BANK_COINS_1000");
+        Assert.Equal(cash + 1000, p.softCurrency);
+        Assert.Equal(gold + 40, p.hardCurrency);
+
+        game.type("fullenergy");
+        game.type("consumeenergy 10");
+        uint energy = (uint)p.energyManager.energy;
+        game.fire(GrGuiController.eCallback.BuyBank, "BANK_ENERGY_REFILL");
+        Assert.Equal(energy + 20, (uint)p.energyManager.energy);
+        Assert.Equal(gold + 35, p.hardCurrency);
+        game.type("fullenergy");
+
+        Assert.False(Main.instance.isSubscriberToPlan(".gold"));
+        Assert.False(Main.instance.isSubscriberToPlan(".silver"));
+    }
+
+    [Fact]
+    public void BillingRefusalGivesNoGold()
+    {
+        settle();
+        uint gold = p.hardCurrency;
+        game.fire(GrGuiController.eCallback.BuyIap, "com.zenmetor.deerhuntnew.bucks_500");
+        Assert.Equal(gold, p.hardCurrency);
+        Assert.True(GrSingleton<GrIap>.instance.isPopupBusy()); // "transaction failed"
+        GrSingleton<GrIap>.instance.dismissPopup();
+        game.type("iapbuy com.zenmetor.deerhuntnew.bucks_150");
+        Assert.Equal(gold, p.hardCurrency);
+        GrSingleton<GrIap>.instance.dismissPopup();
+    }
+
+    [Fact]
+    public void TapjoyPointsBecomeGoldAndNoneGiveNothing()
+    {
+        uint gold = p.hardCurrency;
+        Main.instance.OnApplicationPause(false); // on resume the game asks Tapjoy for points: the stand-in has none
+        game.frames(1);
+        Assert.Equal(gold, p.hardCurrency);
+        // The plugin's answer when offers were completed.
+        Main.instance.gameObject.SendMessage("onTapjoyPointsReceived", "5", SendMessageOptions.RequireReceiver);
+        Assert.Equal(gold + 5, p.hardCurrency);
+        GrSingleton<GrIap>.instance.dismissPopup();
+        Assert.Contains("AAds.PlayHaven.Show(more_games)", game.fire(GrGuiController.eCallback.PlayhavenMoreGames, string.Empty));
+    }
+
+    [Fact]
+    public void HudStoreBuysAConsumableAndUsingItStartsItsEffect()
+    {
+        game.type("addcash 100");
+        StoreItemManager hudStore = new StoreItemManager(); // as InGameHud loads its store
+        BundleManager.instance.loadAssetAsync(BundleManager.eBundle.ConfigFrontend, HuntUtils.getConfigPath("Store/HUDConsumableItems.xml"), hudStore.onDataLoaded);
+        settle();
+        uint cash = p.softCurrency;
+        int knives = inv.getItem("ITEM_CONSUMABLE_KNIFE_MELEE")?.quantity ?? 0;
+        StoreItem.PurchaseResult result = StoreItem.PurchaseResult.Fail;
+        hudStore.getItemById("ITEM_CONSUMABLE_KNIFE_MELEE").purchase((r, item) => result = r);
+        Assert.Equal(StoreItem.PurchaseResult.Success, result);
+        Assert.Equal(cash - 100, p.softCurrency);
+        Assert.Equal(knives + 1, inv.getItem("ITEM_CONSUMABLE_KNIFE_MELEE").quantity);
+
+        // The HUD's tryUseConsumable hands the item to the hunt's consumable manager.
+        GrInGameMission mission = new GrInGameMission(p.missionManager.getCurrentMissionList().getAllMissions()[0]);
+        p.currentMission = mission;
+        try
+        {
+            settle();
+            GrConsumedItem used = mission.consumableManager.consumeItem(inv.getItem("ITEM_CONSUMABLE_KNIFE_MELEE"));
+            Assert.Equal(GrConsumableData.eType.Knife, used.type);
+            Assert.True(mission.consumableManager.isConsumed(GrConsumableData.eType.Knife));
+            Assert.Null(mission.consumableManager.consumeItem(inv.getItem("ITEM_CONSUMABLE_KNIFE_MELEE")));
+        }
+        finally
+        {
+            p.currentMission = null;
+        }
+    }
+
+    [Fact]
+    public void NightVisionBatteryRunsDownAndRefillCostsGold()
+    {
+        PlayerVisionManager vision = new PlayerVisionManager(); // as MainGame loads it on a night level
+        BundleManager.instance.loadAssetAsync(BundleManager.eBundle.ConfigCore, HuntUtils.getConfigPath("NightVision.xml"), vision.onDataLoaded);
+        BundleManager.instance.loadAssetAsync(BundleManager.eBundle.ConfigCore, HuntUtils.getConfigPath("BatteryRefillData.xml"), vision.onRefillDataLoaded);
+        settle();
+        vision.init(inv.root.getEquipSlot(InventoryItem.eType.IRed).getItemId(0), PlayerVisionManager.eType.Night);
+        Assert.Equal(60f, vision.maxTime);
+        vision.reduceTime(60f);
+        Assert.Equal(0f, vision.currentTime);
+
+        game.type("addgold 10");
+        p.currentMission = new GrInGameMission(p.missionManager.getCurrentMissionList().getAllMissions()[0]);
+        try
+        {
+            settle();
+            uint gold = p.hardCurrency;
+            vision.refill(); // the HUD's battery popup, bought (buyXRay)
+            Assert.Equal(60f, vision.currentTime);
+            Assert.Equal(gold - 2, p.hardCurrency);
+            Assert.Equal(4u, vision.refillCost); // the next refill of the hunt costs more
+        }
+        finally
+        {
+            p.currentMission = null;
+        }
+    }
+
+    [Fact]
+    public void InventoryConsoleClearsAndPrints()
+    {
+        XmlDocument saved = new XmlDocument();
+        saved.AppendChild(saved.CreateElement("profile")).AppendChild(inv.createXmlNode(saved));
+        Assert.Contains("ITEM_WEAPON_RIFLE_BOLT", game.type("invprint"));
+        game.type("invclr");
+        try
+        {
+            Assert.Null(inv.getItem("ITEM_WEAPON_RIFLE_BOLT"));
+            Assert.DoesNotContain("ITEM_WEAPON_RIFLE_BOLT", game.type("invprint"));
+        }
+        finally
+        {
+            inv.loadFromXml(saved);
+            p.save();
+        }
+        Assert.True(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT"));
+    }
+
+    [Fact]
+    public void IapConsoleCommandsRun()
+    {
+        string log = game.type("iapreq") + game.type("iapsync");
+        Assert.Contains("Executing: iapreq", log);
+        Assert.DoesNotContain("[Exception]", log);
+    }
+}
