@@ -120,7 +120,8 @@ public class StoreTests
         uint cash = p.softCurrency, gold = p.hardCurrency;
         string log = buy("ITEM_NOPE")
             + game.fire(GrGuiController.eCallback.EquipItem, "ITEM_NOPE~0")
-            + game.fire(GrGuiController.eCallback.BuyBank, "BANK_NOPE");
+            + game.fire(GrGuiController.eCallback.BuyBank, "BANK_NOPE")
+            + game.fire(GrGuiController.eCallback.BuyIap, "BANK_NOPE");
         Assert.Null(inv.getItem("ITEM_NOPE"));
         Assert.Null(pm.popup);
         Assert.Equal(cash, p.softCurrency);
@@ -297,5 +298,23 @@ public class StoreTests
         string log = game.type("iapreq") + game.type("iapsync");
         Assert.Contains("Executing: iapreq", log);
         Assert.DoesNotContain("[Exception]", log);
+    }
+
+
+    [Fact]
+    public void PickupGivesItsRewardAsFarAsItRunsOutsideAHunt()
+    {
+        GrPickUpItemManager pickups = new GrPickUpItemManager(); // as MainGame loads it
+        BundleManager.instance.loadAssetAsync(BundleManager.eBundle.ConfigInGame, HuntUtils.getConfigPath("Pickups.xml"), pickups.onDataLoaded);
+        settle();
+        GameObject point = new GameObject("PickupPoint");
+        GrPickUpItem coins = pickups.createPickUpItem("PU_COINS_50", point);
+        Object.Destroy(point);
+        uint cash = p.softCurrency;
+        // The HUD's touch on the crate; pickUp's last step pauses the hunt (MainGame), which isn't here.
+        Assert.Throws<System.NullReferenceException>(() => pickups.pickUp(coins));
+        Assert.Equal(cash + 50, p.softCurrency);
+        Assert.Same(coins, pickups.getCurrentPickUpItem());
+        Object.Destroy(coins.getGameObject());
     }
 }
