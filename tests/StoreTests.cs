@@ -24,6 +24,15 @@ public class StoreTests
             game.frames(1);
     }
 
+    // Moves the player to a level through the console's levelup / leveldown.
+    void setLevel(uint level)
+    {
+        while (p.xpManager.currentLevel < level)
+            game.type("levelup");
+        while (p.xpManager.currentLevel > level)
+            game.type("leveldown");
+    }
+
     string buy(string id) { return game.fire(GrGuiController.eCallback.BuyItem, id); }
 
     [Fact]
@@ -89,14 +98,22 @@ public class StoreTests
     [Fact]
     public void StoreRefusesAnItemAboveThePlayersLevel()
     {
-        Assert.True(p.xpManager.currentLevel < 3);
-        game.type("addgold 30");
-        uint gold = p.hardCurrency;
-        buy("ITEM_WEAPON_BOW_MADMAN");
-        Assert.Null(inv.getItem("ITEM_WEAPON_BOW_MADMAN"));
-        Assert.Equal(gold, p.hardCurrency);
-        Assert.NotNull(pm.popup);
-        pm.dismissPopup();
+        uint level = p.xpManager.currentLevel;
+        setLevel(2);
+        try
+        {
+            game.type("addgold 30");
+            uint gold = p.hardCurrency;
+            buy("ITEM_WEAPON_BOW_MADMAN"); // level 3
+            Assert.Null(inv.getItem("ITEM_WEAPON_BOW_MADMAN"));
+            Assert.Equal(gold, p.hardCurrency);
+            Assert.NotNull(pm.popup);
+        }
+        finally
+        {
+            pm.dismissPopup();
+            setLevel(level);
+        }
     }
 
     [Fact]
@@ -133,11 +150,12 @@ public class StoreTests
     public void LimitedTimePackIsOfferedFromLevelTwoAndBillingRefusalGivesNothing()
     {
         StorePack pack = pm.storePackManager.getPack("PACK_Beginner");
-        Assert.Equal(1u, p.xpManager.currentLevel);
-        Assert.False(pack.isValid(false));
-        game.type("levelup");
+        uint level = p.xpManager.currentLevel;
+        setLevel(1);
         try
         {
+            Assert.False(pack.isValid(false));
+            setLevel(2);
             Assert.True(pack.isValid(false));
             Assert.Same(pack, pm.storePackManager.getValidItem(true, false));
             Assert.True(pm.canBuyIap(pack.purchaseId));
@@ -152,7 +170,7 @@ public class StoreTests
         finally
         {
             GrSingleton<GrIap>.instance.dismissPopup();
-            game.type("leveldown");
+            setLevel(level);
         }
     }
 
@@ -297,6 +315,7 @@ public class StoreTests
     {
         string log = game.type("iapreq") + game.type("iapsync");
         Assert.Contains("Executing: iapreq", log);
+        Assert.Contains("Executing: iapsync", log);
         Assert.DoesNotContain("[Exception]", log);
     }
 
