@@ -40,13 +40,10 @@ public class StoreTests
     {
         game.type("addcash 2000");
         game.type("addgold 20");
-        if (inv.getItem("ITEM_HAT_CAMO") == null)
-        {
-            uint cash = p.softCurrency;
-            buy("ITEM_HAT_CAMO");
-            Assert.Equal(cash - 300, p.softCurrency);
-            Assert.True(inv.isItemEquipped("ITEM_HAT_CAMO"));
-        }
+        uint cash = p.softCurrency;
+        buy("ITEM_SHIRT_CAMO");
+        Assert.Equal(cash - 400, p.softCurrency);
+        Assert.True(inv.isItemEquipped("ITEM_SHIRT_CAMO"));
         uint gold = p.hardCurrency;
         int calls = inv.getItem("ITEM_CONSUMABLE_MATINGCALL")?.quantity ?? 0;
         buy("ITEM_CONSUMABLE_MATINGCALL");
@@ -54,19 +51,16 @@ public class StoreTests
         Assert.Equal(calls + 1, inv.getItem("ITEM_CONSUMABLE_MATINGCALL").quantity);
 
         // An upgrade of the rifle (the upgrade popup's choice goes to the same purchase), then back to its basic finish.
-        if (inv.getItem("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1") == null)
-        {
-            uint cash = p.softCurrency;
-            buy("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1");
-            Assert.Equal(cash - 500, p.softCurrency);
-            Assert.True(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1"));
-        }
+        cash = p.softCurrency;
+        buy("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1");
+        Assert.Equal(cash - 500, p.softCurrency);
+        Assert.True(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1"));
         game.fire(GrGuiController.eCallback.EquipItem, "ITEM_WEAPON_RIFLE_BOLT|basic~0");
         Assert.True(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|basic"));
         Assert.False(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1"));
 
         game.type("prload");
-        Assert.NotNull(inv.getItem("ITEM_HAT_CAMO"));
+        Assert.True(inv.isItemEquipped("ITEM_SHIRT_CAMO"));
         Assert.NotNull(inv.getItem("ITEM_WEAPON_RIFLE_BOLT|UPGRADE1"));
         Assert.Equal(calls + 1, inv.getItem("ITEM_CONSUMABLE_MATINGCALL").quantity);
         Assert.True(inv.isItemEquipped("ITEM_WEAPON_RIFLE_BOLT|basic"));
@@ -78,13 +72,14 @@ public class StoreTests
         uint cash = p.softCurrency, gold = p.hardCurrency;
         game.type("setcash 50");
         game.type("setgold 1");
-        buy("ITEM_SHIRT_CAMO");
-        Assert.Null(inv.getItem("ITEM_SHIRT_CAMO"));
+        int aims = inv.getItem("ITEM_CONSUMABLE_STEADYAIM")?.quantity ?? 0;
+        buy("ITEM_CONSUMABLE_STEADYAIM");
+        Assert.Equal(aims, inv.getItem("ITEM_CONSUMABLE_STEADYAIM")?.quantity ?? 0);
         Assert.Equal(50u, p.softCurrency);
         Assert.NotNull(pm.popup); // the not-enough-cash popup, whose button leads to the bank
         pm.dismissPopup();
-        buy("ITEM_XRAY_UPGRADE_1");
-        Assert.Null(inv.getItem("ITEM_XRAY_UPGRADE_1"));
+        buy("ITEM_CONSUMABLE_KNIFE_MELEE_INFINITE");
+        Assert.Null(inv.getItem("ITEM_CONSUMABLE_KNIFE_MELEE_INFINITE"));
         Assert.Equal(1u, p.hardCurrency);
         pm.dismissPopup();
         game.fire(GrGuiController.eCallback.BuyBank, "BANK_COINS_1000");
