@@ -142,4 +142,179 @@ public class FrontEndTests
         game.type("loc test");
         Assert.False(loc.isTesting);
     }
+
+    [Fact]
+    public void SocialCommandsWithoutNetworkFailTheLoginAndPostNoPhoto()
+    {
+        Game.profile.setFaceBookActive(1);
+        string login = game.type("fbauthorize");
+        Assert.Contains("FacebookDeauthorize", login);
+        Assert.Equal(0u, Game.profile.faceBookActive);
+        Assert.False(GrSingleton<GrFaceBook>.instance.getUserSignedIn());
+
+        int mark = game.Log.Count;
+        Assert.Contains("Invalid sesssion", game.type("fbpostphoto"));
+        game.frames(150);
+        Assert.DoesNotContain(game.Log.Skip(mark), l => l.Contains("PostPhoto"));
+
+        Assert.Contains("AppiraterBinding.AppiraterRateApp", game.type("appiraterrateme"));
+        Assert.Contains("AppiraterBinding.AppiraterUserDidSignificantEvent", game.type("appiratersig"));
+    }
+
+    [Fact]
+    public void PlayHavenCommandsRequestNoContentOnThisPlatformAndPrintTheirState()
+    {
+        foreach (string command in new[] { "phgl", "phsl", "phbl", "phmc", "phmf", "phlu", "phmg" })
+        {
+            int mark = game.Log.Count;
+            game.type(command);
+            game.frames(2);
+            string log = string.Join("\n", game.Log.Skip(mark));
+            Assert.Contains("Executing: " + command + ".", log);
+            Assert.DoesNotContain("Error", log);
+            Assert.DoesNotContain("Displaying request", log);
+        }
+        Assert.Contains("PlayHaven: version:", game.type("phprint"));
+    }
+
+    [Fact]
+    public void ICloudCommandsRunButLeaveTheSavedProfileAlone()
+    {
+        game.type("prsave");
+        string saved = Path.Combine(files, "auto.bin");
+        byte[] before = File.ReadAllBytes(saved);
+        DateTime written = File.GetLastWriteTimeUtc(saved);
+        foreach (string command in new[] { "icloudstart", "icloudsave", "icloudload", "icloudprint" })
+        {
+            string log = game.type(command);
+            Assert.Contains("Executing: " + command + ".", log);
+            Assert.DoesNotContain("Error", log);
+        }
+        Assert.Equal(before, File.ReadAllBytes(saved));
+        Assert.Equal(written, File.GetLastWriteTimeUtc(saved));
+    }
+
+    [Fact]
+    public void GameCenterScoreCommandReportsTheScoreAndRejectsBadBoardsAndScores()
+    {
+        Leaderboards boards = GrSingleton<Leaderboards>.instance;
+        int best = boards.getLocalBest(Leaderboards.eType.TotalHunts);
+        string set = game.type("gcscore TotalHunts " + (best + 7));
+        Assert.Contains("Leaderboards: Setting score 'TotalHunts' = " + (best + 7) + ".", set);
+        Assert.Contains("GameCenter: Added job 'GrGameCenter+JobReportScore'", set);
+        Assert.Equal(best + 7, boards.getLocalBest(Leaderboards.eType.TotalHunts));
+
+        Assert.Contains("Leaderboards are:-\nTotalKills", game.type("gcscore NoSuchBoard 5"));
+        Assert.Contains("Invalid score 'many'.", game.type("gcscore TotalHunts many"));
+        Assert.Contains("Syntax gcscore [name] [score]", game.type("gcscore TotalHunts"));
+        Assert.Equal(best + 7, boards.getLocalBest(Leaderboards.eType.TotalHunts));
+
+        Assert.Contains("GrFriendsList: Friends:-", game.type("gcfriends"));
+    }
+
+    [Fact]
+    public void LeaderboardKeepsTheLocalBestAndSavesItInTheProfile()
+    {
+        Leaderboards boards = GrSingleton<Leaderboards>.instance;
+        int best = boards.getLocalBest(Leaderboards.eType.Stampede2) + 300;
+        game.type("leadscore Stampede2 " + best);
+        Assert.Equal(best, boards.getLocalBest(Leaderboards.eType.Stampede2));
+        game.type("leadscore Stampede2 " + (best - 100));
+        Assert.Equal(best, boards.getLocalBest(Leaderboards.eType.Stampede2));
+        Assert.Contains("Invalid score lots", game.type("leadscore Stampede2 lots"));
+        Assert.Contains("Leaderboards are:-", game.type("leadscore Stampede9 5"));
+
+        game.type("prsave");
+        game.type("loadencodedfile");
+        var doc = System.Xml.Linq.XDocument.Load(Path.Combine(files, "PlayerProfileDecoded.xml"));
+        Assert.Equal(best.ToString(), doc.Root.Element("leaderboards").Element("Stampede2").Element("local_best").Value);
+    }
+
+    [Fact]
+    public void TrophyDataGivesEachTrophyItsStageAssetAndTracksItsChallengeGroup()
+    {
+        TrophyData trophies = Game.profile.trophyData;
+        Assert.Equal(new[] { "TROPHY_CHALLENGE_1", "TROPHY_CHALLENGE_2", "TROPHY_RARE_ELK" }, trophies.trophies.Select(t => t.name));
+        Assert.Equal("Core/Objects/Trophies/Trophy_Challenge_1", trophies.getTrophyFileName("TROPHY_CHALLENGE_1", 0));
+        Assert.Equal("Core/Objects/Trophies/Trophy_Challenge_1", trophies.getTrophyFileName("TROPHY_CHALLENGE_1", 5));
+        Assert.Equal(string.Empty, trophies.getTrophyFileName("NO_SUCH_TROPHY", 0));
+
+        GrChallengeGroup group = GrSingleton<GrChallengeGroupManager>.instance.getCurrentChallengeGroup();
+        bool[] finished = group.Challenges.Select(m => m.MeritFinished).ToArray();
+        try
+        {
+            foreach (GrMerits merit in group.Challenges)
+                merit.MeritFinished = false;
+            trophies.updateTrophy(group);
+            Assert.Equal(0u, trophies.getTrophyStatus(group.TrophyName));
+            group.Challenges[0].MeritFinished = true;
+            group.Challenges[1].MeritFinished = true;
+            trophies.updateTrophy(group);
+            Assert.Equal(trophies.findTrophy(group.TrophyName).stageCount, trophies.getTrophyStatus(group.TrophyName));
+
+            game.type("prsave");
+            game.type("loadencodedfile");
+            var doc = System.Xml.Linq.XDocument.Load(Path.Combine(files, "PlayerProfileDecoded.xml"));
+            var saved = doc.Root.Element("trophies").Elements("trophy").Single(t => t.Element("name").Value == group.TrophyName);
+            Assert.Equal(trophies.getTrophyStatus(group.TrophyName).ToString(), saved.Element("status").Value);
+        }
+        finally
+        {
+            for (int i = 0; i < finished.Length; i++)
+                group.Challenges[i].MeritFinished = finished[i];
+            trophies.updateTrophy(group);
+        }
+    }
+
+    [Fact]
+    public void ReachingLevelFiveAsksToRateTheAppAndLevelUpsAreRatingEvents()
+    {
+        XpManager xp = Game.profile.xpManager;
+        while (xp.currentLevel > 4)
+            game.type("leveldown");
+        while (xp.currentLevel < 4)
+            game.type("levelup");
+        Main.instance.appirater.postSignificantEvents();
+        Game.profile.mRateApp = false;
+
+        Assert.Contains("Adding a significant app rate event.", game.type("levelup"));
+        Assert.True(Game.profile.mRateApp);
+
+        int mark = game.Log.Count;
+        Main.instance.appirater.postSignificantEvents();
+        Assert.Single(game.Log.Skip(mark), l => l == "AppiraterBinding.AppiraterUserDidSignificantEvent");
+    }
+
+    [Fact]
+    public void LsLoadsTheDebugModesOfLevelsXmlAndBackToTheLodge()
+    {
+        Assert.Contains("Error: Command 'ls' - Syntax is ls <name>.", game.type("ls"));
+        Assert.Contains(GrSingleton<GrLevelManager>.instance.getLevelList(), l => l.getName() == "ModelViewer" && l.inLevelSelect());
+
+        // the model viewer's scene brings the camera it looks through
+        GameObject camera = new GameObject("ModelViewerCamera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        UnityEngine.Object.DontDestroyOnLoad(camera);
+        load("ModelViewer");
+        Assert.IsType<ModelViewer>(Main.instance.currentGameMode);
+        Assert.Equal(Globals.EGameMode.ModelView, Globals.sGameMode);
+        UnityEngine.Object.Destroy(camera);
+        load("TestLevel");
+        Assert.IsType<TestMode>(Main.instance.currentGameMode);
+        load("FE_Lodge");
+        Assert.Equal(Globals.EGameMode.Lodge, Globals.sGameMode);
+    }
+
+    // where the game saves (the Android files folder of the data folder)
+    string files { get { return Path.Combine(game.DataPath, "files"); } }
+
+    void load(string scene)
+    {
+        game.type("ls " + scene);
+        for (int frame = 0; frame < 600 && (Application.loadedLevelName != scene || BundleManager.instance.isBusy()); frame++)
+            game.frames(1);
+        game.frames(10);
+        Assert.Equal(scene, Application.loadedLevelName);
+    }
 }
