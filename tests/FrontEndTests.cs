@@ -317,4 +317,113 @@ public class FrontEndTests
         game.frames(10);
         Assert.Equal(scene, Application.loadedLevelName);
     }
+
+    [Fact]
+    public void KillPhotoIsCapturedFromTheHuntCameraAndTheSaveButtonPutsItInTheAlbum()
+    {
+        GrCameraManager cameras = GrSingleton<GrCameraManager>.instance;
+        int previous = cameras.getActiveId();
+        GameObject cameraObject = new GameObject("HuntCamera");
+        cameraObject.tag = "MainCamera";
+        PhotoScreen photo = cameraObject.AddComponent<PhotoScreen>();
+        GrCamera camera = new GrCamera();
+        cameras.add((int)GrCameraManager.eCameraType.GAME, camera);
+        cameras.setActive((int)GrCameraManager.eCameraType.GAME);
+        int start = game.Log.Count;
+        try
+        {
+            game.frames(1);
+            Assert.Contains("Screenshot: Captured.", game.type("screenshot"));
+            game.frames(2);
+            Assert.NotNull(photo.saveButton);
+            Assert.True(photo.saveButton.active);
+
+            int mark = game.Log.Count;
+            game.fire(GrGuiController.eCallback.SaveScreenShot, string.Empty);
+            Assert.False(photo.saveButton.active);
+            game.frames(60);
+            string saved = string.Join("\n", game.Log.Skip(mark));
+            Assert.Contains("Application.CaptureScreenshot:", saved);
+            Assert.Contains("ScreenCaptureBinding.moveScreenShotToAlbum", saved);
+            Assert.Contains("ScreenCaptured.png", saved);
+            Assert.True(photo.saveButton.active);
+
+            game.fire(GrGuiController.eCallback.ExitScreenShot, string.Empty);
+            Assert.Null(photo.saveButton);
+            Assert.DoesNotContain(game.Log.Skip(start), l => l.StartsWith("[Exception]"));
+        }
+        finally
+        {
+            foreach (var (callback, handler) in new[] { (GrGuiController.eCallback.SaveScreenShot, "onPressScreenSaveButton"),
+                     (GrGuiController.eCallback.ExitScreenShot, "onPressExitButton"), (GrGuiController.eCallback.SendToFaceBook, "onPressFaceBookButton"),
+                     (GrGuiController.eCallback.SendToTwitter, "onPressTwitterButton") })
+                GrGuiController.instance.unregisterCallback(callback,
+                    (GrGuiController.Callback)Delegate.CreateDelegate(typeof(GrGuiController.Callback), photo, typeof(ScreenCapture).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)));
+            cameras.remove(camera);
+            if (previous >= 0)
+                cameras.setActive(previous);
+            UnityEngine.Object.Destroy(cameraObject);
+            game.frames(1);
+        }
+    }
+
+    [Fact]
+    public void ExpiredVersionMakesTheLodgeQueueTheUpdatePopupWhoseAnswersOpenTheStoreOrQuit()
+    {
+        // the lodge scene's root object that FrontEndLodge looks up; its popup answers arrive through the
+        // popup prefab's buttons (not shipped), so the answer handler is called as they would call it
+        GameObject root = new GameObject("Lodge_Main");
+        root.AddComponent<Lodge_MainGUIO>();
+        FieldInfo popupOf = typeof(FrontEndLodge).GetField("mVersionUpdatePopup", BindingFlags.NonPublic | BindingFlags.Instance);
+        MethodInfo answer = typeof(FrontEndLodge).GetMethod("versionUpdateCallback", BindingFlags.NonPublic | BindingFlags.Instance);
+        try
+        {
+            Assert.Null(popupOf.GetValue(new FrontEndLodge()));
+
+            game.type("setbool is_version_expired true");
+            FrontEndLodge lodge = new FrontEndLodge();
+            PopupConfirmation popup = (PopupConfirmation)popupOf.GetValue(lodge);
+            Assert.False(popup.gameObject.active);
+            game.frames(1);
+            Assert.True(popup.gameObject.active);
+
+            int mark = game.Log.Count;
+            answer.Invoke(lodge, new object[] { PopupResponse.Ok, string.Empty, string.Empty });
+            Assert.Contains("Application.OpenURL: market://details?id=com.zenmetor.deerhuntnew", game.Log.Skip(mark));
+            Assert.False(StandIn.QuitRequested);
+
+            lodge = new FrontEndLodge();
+            answer.Invoke(lodge, new object[] { PopupResponse.No, string.Empty, string.Empty });
+            Assert.True(StandIn.QuitRequested);
+        }
+        finally
+        {
+            StandIn.QuitRequested = false;
+            game.type("setbool is_version_expired false");
+            UnityEngine.Object.Destroy(root);
+            game.frames(1);
+        }
+    }
+
+    // The kill photo screen on the hunt's camera, with the content its prefabs would bring (the photo sprite, the buttons).
+    class PhotoScreen : ScreenCapture
+    {
+        public GameObject saveButton { get { return mSaveButton; } }
+
+        public override void init()
+        {
+            base.init();
+            mSpriteObject = mScreenCapturePrefab.AddComponent<SimpleSprite>();
+        }
+
+        public override void manageButtons()
+        {
+            if (mShowButton && mSaveButton == null)
+            {
+                mSaveButton = new GameObject("NavButton_save");
+                mExitButton = new GameObject("NavButton_exit");
+            }
+            base.manageButtons();
+        }
+    }
 }
