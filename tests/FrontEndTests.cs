@@ -267,6 +267,50 @@ public class FrontEndTests
     }
 
     [Fact]
+    public void TrophyRoomListsEveryTrophyWithItsTitleProgressAndModel()
+    {
+        // the trophy screen's content: the list and its item prefab (title, progress, date, model handle)
+        GameObject screen = new GameObject("TrophyList");
+        TrophyList_Menu menu = screen.AddComponent<TrophyList_Menu>();
+        menu.list = new GameObject("List").AddComponent<UIScrollList>();
+        menu.listItem = new GameObject("TrophyItem");
+        menu.listItem.AddComponent<UIListItemContainer>();
+        Trophy_info info = menu.listItem.AddComponent<Trophy_info>();
+        info.title = text(menu.listItem, "Title");
+        info.percentage = text(menu.listItem, "Percentage");
+        info.dateField = text(menu.listItem, "Date");
+        info.trophyHandle = new GameObject("Handle");
+        info.trophyHandle.transform.parent = menu.listItem.transform;
+        try
+        {
+            menu.initializeTrophyList();
+            TrophyData data = Game.profile.trophyData;
+            Assert.Equal(data.trophies.Count, menu.list.Count);
+            for (int i = 0; i < data.trophies.Count; i++)
+            {
+                Trophy_info item = ((MonoBehaviour)menu.list.GetItem(i)).GetComponent<Trophy_info>();
+                Assert.Equal(data.trophies[i].displayTitle, item.title.Text);
+                string progress = data.trophies[i].type == Trophy.eType.RareAnimal ? "core:trophy_killed_to_date" : "core:trophy_completion_info";
+                Assert.StartsWith(GrUtils.getLocalizedString(progress), item.percentage.Text);
+                Assert.Equal(1, item.trophyHandle.transform.childCount);
+            }
+        }
+        finally
+        {
+            UnityEngine.Object.Destroy(menu.list.gameObject);
+            UnityEngine.Object.Destroy(menu.listItem);
+            UnityEngine.Object.Destroy(screen);
+        }
+    }
+
+    static SpriteText text(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.parent = parent.transform;
+        return child.AddComponent<SpriteText>();
+    }
+
+    [Fact]
     public void ReachingLevelFiveAsksToRateTheAppAndLevelUpsAreRatingEvents()
     {
         XpManager xp = Game.profile.xpManager;
