@@ -57,6 +57,7 @@ public class FrontEndTests
         game.type("toggleProfiler");
         Assert.Equal(0.0f, GrIPhoneProfiler.getProfilerAverage(GrIPhoneProfiler.Profile.CPUScript));
 
+        // outside a hunt there is no HUD: Main passes the toggle to no game mode
         string hud = game.type("hud");
         Assert.Contains("Executing: hud.", hud);
         Assert.DoesNotContain("Exception", hud);
