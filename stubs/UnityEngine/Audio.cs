@@ -11,9 +11,7 @@ namespace UnityEngine
         bool mPlaying;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
         // Playing until stopped (nothing advances the clip here).

@@ -26,12 +26,9 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
         // Normalized viewport rectangle on the screen.
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-        public float pixelWidth => pixelRect.width;
-        public float pixelHeight => pixelRect.height;
         public float aspect
         {
             get { if (mAspect > 0f) return mAspect; Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }

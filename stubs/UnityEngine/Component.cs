@@ -71,7 +71,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (Coroutine c in mCoroutines) c.mDone = true; mCoroutines.Clear(); }
 
         public void Invoke(string methodName, float time) { mInvokes.Add(new StandIn.Invocation(methodName, Time.time + time, -1f)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { mInvokes.Add(new StandIn.Invocation(methodName, Time.time + time, repeatRate)); }
         public void CancelInvoke() { mInvokes.Clear(); }
         public void CancelInvoke(string methodName) { mInvokes.RemoveAll(i => i.Method == methodName); }
         public bool IsInvoking() { return mInvokes.Count > 0; }

@@ -23,7 +23,6 @@ namespace UnityEngine
         public static void Break() { StandIn.Emit("Debug.Break", LogType.Log); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
 
         static string Str(object message) { return message == null ? "Null" : message.ToString(); }
     }

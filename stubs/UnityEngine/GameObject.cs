@@ -45,7 +45,6 @@ namespace UnityEngine
 
         // Unity 3 activity: each object has its own flag; SetActiveRecursively sets a whole branch.
         public bool active { get { return mActive; } set { SetActive(value); } }
-        public bool activeSelf { get { return mActive; } }
         public bool activeInHierarchy { get { return mActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public void SetActive(bool value)
         {

@@ -15,7 +15,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -56,6 +55,5 @@ namespace UnityEngine
         public string text { get; set; }
         public bool active { get; set; }
         public bool done { get; internal set; }
-        public bool wasCanceled { get; internal set; }
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)System.Math.PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public const float Epsilon = float.Epsilon;
@@ -15,7 +13,6 @@ namespace UnityEngine
         public static float Sin(float f) => (float)System.Math.Sin(f);
         public static float Cos(float f) => (float)System.Math.Cos(f);
         public static float Tan(float f) => (float)System.Math.Tan(f);
-        public static float Asin(float f) => (float)System.Math.Asin(f);
         public static float Acos(float f) => (float)System.Math.Acos(f);
         public static float Atan(float f) => (float)System.Math.Atan(f);
         public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
@@ -69,7 +66,5 @@ namespace UnityEngine
                 return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z);
             }
         }
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-        public static Vector2 insideUnitCircle { get { float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(r * Mathf.Cos(a), r * Mathf.Sin(a)); } }
     }
 }

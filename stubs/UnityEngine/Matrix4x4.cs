@@ -40,7 +40,6 @@ namespace UnityEngine
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
 
         public Vector4 GetColumn(int c) => new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]);
-        public Vector4 GetRow(int r) => new Vector4(this[r, 0], this[r, 1], this[r, 2], this[r, 3]);
         public void SetColumn(int c, Vector4 v) { this[0, c] = v.x; this[1, c] = v.y; this[2, c] = v.z; this[3, c] = v.w; }
 
         public static Matrix4x4 Scale(Vector3 s) => new Matrix4x4 { m00 = s.x, m11 = s.y, m22 = s.z, m33 = 1 };
@@ -89,7 +88,6 @@ namespace UnityEngine
             }
         }
         public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
-        public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
 
         public Vector3 MultiplyPoint(Vector3 p)
         {
@@ -98,8 +96,6 @@ namespace UnityEngine
         }
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        public Vector3 MultiplyVector(Vector3 p) => new Vector3(
-            m00 * p.x + m01 * p.y + m02 * p.z, m10 * p.x + m11 * p.y + m12 * p.z, m20 * p.x + m21 * p.y + m22 * p.z);
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {

@@ -20,7 +20,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds => new Bounds(transform != null ? transform.position : Vector3.zero, Vector3.zero);
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
     }

@@ -51,10 +51,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Prefs[key] = value; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-        public static void SetString(string key, string value) { Prefs[key] = value ?? ""; }
-        public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { Prefs.Remove(key); }
-        public static void DeleteAll() { Prefs.Clear(); }
         public static void Save()
         {
             if (sPrefs == null) return;

@@ -132,7 +132,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture t) => Props[name] = t;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public void SetTextureOffset(string name, Vector2 v) => Props[name + "#offset"] = v;
-        public Vector2 GetTextureOffset(string name) => Get(name + "#offset", Vector2.zero);
         public bool SetPass(int pass) => true;
     }
 
@@ -154,7 +153,6 @@ namespace UnityEngine
         // Coordinates wrap around, as with a repeating texture.
         int Index(int x, int y) => (y % mH + mH) % mH * mW + (x % mW + mW) % mW;
         public void SetPixel(int x, int y, Color c) { if (mW > 0 && mH > 0) mPixels[Index(x, y)] = c; }
-        public Color GetPixel(int x, int y) => mW > 0 && mH > 0 ? mPixels[Index(x, y)] : Color.clear;
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
     }

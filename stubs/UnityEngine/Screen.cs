@@ -27,12 +27,7 @@ namespace UnityEngine
         public static int height { get { return sHeight; } }
         public static Resolution currentResolution { get { return new Resolution { width = sWidth, height = sHeight, refreshRate = 60 }; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
         public static int sleepTimeout { get; set; }
-        public static float dpi { get { return 160f; } }
     }
 
     public static class SystemInfo

@@ -21,7 +21,6 @@ namespace UnityEngine
         public static event Action<string, string, LogType> Log;
 
         public static void PressKey(KeyCode key) { Input.sPending.Add(key); }
-        public static void SetScreen(int width, int height) { Screen.sWidth = width; Screen.sHeight = height; }
 
         internal static readonly List<GameObject> sObjects = new List<GameObject>();
         static readonly List<Coroutine> sRunning = new List<Coroutine>();

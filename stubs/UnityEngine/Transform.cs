@@ -36,7 +36,6 @@ namespace UnityEngine
         public int childCount { get { return mChildren.Count; } }
         public Transform GetChild(int index) { return mChildren[index]; }
         public IEnumerator GetEnumerator() { return mChildren.ToList().GetEnumerator(); }
-        public void DetachChildren() { foreach (Transform c in mChildren.ToArray()) c.parent = null; }
         public Transform Find(string name)
         {
             Transform t = this;
