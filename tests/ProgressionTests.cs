@@ -146,7 +146,11 @@ public class ProgressionTests
         bonus.checkForBonus();
         Assert.Equal(1u, profile.dailyBonusDay);
         Assert.Equal(cash + 400, profile.softCurrency);
-        game.frames(2);
+
+        // closed as the lodge's back key does: the bonus popup, then the Facebook question it leads to
+        for (int i = 0; i < 3 && profile.isDailyBonusPopup(); i++)
+            profile.dismissDailyBonusPopup();
+        Assert.False(profile.isDailyBonusPopup());
     }
 
     // Job 24: the options screen's toggles switch music, sound effects and notifications; OK saves them.
