@@ -44,11 +44,13 @@ public class HuntTests
         Game.profile.currentMission = null;
     }
 
-    // A target animal of the running mission, killed as GrAnimal.hit leaves it (precise kill).
-    static GrAnimal killedAnimal(string name)
+    // An animal as GrAnimal.hit leaves it after a precise kill (its model and animations are scene
+    // content, so only its data is set).
+    static GrAnimal killedAnimal(string name, bool precise = true)
     {
-        GrAnimal animal = new GrAnimal(null, GrSingleton<GrAnimalFactory>.instance.getAnimalData(name));
-        typeof(GrAnimal).GetField("mIsPrecisionKill", Private).SetValue(animal, true);
+        GrAnimal animal = (GrAnimal)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(GrAnimal));
+        typeof(GrAnimal).GetField("mData", Private).SetValue(animal, GrSingleton<GrAnimalFactory>.instance.getAnimalData(name));
+        typeof(GrAnimal).GetField("mIsPrecisionKill", Private).SetValue(animal, precise);
         return animal;
     }
 
@@ -86,5 +88,100 @@ public class HuntTests
         nightVisionSlot.setItem(0, nightVision);
         Assert.Null(Game.profile.currentMission);
         Assert.Equal("FE_Lodge", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void Kill_CountsForThePlayerAndCompletesTheMissionWithItsRewards()
+    {
+        GrMission hunt = mission("hunt_forest_deer");
+        GrInGameMission inGame = new GrInGameMission(hunt);
+        Game.profile.currentMission = inGame;
+        game.frames(5);
+        uint kills = Game.profile.totalKills, cash = Game.profile.softCurrency, completions = hunt.completionCount;
+        int targets = 0;
+        try
+        {
+            foreach (GrMissionTarget target in hunt.getTargetAnimals())
+            {
+                for (int i = 0; i < target.count; i++, targets++)
+                {
+                    GrAnimal animal = killedAnimal(target.name);
+                    new Player().addKill(animal.family, animal.name, GrMissionManager.ePrecision.Heart, "ITEM_WEAPON_RIFLE_BOLT");
+                    inGame.addKill(animal);
+                }
+            }
+        }
+        finally
+        {
+            Game.profile.currentMission = null;
+        }
+        Assert.Equal(kills + targets, Game.profile.totalKills);
+        Assert.Equal(targets, inGame.killTargets);
+        Assert.Equal(completions + 1, hunt.completionCount);
+        Assert.True(Game.profile.softCurrency >= cash + hunt.getMissionReward().CashReward);
+    }
+
+    [Fact]
+    public void FailedHunt_GivesOnlyAPartOfTheRewardForEachTargetKilled()
+    {
+        GrMission hunt = mission("hunt_forest_deer");
+        GrInGameMission inGame = new GrInGameMission(hunt);
+        int part = inGame.getCashReward();
+        inGame.addKill(killedAnimal(hunt.getTargetAnimals()[0].name, false));
+        Assert.False(inGame.isFinished);
+        Assert.InRange(part, 1, (int)hunt.getMissionReward().CashReward / 10);
+        Assert.Equal(2 * part, inGame.getCashReward());
+    }
+
+    [Fact]
+    public void TimeExtension_SetRemainingTimeThenBuyingExtraTimeChargesGoldAndAddsTime()
+    {
+        GrInGameMission inGame = new GrInGameMission(mission("hunt_forest_deer"));
+        Game.profile.currentMission = inGame;
+        try
+        {
+            game.frames(30);
+            game.type("addgold 10");
+            game.type("setRemainingTime 5");
+            Assert.Equal(5f, inGame.remainingTime);
+            uint gold = Game.profile.hardCurrency;
+            inGame.addExtraTimeByCash(inGame.extendTimeCost, "ITEM_CONSUMABLE_MATINGCALL");
+            Assert.Equal(gold - inGame.extendTimeCost, Game.profile.hardCurrency);
+            Assert.Equal(5f + inGame.extendTimeLength, inGame.remainingTime);
+            Assert.Equal(1u, inGame.extendTimeCount);
+        }
+        finally
+        {
+            Game.profile.currentMission = null;
+        }
+    }
+
+    [Fact]
+    public void Stampede_EachWavePaysItsCashRewardAndTheNextWaveAddsItsTime()
+    {
+        GrInGameMission stampede = new GrInGameMission(Game.profile.missionManager.getStampedeList().getMissionByIndex(0));
+        uint cash = Game.profile.softCurrency, reward = stampede.getStamepedeSCReward();
+        new Player().addCoins(reward);
+        Assert.Equal(cash + reward, Game.profile.softCurrency);
+        float time = stampede.remainingTime;
+        stampede.incrementWave();
+        Assert.NotEqual(reward, stampede.getStamepedeSCReward());
+        Assert.Equal(time + stampede.initialWaveTime, stampede.remainingTime);
+    }
+
+    [Fact]
+    public void RareHunt_ConsoleSpawnsItAndCompletingItFinishesItsTrophy()
+    {
+        string output = game.type("rarehunt rare_elk");
+        Assert.True(Game.profile.missionManager.getRareHuntActive(), output);
+        GrMission rareHunt = Game.profile.missionManager.getRareHunt(0);
+        uint cash = Game.profile.softCurrency;
+        rareHunt.setCompleted();
+        Assert.True(Game.profile.softCurrency > cash);
+        TrophyInstance trophy = Game.profile.trophyData.findTrophyInstance("TROPHY_RARE_ELK");
+        Assert.Equal(1u, trophy.completeCount);
+        Assert.NotEmpty(trophy.finishedTime);
+        Game.profile.missionManager.getRareHuntList().update();
+        Assert.False(Game.profile.missionManager.getRareHuntActive());
     }
 }
