@@ -54,6 +54,33 @@ public class HuntTests
         return animal;
     }
 
+    // The running hunt's mission with all its targets killed (as GrAnimal.hit reports them).
+    static GrInGameMission finishedHunt()
+    {
+        GrMission hunt = mission("hunt_forest_deer");
+        GrInGameMission inGame = new GrInGameMission(hunt);
+        Game.profile.currentMission = inGame;
+        foreach (GrMissionTarget target in hunt.getTargetAnimals())
+            for (int i = 0; i < target.count; i++)
+                inGame.addKill(killedAnimal(target.name));
+        return inGame;
+    }
+
+    // The notification toast's prefab is scene content: the parts GrNotificationSystem looks up.
+    static void notificationPrefab()
+    {
+        GameObject prefab = (GameObject)typeof(GrNotificationSystem).GetField("mNotificationPrefabResouce", Private).GetValue(GrSingleton<GrNotificationSystem>.instance);
+        if (prefab.GetComponentInChildren<UISprite>() != null)
+            return;
+        prefab.AddComponent<UISprite>();
+        foreach (string part in new[] { "Challenge0_Status", "Challenge0_Header" })
+        {
+            GameObject child = new GameObject(part);
+            child.transform.parent = prefab.transform;
+            child.AddComponent<SpriteText>();
+        }
+    }
+
     [Fact]
     public void StartHunt_SetsTheMissionSavesAndLoadsItsRegionAsAdventure()
     {
@@ -183,5 +210,59 @@ public class HuntTests
         Assert.NotEmpty(trophy.finishedTime);
         Game.profile.missionManager.getRareHuntList().update();
         Assert.False(Game.profile.missionManager.getRareHuntActive());
+    }
+
+    [Fact]
+    public void Challenges_ProgressOnAFinishedHuntAndTheGroupRewardIsGivenOnce()
+    {
+        notificationPrefab();
+        game.type("newchallenges");
+        GrChallengeGroupManager challenges = GrSingleton<GrChallengeGroupManager>.instance;
+        GrMerits missionChallenge = challenges.getCurrentChallengeGroup().Challenges.Find(m => m.MeritName == "MISSION_1");
+        try
+        {
+            finishedHunt();
+            challenges.Update(GrMeritsManager.MeritType.MissionCompletion, null, null, null, null, 0);
+            challenges.checkCompletionOfChallenge();
+            Assert.True(missionChallenge.MeritFinished);
+            Assert.Equal(1, challenges.getCurrentChallengeGroup().CurrentCount);
+
+            foreach (GrMerits merit in challenges.getActiveMerits())
+                merit.MeritFinished = true;
+            uint gold = Game.profile.hardCurrency;
+            challenges.checkCompletionOfChallenge();
+            Assert.Equal(1, challenges.ChallengeGroupID);
+            Assert.Equal(gold + 500, Game.profile.hardCurrency);
+            challenges.checkCompletionOfChallenge();
+            Assert.Equal(gold + 500, Game.profile.hardCurrency);
+
+            Assert.True(challenges.save());
+            Assert.True(File.Exists(Path.Combine(game.DataPath, "files", GrChallengeGroupManager.fileName)));
+        }
+        finally
+        {
+            Game.profile.currentMission = null;
+            game.type("newchallenges");
+        }
+    }
+
+    [Fact]
+    public void Merits_AFinishedHuntAndTheConsoleEarnAchievementsThatAreSaved()
+    {
+        notificationPrefab();
+        try
+        {
+            finishedHunt();
+            GrSingleton<GrMeritsManager>.instance.updatePlayerMerit(null, GrMeritsManager.MeritType.MissionCompletion);
+        }
+        finally
+        {
+            Game.profile.currentMission = null;
+        }
+        string output = game.type("earnach 100 WeaponPurchase1");
+        Assert.True(GrSingleton<Achievements>.instance.save(), output);
+        string saved = File.ReadAllText(Path.Combine(game.DataPath, "files", "SavedAchievements.xml"));
+        Assert.Contains("<MissionCompletion1>100</MissionCompletion1>", saved);
+        Assert.Contains("<WeaponPurchase1>100</WeaponPurchase1>", saved);
     }
 }
