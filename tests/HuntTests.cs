@@ -199,6 +199,8 @@ public class HuntTests
     [Fact]
     public void RareHunt_ConsoleSpawnsItAndCompletingItFinishesItsTrophy()
     {
+        game.type("rarehunt no_such_hunt");
+        Assert.False(Game.profile.missionManager.getRareHuntActive());
         string output = game.type("rarehunt rare_elk");
         Assert.True(Game.profile.missionManager.getRareHuntActive(), output);
         GrMission rareHunt = Game.profile.missionManager.getRareHunt(0);
@@ -264,5 +266,15 @@ public class HuntTests
         string saved = File.ReadAllText(Path.Combine(game.DataPath, "files", "SavedAchievements.xml"));
         Assert.Contains("<MissionCompletion1>100</MissionCompletion1>", saved);
         Assert.Contains("<WeaponPurchase1>100</WeaponPurchase1>", saved);
+    }
+
+    [Fact]
+    public void MissionsConsole_NewMissionsDealsAFreshListAndMissionPrintRuns()
+    {
+        GrMission before = mission("hunt_forest_deer");
+        string output = game.type("newmissions") + game.type("missionprint");
+        Assert.DoesNotContain("[Exception]", output);
+        Assert.NotEmpty(Game.profile.missionManager.getCurrentMissionList().getAllMissions());
+        Assert.DoesNotContain(before, Game.profile.missionManager.getCurrentMissionList().getAllMissions());
     }
 }
