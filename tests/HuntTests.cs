@@ -28,12 +28,16 @@ public class HuntTests
     void startHunt(string id)
     {
         FrontEndViewHunt view = new FrontEndViewHunt();
-        typeof(FrontEndView).GetField("mFEIO", Private).SetValue(view, new GameObject("StoreRoot").AddComponent<Store_MainGUIO>());
+        Store_MainGUIO screen = new GameObject("StoreRoot").AddComponent<Store_MainGUIO>();
+        UIButton next = new GameObject("Next").AddComponent<UIButton>();
+        typeof(FrontEndView).GetField("mFEIO", Private).SetValue(view, screen);
         typeof(FrontEndViewHunt).GetField("mSelectedMissionType", Private).SetValue(view, GrMissionManager.eMissionType.Hunt);
         typeof(FrontEndViewHunt).GetField("mSelectedMissionIndex", Private).SetValue(view,
             Game.profile.missionManager.getCurrentMissionList().getAllMissions().FindIndex(m => m.rule.id == id));
-        typeof(FrontEndViewHunt).GetMethod("startHunt", Private).Invoke(view, new object[] { new GameObject("Next").AddComponent<UIButton>() });
+        typeof(FrontEndViewHunt).GetMethod("startHunt", Private).Invoke(view, new object[] { next });
         game.frames(10);
+        Object.Destroy(screen.gameObject);
+        Object.Destroy(next.gameObject);
     }
 
     // Back in the lodge with no hunt running (the front end drops the finished hunt's mission).
@@ -102,19 +106,28 @@ public class HuntTests
     [Fact]
     public void StartHunt_IsRefusedWithoutEnergyOrWithoutTheRequiredGear()
     {
-        game.type("noenergy");
-        startHunt("hunt_forest_deer");
-        game.type("fullenergy");
-        Assert.Null(Game.profile.currentMission);
-        Assert.Equal("FE_Lodge", Application.loadedLevelName);
-
         EquipSlot nightVisionSlot = Game.profile.inventoryManager.getEquipSlot(InventoryItem.eType.IRed);
         InventoryItem nightVision = nightVisionSlot.getItem(0);
-        nightVisionSlot.setItem(0, null);
-        startHunt("hunt_night_predators");
-        nightVisionSlot.setItem(0, nightVision);
-        Assert.Null(Game.profile.currentMission);
-        Assert.Equal("FE_Lodge", Application.loadedLevelName);
+        try
+        {
+            game.type("noenergy");
+            startHunt("hunt_forest_deer");
+            Assert.Null(Game.profile.currentMission);
+            Assert.Equal("FE_Lodge", Application.loadedLevelName);
+
+            game.type("fullenergy");
+            nightVisionSlot.setItem(0, null);
+            startHunt("hunt_night_predators");
+            Assert.Null(Game.profile.currentMission);
+            Assert.Equal("FE_Lodge", Application.loadedLevelName);
+        }
+        finally
+        {
+            game.type("fullenergy");
+            nightVisionSlot.setItem(0, nightVision);
+            if (Application.loadedLevelName != "FE_Lodge")
+                backToLodge();
+        }
     }
 
     [Fact]
