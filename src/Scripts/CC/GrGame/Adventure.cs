@@ -133,7 +133,6 @@ public class Adventure : MainGame
         mResults.addResults(ResultsSequence.eResultsType.Challenge);
         mResults.addResults(ResultsSequence.eResultsType.TrophyComplete);
         mResults.addResults(ResultsSequence.eResultsType.FacebookOption);
-        mResults.addResults(ResultsSequence.eResultsType.TwitterOption);
         base.setupResultsSequence();
     }
 }
