@@ -25,15 +25,15 @@ public class HuntTests
 
     // The hunt list's Next button (Store_MainGUIO.enterHuntDelegate -> FrontEndViewHunt.startHunt) on a
     // mission of the list; the screen itself is scene content, so its script object stands alone.
-    void startHunt(string id)
+    void startHunt(string id, GrMissionManager.eMissionType type = GrMissionManager.eMissionType.Hunt)
     {
+        GrMissionList list = type == GrMissionManager.eMissionType.Stampede ? Game.profile.missionManager.getStampedeList() : Game.profile.missionManager.getCurrentMissionList();
         FrontEndViewHunt view = new FrontEndViewHunt();
         Store_MainGUIO screen = new GameObject("StoreRoot").AddComponent<Store_MainGUIO>();
         UIButton next = new GameObject("Next").AddComponent<UIButton>();
         typeof(FrontEndView).GetField("mFEIO", Private).SetValue(view, screen);
-        typeof(FrontEndViewHunt).GetField("mSelectedMissionType", Private).SetValue(view, GrMissionManager.eMissionType.Hunt);
-        typeof(FrontEndViewHunt).GetField("mSelectedMissionIndex", Private).SetValue(view,
-            Game.profile.missionManager.getCurrentMissionList().getAllMissions().FindIndex(m => m.rule.id == id));
+        typeof(FrontEndViewHunt).GetField("mSelectedMissionType", Private).SetValue(view, type);
+        typeof(FrontEndViewHunt).GetField("mSelectedMissionIndex", Private).SetValue(view, list.getAllMissions().FindIndex(m => m.rule.id == id));
         typeof(FrontEndViewHunt).GetMethod("startHunt", Private).Invoke(view, new object[] { next });
         game.frames(10);
         Object.Destroy(screen.gameObject);
@@ -85,17 +85,19 @@ public class HuntTests
         }
     }
 
-    [Fact]
-    public void StartHunt_SetsTheMissionSavesAndLoadsItsRegionAsAdventure()
+    [Theory]
+    [InlineData("hunt_forest_deer", GrMissionManager.eMissionType.Hunt, "hunt_forest", Globals.EGameMode.Adventure)]
+    [InlineData("stampede_plains", GrMissionManager.eMissionType.Stampede, "stampede_plains", Globals.EGameMode.Stampede)]
+    public void StartHunt_SetsTheMissionSavesAndLoadsItsRegionInItsMode(string id, GrMissionManager.eMissionType type, string region, Globals.EGameMode mode)
     {
         int mark = game.Log.Count;
-        startHunt("hunt_forest_deer");
+        startHunt(id, type);
         try
         {
-            Assert.Equal("hunt_forest_deer", Game.profile.currentMission.mission.rule.id);
+            Assert.Equal(id, Game.profile.currentMission.mission.rule.id);
             Assert.Contains(game.Log.Skip(mark), l => l.Contains("Saved profile"));
-            Assert.Equal("hunt_forest", Application.loadedLevelName);
-            Assert.Equal(Globals.EGameMode.Adventure, Globals.sGameMode);
+            Assert.Equal(region, Application.loadedLevelName);
+            Assert.Equal(mode, Globals.sGameMode);
         }
         finally
         {
@@ -217,11 +219,11 @@ public class HuntTests
         string output = game.type("rarehunt rare_elk");
         Assert.True(Game.profile.missionManager.getRareHuntActive(), output);
         GrMission rareHunt = Game.profile.missionManager.getRareHunt(0);
-        uint cash = Game.profile.softCurrency;
+        uint cash = Game.profile.softCurrency, trophies = Game.profile.trophyData.findTrophyInstance("TROPHY_RARE_ELK").completeCount;
         rareHunt.setCompleted();
         Assert.True(Game.profile.softCurrency > cash);
         TrophyInstance trophy = Game.profile.trophyData.findTrophyInstance("TROPHY_RARE_ELK");
-        Assert.Equal(1u, trophy.completeCount);
+        Assert.Equal(trophies + 1, trophy.completeCount);
         Assert.NotEmpty(trophy.finishedTime);
         Game.profile.missionManager.getRareHuntList().update();
         Assert.False(Game.profile.missionManager.getRareHuntActive());
