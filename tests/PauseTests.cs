@@ -49,6 +49,7 @@ public class PauseTests
         return gui.buttonList.First(b => b.controlId == id);
     }
 
+    // The confirmation popup's Yes/No, as its GUI answers (PopupBase_GUI.sendResponse -> guiCallback).
     static void answer(PauseMenu menu, bool yes)
     {
         object popup = typeof(PauseMenu).GetField("mPopup", Private).GetValue(menu);
@@ -70,7 +71,7 @@ public class PauseTests
         {
             object gameMode = mode.GetValue(Main.instance), onControl = invoke.GetValue(UIManager.instance);
             mode.SetValue(Main.instance, System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Adventure)));
-            UIManager.instance.setInvokeCallback((id, arg) => { scene = arg; return true; });
+            UIManager.instance.setInvokeCallback((id, arg) => { scene = id + " " + arg; return true; });
             try
             {
                 onPressExit();
@@ -82,21 +83,28 @@ public class PauseTests
             }
         };
         string saved = Path.Combine(game.DataPath, "files", "auto.bin");
-        game.frames(2);
-        DateTime before = File.GetLastWriteTimeUtc(saved);
-        int mark = game.Log.Count;
+        try
+        {
+            game.frames(2);
+            DateTime before = File.GetLastWriteTimeUtc(saved);
+            int mark = game.Log.Count;
 
-        button(gui, "GUI_PAUSE_EXIT").Tap();
-        Assert.True(menu.isPopupBusy());
-        answer(menu, true);
-        game.frames(30);
+            button(gui, "GUI_PAUSE_EXIT").Tap();
+            Assert.True(menu.isPopupBusy());
+            answer(menu, true);
+            game.frames(30);
 
-        Assert.Equal(Main.frontEndSceneName, scene);
-        Assert.Contains(game.Log.Skip(mark), l => l.Contains("Saved profile"));
-        Assert.True(File.GetLastWriteTimeUtc(saved) > before);
-        Assert.True(gui == null);
-        Assert.DoesNotContain(game.Log.Skip(mark), l => l.StartsWith("[Exception]"));
-        Assert.Equal("FE_Lodge", Application.loadedLevelName);
+            Assert.Equal("GUI_LOADSCENE FE_Main2", scene);
+            Assert.Contains(game.Log.Skip(mark), l => l.Contains("Saved profile"));
+            Assert.True(File.GetLastWriteTimeUtc(saved) > before);
+            Assert.True(gui == null);
+            Assert.DoesNotContain(game.Log.Skip(mark), l => l.StartsWith("[Exception]"));
+            Assert.Equal("FE_Lodge", Application.loadedLevelName);
+        }
+        finally
+        {
+            menu.destroy();
+        }
     }
 
     [Fact]
