@@ -132,7 +132,6 @@ public class UIStateToggleBtn : AutoSpriteControlBase
     int mState;
 
     public int StateNum { get { return mState; } }
-    public string StateName { get { return stateNames[mState]; } }
 
     // Sets the state without raising the value-changed delegates.
     public void SetToggleState(int s) { if (s >= 0 && s < stateNames.Length) mState = s; }

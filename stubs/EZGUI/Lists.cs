@@ -139,7 +139,6 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
     UIScrollList mList;
     SpriteRoot[] mSprites = new SpriteRoot[0];
     SpriteText[] mTexts = new SpriteText[0];
-    bool mHidden;
 
     public int Index { get; set; }
     public Vector2 TopLeftEdge { get; private set; }
@@ -185,13 +184,11 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
 
     public virtual void Hide(bool tf)
     {
-        mHidden = tf;
         ScanIfEmpty();
         foreach (SpriteRoot s in mSprites) if (s != null) s.Hide(tf);
         foreach (SpriteText t in mTexts) if (t != null) t.Hide(tf);
     }
 
-    public bool IsHidden() { return mHidden; }
 }
 
 namespace EZGUI

@@ -9,7 +9,6 @@ public class SpriteText : MonoBehaviour, IUseCamera
     public float maxWidth;
     public string localizationKey = "";
     public Camera renderCamera;
-    bool mHidden;
 
     public string Text
     {
@@ -29,11 +28,9 @@ public class SpriteText : MonoBehaviour, IUseCamera
 
     public void Hide(bool tf)
     {
-        mHidden = tf;
         Renderer r = GetComponent<Renderer>();
         if (r != null) r.enabled = !tf;
     }
-    public bool IsHidden() { return mHidden; }
 
     // Localized texts take the UIManager's answer for their key, now and when the language changes.
     public void registerLocalized() { UIManager.instance.registerLocalized(this); }

@@ -9,10 +9,6 @@ public abstract class SpriteRoot : MonoBehaviour, IUseCamera
     public Vector3 offset = Vector3.zero;
     public Color color = Color.white;
     public Camera renderCamera;
-    protected Texture mTexture;
-    protected Vector2 mPixelDimensions;
-    protected Rect mUVs = new Rect(0f, 0f, 1f, 1f);
-    protected bool mHidden;
 
     public virtual Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
 
@@ -26,36 +22,22 @@ public abstract class SpriteRoot : MonoBehaviour, IUseCamera
     // Centre of the quad in world space (the transform's point, before offset).
     public Vector3 getWorldCenter() { return transform.position; }
 
-    public Vector2 PixelDimensions { get { return mPixelDimensions; } }
-    public void SetPixelDimensions(int w, int h) { SetPixelDimensions(new Vector2(w, h)); }
-    public void SetPixelDimensions(Vector2 size) { mPixelDimensions = size; UpdateUVs(); }
+    // The drawn area of the texture: nothing is drawn here.
+    public void SetPixelDimensions(int w, int h) { }
+    public void SetPixelDimensions(Vector2 size) { }
+    public void UpdateUVs() { }
 
-    public Texture texture { get { return mTexture; } }
     public void SetTexture(Texture t)
     {
-        mTexture = t;
         Renderer r = GetComponent<Renderer>();
         if (r != null && r.material != null) r.material.mainTexture = t;
-        UpdateUVs();
-    }
-
-    // The texture area drawn: the pixel dimensions over the texture's size.
-    public Rect UVs { get { return mUVs; } }
-    public void UpdateUVs()
-    {
-        if (mTexture == null || mTexture.width <= 0 || mTexture.height <= 0 || mPixelDimensions == Vector2.zero)
-            mUVs = new Rect(0f, 0f, 1f, 1f);
-        else
-            mUVs = new Rect(0f, 0f, Mathf.Min(1f, mPixelDimensions.x / mTexture.width), Mathf.Min(1f, mPixelDimensions.y / mTexture.height));
     }
 
     public virtual void Hide(bool tf)
     {
-        mHidden = tf;
         Renderer r = GetComponent<Renderer>();
         if (r != null) r.enabled = !tf;
     }
-    public bool IsHidden() { return mHidden; }
 }
 
 public class SimpleSprite : SpriteRoot { }
@@ -75,10 +57,7 @@ public class UIStateToggleSprite : SpriteRoot
     public string[] stateNames = { "Normal", "Active" };
     int mState;
 
-    public int StateNum { get { return mState; } }
-    public string StateName { get { return stateNames[mState]; } }
     public void SetToggleState(int s) { if (s >= 0 && s < stateNames.Length) mState = s; }
-    public void SetToggleState(string s) { SetToggleState(System.Array.IndexOf(stateNames, s)); }
 }
 
 // Places its object at a point of the screen through its camera.
