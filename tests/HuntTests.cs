@@ -152,6 +152,7 @@ public class HuntTests
                     inGame.addKill(animal);
                 }
             }
+            inGame.submitStats(); // as MainGame.setState(Finished) does, with both equipped guns
         }
         finally
         {
@@ -209,6 +210,36 @@ public class HuntTests
         stampede.incrementWave();
         Assert.NotEqual(reward, stampede.getStamepedeSCReward());
         Assert.Equal(time + stampede.initialWaveTime, stampede.remainingTime);
+    }
+
+    [Fact]
+    public void StampedeStart_OffersTheGoldGunRatedAboveTheEquippedOne()
+    {
+        game.type("levelup");
+        try
+        {
+            startHunt("stampede_plains", GrMissionManager.eMissionType.Stampede);
+            Assert.Equal("ITEM_WEAPON_10_Gauge_Varia", Game.profile.currentMission.stampedeRecommandGunItem.fullId);
+        }
+        finally
+        {
+            backToLodge();
+            game.type("leveldown");
+        }
+    }
+
+    [Fact]
+    public void GuiCallbacks_TheHandlerRegisteredLastGetsTheTapAndStaysWhenAnOldOneIsUnregistered()
+    {
+        var taps = new System.Collections.Generic.List<string>();
+        GrGuiController.Callback finishedHud = arg => taps.Add("finished " + arg), liveHud = arg => taps.Add("live " + arg);
+        GrGuiController.instance.registerCallback(GrGuiController.eCallback.Fire, finishedHud);
+        GrGuiController.instance.registerCallback(GrGuiController.eCallback.Fire, liveHud);
+        game.fire(GrGuiController.eCallback.Fire, "fire");
+        GrGuiController.instance.unregisterCallback(GrGuiController.eCallback.Fire, finishedHud);
+        game.fire(GrGuiController.eCallback.Fire, "again");
+        Assert.Equal(new[] { "live fire", "live again" }, taps);
+        GrGuiController.instance.unregisterCallback(GrGuiController.eCallback.Fire, liveHud);
     }
 
     [Fact]

@@ -192,6 +192,11 @@ public class StoreTests
         Assert.Equal(gold + 35, p.hardCurrency);
         game.type("fullenergy");
 
+        // the HUD's page for buying bucks takes the bank items that have a hud_index
+        System.Collections.Generic.List<int> hudPage = new System.Collections.Generic.List<int>();
+        pm.bankItemManager.applyDelegateToItems(item => { if (item.hudIndex >= 0 && item.hardCurrency > 0) hudPage.Add(item.hudIndex); });
+        Assert.Contains(0, hudPage);
+
         Assert.False(Main.instance.isSubscriberToPlan(".gold"));
         Assert.False(Main.instance.isSubscriberToPlan(".silver"));
     }

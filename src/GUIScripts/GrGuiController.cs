@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The user-interface event hub: handlers register per callback; tapped controls (through UIManager's invoke callback,
+// The user-interface event hub: a handler registers per callback; tapped controls (through UIManager's invoke callback,
 // by their control id) and the console's typed commands (Command) fire them.
 public class GrGuiController
 {
@@ -41,7 +41,7 @@ public class GrGuiController
 
     private static GrGuiController sInstance;
     private static UIManager sUiManager;
-    private Dictionary<eCallback, List<Callback>> mCallbacks = new Dictionary<eCallback, List<Callback>>();
+    private Dictionary<eCallback, Callback> mCallbacks = new Dictionary<eCallback, Callback>();
 
     public static GrGuiController instance
     {
@@ -71,48 +71,35 @@ public class GrGuiController
         return Resources.Load("Core/GUI/Generic/UiPrefabListButton") as GameObject;
     }
 
+    // A callback keeps the handler registered last: the game holds one live handler of each at a time.
     public void registerCallback(eCallback cb, Callback callback)
     {
-        List<Callback> list;
-        if (!mCallbacks.TryGetValue(cb, out list))
-        {
-            list = new List<Callback>();
-            mCallbacks.Add(cb, list);
-        }
-        if (!list.Contains(callback))
-        {
-            list.Add(callback);
-        }
+        mCallbacks[cb] = callback;
     }
 
     public void unregisterCallback(eCallback cb, Callback callback)
     {
-        List<Callback> list;
-        if (mCallbacks.TryGetValue(cb, out list))
+        Callback current;
+        if (mCallbacks.TryGetValue(cb, out current) && current == callback)
         {
-            list.Remove(callback);
+            mCallbacks.Remove(cb);
         }
     }
 
-    // Fires every handler of a callback with its argument (a typed command, an item id...).
+    // Fires the handler of a callback with its argument (a typed command, an item id...).
     public void onCallback(eCallback cb, string arg)
     {
-        List<Callback> list;
-        if (mCallbacks.TryGetValue(cb, out list))
+        Callback callback;
+        if (mCallbacks.TryGetValue(cb, out callback))
         {
-            foreach (Callback callback in list.ToArray())
+            // the handler of a destroyed object is dropped
+            UnityEngine.Object owner = callback.Target as UnityEngine.Object;
+            if (owner is UnityEngine.Object && owner == null)
             {
-                // handlers unregistered meanwhile are skipped, those of destroyed objects dropped
-                UnityEngine.Object owner = callback.Target as UnityEngine.Object;
-                if (owner is UnityEngine.Object && owner == null)
-                {
-                    list.Remove(callback);
-                }
-                if (list.Contains(callback))
-                {
-                    callback(arg);
-                }
+                mCallbacks.Remove(cb);
+                return;
             }
+            callback(arg);
         }
     }
 

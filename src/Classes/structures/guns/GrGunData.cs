@@ -25,8 +25,7 @@ public class GrGunData
         SemiAutomatic       = 1,
         NormalBow           = 2,
         CrossBow            = 3,
-        Shotgun             = 4,
-        Count               = 5
+        Count               = 4
     }
 
     private string mName;

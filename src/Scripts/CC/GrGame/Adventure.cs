@@ -58,13 +58,19 @@ public class Adventure : MainGame
         }
     }
 
-    // the mating call: animals run back towards their pens
+    // the mating call: animals run back towards their pens, and the missing targets come back along the escape paths
     public override void extendTime()
     {
         base.extendTime();
 
         mPathManager.revesePaths(true);
         mAnimalManager.doMatingCall();
+        GrInGameMission mission = Main.instance.playerProfile.currentMission;
+        int missing = (int)mission.targetsPerScene - mAnimalManager.getActiveTargetCount(mission);
+        if (missing > 0)
+        {
+            mAnimalManager.getAnimalsBack(mission, mPathManager, missing);
+        }
         if (mAnimalManager.isMatingActive)
         {
             setState(eState.MatingCall);

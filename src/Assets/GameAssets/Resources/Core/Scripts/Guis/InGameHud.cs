@@ -766,7 +766,7 @@ public class InGameHud
         if (mGun != null && mFired && !game.getGunManager().isKnifeActive)
         {
             GrGunData.eFireType type = mGun.getData().fireType;
-            if (type == GrGunData.eFireType.Shotgun || type == GrGunData.eFireType.CrossBow)
+            if (type == GrGunData.eFireType.SingleShot || type == GrGunData.eFireType.CrossBow)
             {
                 if (mGun.animTime >= mGun.getData().fireDelay)
                 {
