@@ -34,7 +34,7 @@ public static class GameHost
         StandIn.ResourcesRoot = resourcesRoot;
         StandIn.DataPath = dataPath;
         Application.LoadLevel("FE_Bootup");
-        StandIn.Frame(0.0f);
+        StandIn.Frame(FrameStep);
 
         GameObject main = new GameObject("Main");
         child(main, "UiManager").AddComponent<UIManager>();

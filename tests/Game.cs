@@ -17,20 +17,28 @@ public class Game
         boot(freshDataPath());
     }
 
-    public static string freshDataPath()
+    // A new data folder; unless a test wants the first launch's tutorial, the player's user settings there turn
+    // the tutorials off (the game's `tutorials` setting), so that the boot reaches the lodge.
+    public static string freshDataPath(bool tutorials = false)
     {
-        return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(path, "files"));
+        if (!tutorials)
+            File.WriteAllText(Path.Combine(path, "files", "user_settings.xml"), "<settings><item><id>tutorials</id><value>False</value></item></settings>");
+        return path;
     }
 
-    // Opens FE_Bootup and runs frames until the lodge is loaded and the bundle jobs are done.
-    public void boot(string dataPath)
+    // Opens FE_Bootup and runs frames until the first scene (the lodge) is loaded and the bundle jobs are done.
+    // sceneContent builds, after the first scene is open, what a test needs of the scenes' and prefabs' content.
+    public void boot(string dataPath, string firstScene = "FE_Lodge", Action sceneContent = null)
     {
         DataPath = dataPath;
         GameHost.openBootScene(GameHost.findResources(), dataPath);
+        sceneContent?.Invoke();
         for (int frame = 0; frame < 3000; frame++)
         {
             StandIn.Frame(GameHost.FrameStep);
-            if (Application.loadedLevelName == "FE_Lodge" && BundleManager.instance != null && !BundleManager.instance.isBusy())
+            if (Application.loadedLevelName == firstScene && BundleManager.instance != null && !BundleManager.instance.isBusy())
                 break;
         }
         frames(30);

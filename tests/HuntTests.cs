@@ -312,6 +312,13 @@ public class HuntTests
         string saved = File.ReadAllText(Path.Combine(game.DataPath, "files", "SavedAchievements.xml"));
         Assert.Contains("<MissionCompletion1>100</MissionCompletion1>", saved);
         Assert.Contains("<WeaponPurchase1>100</WeaponPurchase1>", saved);
+
+        // their toasts show for their time, one after another, and go
+        System.Collections.IList toasts = (System.Collections.IList)typeof(GrNotificationSystem).GetField("mNotificationList", Private).GetValue(GrSingleton<GrNotificationSystem>.instance);
+        Assert.NotEmpty(toasts);
+        for (int frame = 0; frame < 900 && toasts.Count > 0; frame++)
+            game.frames(1);
+        Assert.Empty(toasts);
     }
 
     [Fact]

@@ -33,15 +33,18 @@ public class ProgressionTests
     // A new boot here is in the same process, unlike the device's: the old game is kept reachable, as some
     // of the game's finalizers look up the running game's profile (Main.instance.playerProfile), missing
     // while the new one boots; and Main's static "plugins initialized" flag starts over, as in a new
-    // process, or the new Main would skip creating GameCenter, Facebook and PlayHaven.
+    // process, or the new Main would skip creating GameCenter, Facebook and PlayHaven. What the old game left
+    // unreachable (a game mode whose constructor stopped on blank prefabs) is finalized while its profile is there.
     static readonly System.Collections.Generic.List<object> sOldGames = new System.Collections.Generic.List<object>();
-    void boot(string path)
+    void boot(string path, string firstScene = "FE_Lodge", Action sceneContent = null)
     {
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
         sOldGames.Add(Main.instance);
         sOldGames.Add(GrSingleton<GrFaceBookStatusMessages>.instance);
         sOldGames.Add(GrSingleton<GrChallengeGroupManager>.instance);
         typeof(Main).GetField("sPluginsInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        game.boot(path);
+        game.boot(path, firstScene, sceneContent);
     }
 
     string autoBin { get { return Directory.GetFiles(game.DataPath, "auto.bin", SearchOption.AllDirectories).Single(); } }
@@ -292,6 +295,28 @@ public class ProgressionTests
         Assert.Equal(defaultCash, Game.profile.softCurrency);
     }
 
+    // Job 1, a first launch: the default profile's current tutorial starts (its range in Tutorial mode) while the
+    // player's `tutorials` setting is on.
+    [Fact]
+    public void FirstLaunchStartsTheDefaultProfilesTutorial()
+    {
+        try
+        {
+            // the tutorial's reticle and arrow prefabs, whose renderers it hides
+            boot(Game.freshDataPath(tutorials: true), "tutorial_range", () =>
+            {
+                foreach (string prefab in new[] { "Core/GUI/Generic/UiPrefabReticle", "Core/GUI/Generic/UiPrefabArrow" })
+                    ((GameObject)Resources.Load(prefab, typeof(GameObject))).AddComponent<MeshRenderer>();
+            });
+            Assert.Equal("tut_first_hunt", GrSingleton<GrTutorialManager>.instance.CurrentTutorial.TutorialData.TutorialName);
+            Assert.Equal(Globals.EGameMode.Tutorial, Globals.sGameMode);
+        }
+        finally
+        {
+            boot(Game.freshDataPath());
+        }
+    }
+
     // Job 27: the texts shown are looked up in the language `loc` sets ("keys" shows the keys); an unknown
     // language is refused and a missing key is marked.
     [Fact]
@@ -310,15 +335,30 @@ public class ProgressionTests
         Assert.Contains("NOT FOUND", GrUtils.getLocalizedString("core:no_such_key"));
     }
 
+    // The top bar (the store's prefab, scene content: its figures' texts and bars) counts up to the new figures.
     [Fact]
-    public void ConsoleCurrencyCommandsSetAndAddCashAndGold()
+    public void ConsoleCurrencyCommandsSetAndAddCashAndGoldThatTheTopBarShows()
     {
-        game.type("setcash 1234");
-        game.type("addcash 66");
-        game.type("setgold 40");
-        game.type("addgold 2");
-        Assert.Equal(1300u, Game.profile.softCurrency);
-        Assert.Equal(42u, Game.profile.hardCurrency);
+        GameObject root = new GameObject("TopBar");
+        Store_TopBarGUI bar = root.AddComponent<Store_TopBarGUI>();
+        bar.coinField = bar.buckField = bar.energyField = bar.lvlField = bar.expField = root.AddComponent<SpriteText>();
+        bar.energyBar = bar.expBar = root.AddComponent<UIProgressBar>();
+        Assert.Same(bar, GrSingleton<GrGui>.instance.topBar);
+        try
+        {
+            game.type("setcash 1234");
+            game.type("addcash 66");
+            game.type("setgold 40");
+            game.type("addgold 2");
+            Assert.Equal(1300u, Game.profile.softCurrency);
+            Assert.Equal(42u, Game.profile.hardCurrency);
+            Assert.Equal(1300, bar.playerCoins);
+            Assert.Equal(42, bar.playerBucks);
+        }
+        finally
+        {
+            GrSingleton<GrGui>.instance.destroyTopBar();
+        }
     }
 
     [Fact]

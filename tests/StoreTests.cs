@@ -1,4 +1,5 @@
 // Store, packs, bank, ads and offers, in-hunt inventory, vision batteries, pickups; the inventory and IAP console groups.
+using System.Linq;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -34,6 +35,14 @@ public class StoreTests
     }
 
     string buy(string id) { return game.fire(GrGuiController.eCallback.BuyItem, id); }
+
+    // The purchase manager's popup answered as its GUI answers (PopupBase_GUI -> guiCallback); returns the log meanwhile.
+    string answer(PopupResponse response)
+    {
+        int mark = game.Log.Count;
+        typeof(PopupBase).GetMethod("guiCallback", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(pm.popup, new object[] { response });
+        return string.Join("\n", game.Log.Skip(mark));
+    }
 
     [Fact]
     public void StoreBuysWithCashAndGoldUpgradesEquipsAndSaves()
@@ -76,12 +85,13 @@ public class StoreTests
         buy("ITEM_CONSUMABLE_STEADYAIM");
         Assert.Equal(aims, inv.getItem("ITEM_CONSUMABLE_STEADYAIM")?.quantity ?? 0);
         Assert.Equal(50u, p.softCurrency);
-        Assert.NotNull(pm.popup); // the not-enough-cash popup, whose button leads to the bank
-        pm.dismissPopup();
+        // the not-enough-cash popup: "Cancel" stays, "Store" (its Yes) is the way to the bank
+        Assert.Contains("Event NotEnoughSoftCurrency = [ITEM_CONSUMABLE_STEADYAIM, 50, 0]", answer(PopupResponse.No));
+        Assert.Null(pm.popup);
         buy("ITEM_CONSUMABLE_KNIFE_MELEE_INFINITE");
         Assert.Null(inv.getItem("ITEM_CONSUMABLE_KNIFE_MELEE_INFINITE"));
         Assert.Equal(1u, p.hardCurrency);
-        pm.dismissPopup();
+        Assert.Contains("Event NotEnoughHardCurrency = [ITEM_CONSUMABLE_KNIFE_MELEE_INFINITE, 1, 1]", answer(PopupResponse.Yes));
         game.fire(GrGuiController.eCallback.BuyBank, "BANK_COINS_1000");
         Assert.Equal(50u, p.softCurrency);
         Assert.Equal(1u, p.hardCurrency);
@@ -103,6 +113,8 @@ public class StoreTests
             Assert.Null(inv.getItem("ITEM_WEAPON_BOW_MADMAN"));
             Assert.Equal(gold, p.hardCurrency);
             Assert.NotNull(pm.popup);
+            answer(PopupResponse.Ok); // let go once answered: the back key and the hunt's gear wait on it
+            Assert.Null(pm.popup);
         }
         finally
         {

@@ -24,6 +24,11 @@ public class GrGui : GrSingleton<GrGui>
                 removePopup(mPopups[i]);
             }
         }
+        // the active top bar counts up to the profile's figures
+        if (mTopBar != null && mTopBar.active)
+        {
+            mTopBar.updateData();
+        }
     }
 
     // Gui space is the screen in pixels with its origin at the top left.

@@ -655,7 +655,7 @@ public class PurchaseManager
 
     private void fundsCallback(PopupResponse response, string identifier, string fullItemId)
     {
-        bool purchased = response.response != PopupResponse.eResponse.Yes;
+        bool purchased = response.response == PopupResponse.eResponse.Yes;
         if (purchased)
         {
             FrontEndView view = getFrontEndView();
@@ -727,10 +727,11 @@ public class PurchaseManager
                 GrUtils.getLocalizedString("core:confirm_itemlevel_body"),
                 GrUtils.getLocalizedString("core:generic_okay"),
                 null);
+            popup.setCallback(insufficientLevelCallback);
         }
     }
 
-    private void insufficientLevelCallback(PopupResponse response, string identifier)
+    private void insufficientLevelCallback(PopupResponse response, string identifier, string extraInfo)
     {
         PopupBase.destroyAndNull(ref mPopup);
     }
