@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         static readonly List<Camera> sCameras = new List<Camera>();
-        float mAspect = -1f;
         public Camera() { sCameras.Add(this); }
 
         static IEnumerable<Camera> Live()
@@ -23,24 +22,20 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public bool orthographic { get; set; }
+        public bool orthographic { internal get; set; }
         public float orthographicSize { get; set; } = 5f;
         public int cullingMask { get; set; } = -1;
         // Normalized viewport rectangle on the screen.
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-        public float aspect
-        {
-            get { if (mAspect > 0f) return mAspect; Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
-            set => mAspect = value;
-        }
+        Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
+        public float aspect { get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; } }
 
         Vector3 Pos => transform != null ? transform.position : Vector3.zero;
         Quaternion Rot => transform != null ? transform.rotation : Quaternion.identity;
         // Half the view's height and width at distance z along the view direction.
         Vector2 HalfSize(float z)
         {
-            float h = orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float h = orthographic ? orthographicSize : z * (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector2(h * aspect, h);
         }
 
@@ -56,7 +51,7 @@ namespace UnityEngine
             return Pos + Rot * new Vector3((v.x * 2f - 1f) * s.x, (v.y * 2f - 1f) * s.y, v.z);
         }
         public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 p)
+        Vector3 ScreenToViewportPoint(Vector3 p)
         {
             Rect r = pixelRect;
             return new Vector3(r.width != 0f ? (p.x - r.x) / r.width : 0f, r.height != 0f ? (p.y - r.y) / r.height : 0f, p.z);
@@ -78,7 +73,7 @@ namespace UnityEngine
             }
             else
             {
-                float hv = fieldOfView * 0.5f * Mathf.Deg2Rad, hh = Mathf.Atan(Mathf.Tan(hv) * aspect);
+                float hv = fieldOfView * 0.5f * Mathf.Deg2Rad, hh = (float)System.Math.Atan(System.Math.Tan(hv) * aspect);
                 planes[0] = new Plane(r * Mathf.Cos(hh) + f * Mathf.Sin(hh), p); planes[1] = new Plane(-r * Mathf.Cos(hh) + f * Mathf.Sin(hh), p);
                 planes[2] = new Plane(u * Mathf.Cos(hv) + f * Mathf.Sin(hv), p); planes[3] = new Plane(-u * Mathf.Cos(hv) + f * Mathf.Sin(hv), p);
             }

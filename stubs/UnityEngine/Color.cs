@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Color and Color32.
+// Stand-in for the Unity engine (UnityEngine): Color.
 using System.Globalization;
 
 namespace UnityEngine
@@ -7,12 +7,6 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
-        public float this[int i]
-        {
-            get { switch (i) { case 0: return r; case 1: return g; case 2: return b; case 3: return a; default: throw new System.IndexOutOfRangeException(); } }
-            set { switch (i) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new System.IndexOutOfRangeException(); } }
-        }
         public static Color white => new Color(1, 1, 1, 1);
         public static Color black => new Color(0, 0, 0, 1);
         public static Color clear => new Color(0, 0, 0, 0);
@@ -24,29 +18,9 @@ namespace UnityEngine
         public static Color magenta => new Color(1, 0, 1, 1);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
         public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
-        public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-        public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
-        public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
         public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
-        public static Color operator *(float d, Color x) => x * d;
-        public static Color operator /(Color x, float d) => new Color(x.r / d, x.g / d, x.b / d, x.a / d);
-        public static bool operator ==(Color x, Color y) => (Vector4)x == (Vector4)y;
-        public static bool operator !=(Color x, Color y) => !(x == y);
         public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-        public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
-        public override bool Equals(object o) => o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
-        public override int GetHashCode() => ((Vector4)this).GetHashCode();
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-    }
-
-    public struct Color32
-    {
-        public byte r, g, b, a;
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        static byte B(float f) => (byte)Mathf.Round(Mathf.Clamp01(f) * 255f);
-        public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        public static Color32 Lerp(Color32 x, Color32 y, float t) => (Color32)Color.Lerp(x, y, t);
-        public override string ToString() => string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+        // The game puts a colour's text before a label's (EZGUI reads it as the colour of what follows).
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }
 }

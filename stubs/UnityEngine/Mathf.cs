@@ -1,39 +1,29 @@
 // Stand-in for the Unity engine (UnityEngine): Mathf, Random and Space.
 namespace UnityEngine
 {
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public static class Mathf
     {
         public const float PI = (float)System.Math.PI;
-        public const float Deg2Rad = PI / 180f;
+        internal const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Epsilon = float.Epsilon;
+        internal const float Epsilon = float.Epsilon;
 
         public static float Sin(float f) => (float)System.Math.Sin(f);
         public static float Cos(float f) => (float)System.Math.Cos(f);
-        public static float Tan(float f) => (float)System.Math.Tan(f);
-        public static float Acos(float f) => (float)System.Math.Acos(f);
-        public static float Atan(float f) => (float)System.Math.Atan(f);
+        internal static float Acos(float f) => (float)System.Math.Acos(f);
         public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
-        public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
+        internal static float Sqrt(float f) => (float)System.Math.Sqrt(f);
         public static float Abs(float f) => System.Math.Abs(f);
         public static int Abs(int i) => System.Math.Abs(i);
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
-        public static float Min(params float[] v) { if (v.Length == 0) return 0; float m = v[0]; foreach (float x in v) if (x < m) m = x; return m; }
-        public static int Min(params int[] v) { if (v.Length == 0) return 0; int m = v[0]; foreach (int x in v) if (x < m) m = x; return m; }
-        public static float Max(params float[] v) { if (v.Length == 0) return 0; float m = v[0]; foreach (float x in v) if (x > m) m = x; return m; }
-        public static int Max(params int[] v) { if (v.Length == 0) return 0; int m = v[0]; foreach (int x in v) if (x > m) m = x; return m; }
-        public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
         public static float Exp(float p) => (float)System.Math.Exp(p);
-        public static float Log(float f) => (float)System.Math.Log(f);
-        public static float Log(float f, float p) => (float)System.Math.Log(f, p);
         public static float Ceil(float f) => (float)System.Math.Ceiling(f);
-        public static float Floor(float f) => (float)System.Math.Floor(f);
-        public static float Round(float f) => (float)System.Math.Round(f);
+        internal static float Floor(float f) => (float)System.Math.Floor(f);
         public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
         public static int RoundToInt(float f) => (int)System.Math.Round(f);
@@ -42,29 +32,16 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float MoveTowards(float cur, float target, float maxDelta) => Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
     }
 
     public static class Random
     {
         static System.Random sRandom = new System.Random();
-        static int sSeed;
-        public static int seed { get => sSeed; set { sSeed = value; sRandom = new System.Random(value); } }
         // In [0, 1], both ends included.
         public static float value => (float)(sRandom.Next(0x1000001) / (double)0x1000000);
         public static float Range(float min, float max) => min + (max - min) * value;
         // max excluded; min returned when the range is empty.
         public static int Range(int min, int max) => max > min ? min + sRandom.Next(max - min) : max < min ? min - sRandom.Next(min - max) : min;
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z);
-            }
-        }
     }
 }

@@ -1,15 +1,14 @@
 // Stand-in for the Unity engine (UnityEngine): Matrix4x4 (column vectors, TRS = T * R * S).
-using System.Globalization;
 
 namespace UnityEngine
 {
     public struct Matrix4x4
     {
         // m<row><column>
-        public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
+        float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
         // Column-major index: row + column * 4.
-        public float this[int i]
+        float this[int i]
         {
             get
             {
@@ -34,17 +33,16 @@ namespace UnityEngine
                 }
             }
         }
-        public float this[int row, int column] { get => this[row + column * 4]; set => this[row + column * 4] = value; }
+        float this[int row, int column] { get => this[row + column * 4]; set => this[row + column * 4] = value; }
 
-        public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
 
         public Vector4 GetColumn(int c) => new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]);
         public void SetColumn(int c, Vector4 v) { this[0, c] = v.x; this[1, c] = v.y; this[2, c] = v.z; this[3, c] = v.w; }
 
         public static Matrix4x4 Scale(Vector3 s) => new Matrix4x4 { m00 = s.x, m11 = s.y, m22 = s.z, m33 = 1 };
-        public static Matrix4x4 Translate(Vector3 t) { Matrix4x4 m = identity; m.m03 = t.x; m.m13 = t.y; m.m23 = t.z; return m; }
-        public static Matrix4x4 Rotate(Quaternion q)
+        static Matrix4x4 Translate(Vector3 t) { Matrix4x4 m = identity; m.m03 = t.x; m.m13 = t.y; m.m23 = t.z; return m; }
+        static Matrix4x4 Rotate(Quaternion q)
         {
             float x = q.x, y = q.y, z = q.z, w = q.w;
             Matrix4x4 m = identity;
@@ -53,13 +51,9 @@ namespace UnityEngine
             m.m20 = 2f * (x * z - w * y); m.m21 = 2f * (y * z + w * x); m.m22 = 1f - 2f * (x * x + y * y);
             return m;
         }
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => Translate(pos) * Rotate(q) * Scale(s);
+        internal static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => Translate(pos) * Rotate(q) * Scale(s);
         public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
-        public Matrix4x4 transpose
-        {
-            get { Matrix4x4 t = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) t[r, c] = this[c, r]; return t; }
-        }
         // Gauss-Jordan with partial pivoting; zero when singular.
         public Matrix4x4 inverse
         {
@@ -71,7 +65,7 @@ namespace UnityEngine
                 {
                     int p = c;
                     for (int r = c + 1; r < 4; r++) if (System.Math.Abs(a[r, c]) > System.Math.Abs(a[p, c])) p = r;
-                    if (System.Math.Abs(a[p, c]) < 1e-12) return zero;
+                    if (System.Math.Abs(a[p, c]) < 1e-12) return new Matrix4x4();
                     for (int k = 0; k < 8; k++) { double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t; }
                     double d = a[c, c];
                     for (int k = 0; k < 8; k++) a[c, k] /= d;
@@ -87,14 +81,13 @@ namespace UnityEngine
                 return m;
             }
         }
-        public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
 
         public Vector3 MultiplyPoint(Vector3 p)
         {
             Vector4 v = this * new Vector4(p.x, p.y, p.z, 1f);
             return v.w != 0f ? new Vector3(v.x / v.w, v.y / v.w, v.z / v.w) : new Vector3(v.x, v.y, v.z);
         }
-        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
+        internal Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
@@ -108,15 +101,5 @@ namespace UnityEngine
         public static Vector4 operator *(Matrix4x4 a, Vector4 v) => new Vector4(
             a.m00 * v.x + a.m01 * v.y + a.m02 * v.z + a.m03 * v.w, a.m10 * v.x + a.m11 * v.y + a.m12 * v.z + a.m13 * v.w,
             a.m20 * v.x + a.m21 * v.y + a.m22 * v.z + a.m23 * v.w, a.m30 * v.x + a.m31 * v.y + a.m32 * v.z + a.m33 * v.w);
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false; return true; }
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !(a == b);
-        public override bool Equals(object o) => o is Matrix4x4 m && m == this;
-        public override int GetHashCode() => GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
-        public override string ToString()
-        {
-            var sb = new System.Text.StringBuilder();
-            for (int r = 0; r < 4; r++) sb.AppendFormat(CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n", this[r, 0], this[r, 1], this[r, 2], this[r, 3]);
-            return sb.ToString();
-        }
     }
 }

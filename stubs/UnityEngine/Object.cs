@@ -12,12 +12,13 @@ namespace UnityEngine
         internal bool mDestroyed;
 
         public virtual string name { get { return mName; } set { mName = value; } }
-        public HideFlags hideFlags { get; set; }
+        public HideFlags hideFlags { set { } }
         public int GetInstanceID() { return mId; }
         internal void NewId() { mId = ++sNextId; }
         public override int GetHashCode() { return mId; }
         public override bool Equals(object o) { return o is Object other ? this == other : (o == null && mDestroyed); }
-        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+        // The game logs objects by their name.
+        public override string ToString() { return name; }
 
         static bool IsNull(Object o) { return (object)o == null || o.mDestroyed; }
         public static bool operator ==(Object a, Object b)
@@ -30,10 +31,9 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { if (!IsNull(obj)) StandIn.ScheduleDestroy(obj, t); }
+        internal static void Destroy(Object obj, float t) { if (!IsNull(obj)) StandIn.ScheduleDestroy(obj, t); }
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
         public static void DestroyImmediate(Object obj) { StandIn.DestroyNow(obj, true); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { StandIn.DestroyNow(obj, true); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -53,9 +53,9 @@ namespace UnityEngine
             Array.Copy(found, typed, found.Length);
             return typed;
         }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
+        internal static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        internal static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
     }
 
-    public enum HideFlags { None = 0, HideAndDontSave = 1 }
+    public enum HideFlags { HideAndDontSave = 1 }
 }

@@ -1,19 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): Quaternion (rotations; Euler angles in degrees, applied Z, X, then Y).
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Quaternion
     {
         public float x, y, z, w;
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public float this[int i]
-        {
-            get { switch (i) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; default: throw new System.IndexOutOfRangeException(); } }
-            set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new System.IndexOutOfRangeException(); } }
-        }
+        Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
-        public void Set(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
@@ -24,7 +16,7 @@ namespace UnityEngine
         }
         public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
-        public Vector3 eulerAngles
+        internal Vector3 eulerAngles
         {
             get
             {
@@ -36,12 +28,11 @@ namespace UnityEngine
                 else { ey = System.Math.Atan2(-m20, m00); ez = 0; }
                 return new Vector3(Wrap((float)(ex * Mathf.Rad2Deg)), Wrap((float)(ey * Mathf.Rad2Deg)), Wrap((float)(ez * Mathf.Rad2Deg)));
             }
-            set { this = Euler(value); }
         }
         static float Wrap(float a) { a = Mathf.Repeat(a, 360f); return a >= 360f ? 0f : a; }
 
         // The rotation whose forward (z) is along forward and whose up leans to upwards.
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 f = forward.normalized;
             if (f.sqrMagnitude == 0f) return identity;
@@ -54,7 +45,7 @@ namespace UnityEngine
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         // From a rotation matrix given row by row.
-        internal static Quaternion FromMatrix(float m00, float m01, float m02, float m10, float m11, float m12, float m20, float m21, float m22)
+        static Quaternion FromMatrix(float m00, float m01, float m02, float m10, float m11, float m12, float m20, float m21, float m22)
         {
             float t = m00 + m11 + m22, s;
             Quaternion q;
@@ -65,7 +56,7 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
             Vector3 a = from.normalized, b = to.normalized;
             if (a.sqrMagnitude == 0f || b.sqrMagnitude == 0f) return identity;
@@ -80,16 +71,13 @@ namespace UnityEngine
             return AngleAxis(Mathf.Atan2(axis.magnitude, d) * Mathf.Rad2Deg, axis);
         }
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        public static Quaternion Normalize(Quaternion q)
+        static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+        static Quaternion Normalize(Quaternion q)
         {
             float m = Mathf.Sqrt(Dot(q, q));
             return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
-        public Quaternion normalized => Normalize(this);
-        public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n == 0f ? q : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
-        public static float Angle(Quaternion a, Quaternion b) { float d = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f); return d > 1f - 1e-6f ? 0f : Mathf.Acos(d) * 2f * Mathf.Rad2Deg; }
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+        internal static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n == 0f ? q : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
         static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
@@ -118,10 +106,5 @@ namespace UnityEngine
             Vector3 t = 2f * Vector3.Cross(u, v);
             return v + q.w * t + Vector3.Cross(u, t);
         }
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - 1e-6f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-        public override bool Equals(object o) => o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
     }
 }

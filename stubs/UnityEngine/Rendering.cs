@@ -124,7 +124,7 @@ namespace UnityEngine
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         T Get<T>(string key, T dflt) => mProps.TryGetValue(key, out object v) && v is T t ? t : dflt;
         public void SetColor(string name, Color c) => Props[name] = c;
-        public Color GetColor(string name) => mProps.TryGetValue(name, out object v) ? (v is Color c ? c : v is Vector4 w ? (Color)w : Color.white) : Color.white;
+        public Color GetColor(string name) => mProps.TryGetValue(name, out object v) ? (v is Color c ? c : v is Vector4 w ? new Color(w.x, w.y, w.z, w.w) : Color.white) : Color.white;
         public void SetVector(string name, Vector4 v) => Props[name] = v;
         public Vector4 GetVector(string name) => mProps.TryGetValue(name, out object v) ? (v is Vector4 w ? w : v is Color c ? (Vector4)c : Vector4.zero) : Vector4.zero;
         public void SetFloat(string name, float f) => Props[name] = f;

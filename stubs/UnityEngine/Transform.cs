@@ -32,7 +32,7 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-        public Transform root { get { Transform t = this; while (t.mParent != null) t = t.mParent; return t; } }
+        internal Transform root { get { Transform t = this; while (t.mParent != null) t = t.mParent; return t; } }
         public int childCount { get { return mChildren.Count; } }
         public Transform GetChild(int index) { return mChildren[index]; }
         public IEnumerator GetEnumerator() { return mChildren.ToList().GetEnumerator(); }
@@ -59,9 +59,9 @@ namespace UnityEngine
             set { localRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
         }
         internal Vector3 lossyScale { get { return mParent == null ? localScale : Vector3.Scale(mParent.lossyScale, localScale); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 
@@ -73,64 +73,27 @@ namespace UnityEngine
                 return mParent == null ? m : mParent.localToWorldMatrix * m;
             }
         }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
-        public Vector3 TransformPoint(Vector3 p)
+        Vector3 TransformPoint(Vector3 p)
         {
             Vector3 v = localPosition + localRotation * Vector3.Scale(localScale, p);
             return mParent == null ? v : mParent.TransformPoint(v);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = Quaternion.Inverse(localRotation) * ((mParent == null ? p : mParent.InverseTransformPoint(p)) - localPosition);
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
-        }
+        public void Translate(Vector3 translation) { position += rotation * translation; }
 
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-        public void Rotate(Vector3 eulerAngles, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulerAngles);
-            if (relativeTo == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
+        public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
+        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z)); }
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
-        }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, worldUp);
         }
     }
 }
