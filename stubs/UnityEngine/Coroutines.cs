@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
         internal MonoBehaviour mOwner;
-        internal string mMethod;
         internal object mWait;
         internal float mWaitUntil;
         internal int mFrame;
@@ -23,8 +22,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { mSeconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool mDone;
@@ -33,12 +30,11 @@ namespace UnityEngine
     }
 
     // No network here: every request is over at once with an error.
-    public class WWW : System.IDisposable
+    public class WWW
     {
         public WWW(string url) { Debug.Log("WWW: no network for " + url); }
         public bool isDone { get { return true; } }
         public string error { get { return "no network"; } }
         public string text { get { return ""; } }
-        public void Dispose() { }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         }
         // Pausing the editor has no meaning here: the request is only logged.
         public static void Break() { StandIn.Emit("Debug.Break", LogType.Log); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
         static string Str(object message) { return message == null ? "Null" : message.ToString(); }

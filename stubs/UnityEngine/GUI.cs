@@ -8,7 +8,6 @@ namespace UnityEngine
         public static void Label(Rect position, string text) { }
         public static void Box(Rect position, string text) { }
         public static bool Button(Rect position, string text) => false;
-        public static string TextField(Rect position, string text) => text;
         public static string TextField(Rect position, string text, int maxLength) => text;
         public static void DrawTexture(Rect position, Texture image) { }
     }

@@ -16,10 +16,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool prefab)
         {
             this.name = name;
@@ -34,19 +30,17 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get { return mTag; } set { mTag = value ?? "Untagged"; } }
         public int layer { get; set; }
-        public bool CompareTag(string tag) { return mTag == tag; }
+        internal bool CompareTag(string tag) { return mTag == tag; }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
         // Unity 3 activity: each object has its own flag; SetActiveRecursively sets a whole branch.
         public bool active { get { return mActive; } set { SetActive(value); } }
-        public bool activeInHierarchy { get { return mActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-        public void SetActive(bool value)
+        internal bool activeInHierarchy { get { return mActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+        void SetActive(bool value)
         {
             if (mActive == value || mDestroyed) return;
             mActive = value;
@@ -69,7 +63,7 @@ namespace UnityEngine
             foreach (Transform child in transform.mChildren.ToArray()) child.gameObject.SetActiveRecursively(state);
         }
 
-        public Component AddComponent(Type componentType)
+        internal Component AddComponent(Type componentType)
         {
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 if (r.mType != null && GetComponent(r.mType) == null) AddComponent(r.mType);
@@ -80,12 +74,11 @@ namespace UnityEngine
             return c;
         }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(string className) { return AddComponent(StandIn.FindType(className)); }
 
-        public Component GetComponent(Type type) { return mComponents.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.mDestroyed); }
+        internal Component GetComponent(Type type) { return mComponents.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.mDestroyed); }
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
         public Component GetComponent(string type) { return mComponents.FirstOrDefault(c => c.GetType().Name == type && !c.mDestroyed); }
-        public Component[] GetComponents(Type type) { return mComponents.Where(c => type.IsInstanceOfType(c) && !c.mDestroyed).ToArray(); }
+        Component[] GetComponents(Type type) { return mComponents.Where(c => type.IsInstanceOfType(c) && !c.mDestroyed).ToArray(); }
 
         IEnumerable<GameObject> Branch(bool includeInactive)
         {
@@ -95,9 +88,9 @@ namespace UnityEngine
                 foreach (GameObject g in child.gameObject.Branch(includeInactive)) yield return g;
         }
         public T GetComponentInChildren<T>() where T : Component { return (T)Branch(false).Select(g => g.GetComponent(typeof(T))).FirstOrDefault(c => c != null); }
-        public Component[] GetComponentsInChildren(Type type) { return Branch(false).SelectMany(g => g.GetComponents(type)).ToArray(); }
+        internal Component[] GetComponentsInChildren(Type type) { return Branch(false).SelectMany(g => g.GetComponents(type)).ToArray(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return Branch(includeInactive).SelectMany(g => g.GetComponents(typeof(T))).Cast<T>().ToArray(); }
+        internal T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return Branch(includeInactive).SelectMany(g => g.GetComponents(typeof(T))).Cast<T>().ToArray(); }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): PlayerPrefs, kept in playerprefs.txt under StandIn.DataPath.
+// Stand-in for the Unity engine (UnityEngine): PlayerPrefs (whole numbers, the only ones the game keeps), kept in playerprefs.txt under StandIn.DataPath.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -8,24 +8,21 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> sPrefs;
+        static Dictionary<string, int> sPrefs;
 
         static string FilePath { get { return Path.Combine(StandIn.DataPath, "playerprefs.txt"); } }
-        static Dictionary<string, object> Prefs
+        static Dictionary<string, int> Prefs
         {
             get
             {
                 if (sPrefs != null) return sPrefs;
-                sPrefs = new Dictionary<string, object>();
+                sPrefs = new Dictionary<string, int>();
                 if (File.Exists(FilePath))
                     foreach (string line in File.ReadAllLines(FilePath))
                     {
                         string[] p = line.Split('\t');
-                        if (p.Length < 3) continue;
-                        string key = Unescape(p[1]), value = Unescape(p[2]);
-                        if (p[0] == "i") sPrefs[key] = int.Parse(value, CultureInfo.InvariantCulture);
-                        else if (p[0] == "f") sPrefs[key] = float.Parse(value, CultureInfo.InvariantCulture);
-                        else sPrefs[key] = value;
+                        if (p.Length < 3 || p[0] != "i") continue;
+                        sPrefs[Unescape(p[1])] = int.Parse(Unescape(p[2]), CultureInfo.InvariantCulture);
                     }
                 return sPrefs;
             }
@@ -44,19 +41,13 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { return Prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
+        internal static int GetInt(string key, int defaultValue) { return Prefs.TryGetValue(key, out int i) ? i : defaultValue; }
         public static void SetInt(string key, int value) { Prefs[key] = value; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return Prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-        public static void SetFloat(string key, float value) { Prefs[key] = value; }
-        public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { return Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-        public static void Save()
+        internal static void Save()
         {
             if (sPrefs == null) return;
             File.WriteAllLines(FilePath, sPrefs.Select(p =>
-                (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Escape(p.Key) + "\t" +
-                Escape(System.Convert.ToString(p.Value, CultureInfo.InvariantCulture))));
+                "i\t" + Escape(p.Key) + "\t" + p.Value.ToString(CultureInfo.InvariantCulture)));
         }
         internal static void Reset() { sPrefs = null; }
     }

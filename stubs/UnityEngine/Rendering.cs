@@ -9,9 +9,8 @@ namespace UnityEngine
         bool mInstanced;
         public bool enabled { get; set; } = true;
         public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
-        public int lightmapIndex { get; set; } = -1;
+        public int lightmapIndex { get; } = -1;
         public Material[] sharedMaterials { get => (Material[])mMaterials.Clone(); set { mMaterials = value != null ? (Material[])value.Clone() : new Material[0]; mInstanced = false; } }
-        public Material sharedMaterial { get => mMaterials.Length > 0 ? mMaterials[0] : null; set { if (mMaterials.Length == 0) mMaterials = new Material[1]; mMaterials[0] = value; mInstanced = false; } }
         // Reading material(s) gives this renderer its own copies, as the engine does.
         public Material[] materials
         {
@@ -20,12 +19,11 @@ namespace UnityEngine
                 if (!mInstanced) { for (int i = 0; i < mMaterials.Length; i++) if (mMaterials[i] != null) mMaterials[i] = new Material(mMaterials[i]); mInstanced = true; }
                 return (Material[])mMaterials.Clone();
             }
-            set { sharedMaterials = value; mInstanced = true; }
         }
         public Material material
         {
             get { if (mMaterials.Length == 0) return null; Material[] m = materials; return m[0]; }
-            set { sharedMaterial = value; mInstanced = true; }
+            set { if (mMaterials.Length == 0) mMaterials = new Material[1]; mMaterials[0] = value; mInstanced = true; }
         }
         // World bounds of the mesh (MeshFilter's, or the skinned mesh's), or a point at the position.
         public virtual Bounds bounds
@@ -46,7 +44,7 @@ namespace UnityEngine
     {
         public Transform[] bones { get; set; } = new Transform[0];
         public Mesh sharedMesh { get; set; }
-        public bool updateWhenOffscreen { get; set; }
+        public bool updateWhenOffscreen { set { } }
         public override Bounds bounds => sharedMesh == null ? base.bounds : Mesh.Transformed(sharedMesh.bounds, transform);
     }
 
@@ -54,23 +52,22 @@ namespace UnityEngine
     {
         Mesh mMesh;
         bool mInstanced;
-        public Mesh sharedMesh { get => mMesh; set { mMesh = value; mInstanced = false; } }
+        public Mesh sharedMesh { internal get => mMesh; set { mMesh = value; mInstanced = false; } }
         public Mesh mesh
         {
             get { if (!mInstanced && mMesh != null) { mMesh = mMesh.Copy(); mInstanced = true; } return mMesh; }
-            set { mMesh = value; mInstanced = true; }
         }
     }
 
     public class Mesh : Object
     {
         Vector3[] mVertices = new Vector3[0];
-        public Vector3[] vertices { get => (Vector3[])mVertices.Clone(); set => mVertices = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        public Vector3[] normals { get; set; } = new Vector3[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
-        public int[] triangles { get; set; } = new int[0];
-        public Bounds bounds { get; set; }
+        public Vector3[] vertices { set => mVertices = (Vector3[])(value ?? new Vector3[0]).Clone(); }
+        public Vector3[] normals { set { } }
+        public Vector2[] uv { set { } }
+        public Vector2[] uv2 { set { } }
+        public int[] triangles { set { } }
+        public Bounds bounds { get; private set; }
         public void RecalculateBounds()
         {
             if (mVertices.Length == 0) { bounds = new Bounds(); return; }
@@ -110,8 +107,7 @@ namespace UnityEngine
         // The properties to write: a copy made by Instantiate gets its own on its first write.
         Dictionary<string, object> Props { get { if (mOwner != GetInstanceID()) { mProps = new Dictionary<string, object>(mProps); mOwner = GetInstanceID(); } return mProps; } }
         Shader mShader;
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { name = source.name; mShader = source.mShader; mProps = new Dictionary<string, object>(source.mProps); }
+        internal Material(Material source) { name = source.name; mShader = source.mShader; mProps = new Dictionary<string, object>(source.mProps); }
         // From shader source text: the shader takes the name it declares.
         public Material(string contents)
         {
@@ -123,14 +119,14 @@ namespace UnityEngine
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         T Get<T>(string key, T dflt) => mProps.TryGetValue(key, out object v) && v is T t ? t : dflt;
-        public void SetColor(string name, Color c) => Props[name] = c;
-        public Color GetColor(string name) => mProps.TryGetValue(name, out object v) ? (v is Color c ? c : v is Vector4 w ? new Color(w.x, w.y, w.z, w.w) : Color.white) : Color.white;
+        void SetColor(string name, Color c) => Props[name] = c;
+        Color GetColor(string name) => mProps.TryGetValue(name, out object v) ? (v is Color c ? c : v is Vector4 w ? new Color(w.x, w.y, w.z, w.w) : Color.white) : Color.white;
         public void SetVector(string name, Vector4 v) => Props[name] = v;
         public Vector4 GetVector(string name) => mProps.TryGetValue(name, out object v) ? (v is Vector4 w ? w : v is Color c ? (Vector4)c : Vector4.zero) : Vector4.zero;
         public void SetFloat(string name, float f) => Props[name] = f;
         public float GetFloat(string name) => Get(name, 0f);
         public void SetTexture(string name, Texture t) => Props[name] = t;
-        public Texture GetTexture(string name) => Get<Texture>(name, null);
+        Texture GetTexture(string name) => Get<Texture>(name, null);
         public void SetTextureOffset(string name, Vector2 v) => Props[name + "#offset"] = v;
         public bool SetPass(int pass) => true;
     }
@@ -138,8 +134,8 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public virtual int width { get; }
+        public virtual int height { get; }
     }
 
     public class Texture2D : Texture
@@ -147,36 +143,34 @@ namespace UnityEngine
         Color[] mPixels;
         int mW, mH;
         public Texture2D(int width, int height) { Resize(width, height); }
-        public override int width { get => mW; set { } }
-        public override int height { get => mH; set { } }
-        public bool Resize(int width, int height) { mW = width; mH = height; mPixels = new Color[System.Math.Max(0, width * height)]; return true; }
+        public override int width => mW;
+        public override int height => mH;
+        void Resize(int width, int height) { mW = width; mH = height; mPixels = new Color[System.Math.Max(0, width * height)]; }
         // Coordinates wrap around, as with a repeating texture.
         int Index(int x, int y) => (y % mH + mH) % mH * mW + (x % mW + mW) % mW;
         public void SetPixel(int x, int y, Color c) { if (mW > 0 && mH > 0) mPixels[Index(x, y)] = c; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
     }
 
 
-    public enum LightType { Spot, Directional, Point }
+    public enum LightType { Point }
 
     public class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
+        public LightType type { set { } }
+        public Color color { set { } }
+        public float intensity { set { } }
     }
 
     public class LightmapData
     {
-        public Texture2D lightmapFar { get; set; }
-        public Texture2D lightmapNear { get; set; }
+        public Texture2D lightmapFar { get; }
+        public Texture2D lightmapNear { get; }
     }
 
     public static class LightmapSettings
     {
-        public static LightmapData[] lightmaps { get; set; } = new LightmapData[0];
+        public static LightmapData[] lightmaps { get; } = new LightmapData[0];
     }
 
     public static class RenderSettings
@@ -184,20 +178,13 @@ namespace UnityEngine
         public static bool fog { get; set; }
     }
 
-    public class Projector : Behaviour
-    {
-        public Material material { get; set; }
-        public float nearClipPlane { get; set; } = 0.1f;
-        public float farClipPlane { get; set; } = 100f;
-        public float fieldOfView { get; set; } = 60f;
-    }
+    public class Projector : Behaviour { }
 
     public class Flare : Object { }
 
     public class LensFlare : Behaviour
     {
         public Flare flare { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     // Unity's image effect (Standard Assets): only its switch matters here.
@@ -210,7 +197,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static QualityLevel currentLevel { get; set; } = QualityLevel.Good;
-        public static string[] names => System.Enum.GetNames(typeof(QualityLevel));
         public static void IncreaseLevel() { if (currentLevel < QualityLevel.Fantastic) currentLevel++; }
         public static void DecreaseLevel() { if (currentLevel > QualityLevel.Fastest) currentLevel--; }
         public static int masterTextureLimit { get; set; }
@@ -229,7 +215,7 @@ namespace UnityEngine
     // Editor gizmos: accepted and dropped.
     public static class Gizmos
     {
-        public static Color color { get; set; } = Color.white;
+        public static Color color { set { } }
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawIcon(Vector3 center, string name) { }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Screen (a fixed landscape size the host may set), SystemInfo and device enums.
+// Stand-in for the Unity engine (UnityEngine): Screen (a fixed landscape size, 960 x 640), SleepTimeout, SystemInfo (this machine's facts) and ScreenOrientation.
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -6,13 +6,12 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
+    public enum ScreenOrientation { LandscapeLeft }
 
     public struct Resolution
     {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
+        public int width { get; internal set; }
+        public int height { get; internal set; }
     }
 
     public sealed class SleepTimeout
@@ -22,12 +21,12 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static int sWidth = 960, sHeight = 640;
+        const int sWidth = 960, sHeight = 640;
         public static int width { get { return sWidth; } }
         public static int height { get { return sHeight; } }
-        public static Resolution currentResolution { get { return new Resolution { width = sWidth, height = sHeight, refreshRate = 60 }; } }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; }
+        public static Resolution currentResolution { get { return new Resolution { width = sWidth, height = sHeight }; } }
+        public static ScreenOrientation orientation { get { return ScreenOrientation.LandscapeLeft; } }
+        public static int sleepTimeout { set { } }
     }
 
     public static class SystemInfo

@@ -11,22 +11,19 @@ namespace UnityEngine
     public static class StandIn
     {
         static string sDataPath = Path.Combine(Path.GetTempPath(), "standin-data");
-        public static string ResourcesRoot { get; set; } = "Resources";
+        public static string ResourcesRoot { internal get; set; } = "Resources";
         public static string DataPath
         {
-            get { Directory.CreateDirectory(sDataPath); return sDataPath; }
+            internal get { Directory.CreateDirectory(sDataPath); return sDataPath; }
             set { sDataPath = value; }
         }
         public static bool QuitRequested { get; set; }
         public static event Action<string, string, LogType> Log;
 
-        public static void PressKey(KeyCode key) { Input.sPending.Add(key); }
-
         internal static readonly List<GameObject> sObjects = new List<GameObject>();
         static readonly List<Coroutine> sRunning = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> sDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<(Type, string), MethodInfo> sMethods = new Dictionary<(Type, string), MethodInfo>();
-        static readonly Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
         static int sLogDepth;
         static float sFixed;
 
@@ -38,26 +35,23 @@ namespace UnityEngine
             public Invocation(string method, float due, float repeat) { Method = method; Due = due; Repeat = repeat; }
         }
 
-        // One frame: Start, Update, coroutines, Invokes, LateUpdate, OnGUI, end of frame, level loads, destroys.
+        // One frame: Start, Update, coroutines, Invokes, LateUpdate, OnGUI, level loads, destroys.
         public static void Frame(float dt)
         {
             Time.Advance(dt);
-            Input.BeginFrame();
             MonoBehaviour[] scripts = Scripts();
             foreach (MonoBehaviour mb in scripts)
                 if (Runs(mb) && !mb.mStarted) { mb.mStarted = true; Call(mb, "Start"); }
             for (sFixed += Math.Min(Time.deltaTime, 1f / 3f); sFixed >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; sFixed -= Time.fixedDeltaTime)
                 Each(scripts, "FixedUpdate");
             Each(scripts, "Update");
-            RunCoroutines(false);
+            RunCoroutines();
             foreach (MonoBehaviour mb in scripts) RunInvokes(mb);
             Each(scripts, "LateUpdate");
             Each(scripts, "OnGUI");
-            RunCoroutines(true);
             Application.RunLevelLoads();
             foreach (var d in sDestroys.ToArray())
                 if (d.Value <= Time.time) { sDestroys.Remove(d); DestroyNow(d.Key, true); }
-            Input.EndFrame();
         }
 
         public static void Reset()
@@ -70,7 +64,6 @@ namespace UnityEngine
             sFixed = 0f;
             Resources.Reset();
             Time.Reset();
-            Input.Reset();
             Application.Reset();
             PlayerPrefs.Reset();
             QuitRequested = false;
@@ -127,7 +120,7 @@ namespace UnityEngine
         internal static bool Call(MonoBehaviour mb, string name, object arg = null)
         {
             object r = Invoke(mb, name, arg, out bool found);
-            if (r is IEnumerator e && !mb.mDestroyed) StartCoroutine(mb, e, name);
+            if (r is IEnumerator e && !mb.mDestroyed) StartCoroutine(mb, e);
             return found;
         }
         // Awake (once) and OnEnable, when the script's object is in the scene and active.
@@ -144,9 +137,9 @@ namespace UnityEngine
         }
 
         // Coroutines.
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine co = new Coroutine { mOwner = owner, mMethod = method };
+            Coroutine co = new Coroutine { mOwner = owner };
             if (routine == null) { co.mDone = true; return co; }
             co.mStack.Push(routine);
             owner.mCoroutines.Add(co);
@@ -176,18 +169,17 @@ namespace UnityEngine
                 return;
             }
         }
-        static bool Ready(Coroutine co, bool endOfFrame)
+        static bool Ready(Coroutine co)
         {
             object w = co.mWait;
-            if (w is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame || Time.frameCount <= co.mFrame) return false;
+            if (Time.frameCount <= co.mFrame) return false;
             if (w is WaitForSeconds) return Time.time >= co.mWaitUntil;
             if (w is Coroutine c) return c.mDone;
             if (w is AsyncOperation op) return op.isDone;
             if (w is WWW www) return www.isDone;
             return true;
         }
-        static void RunCoroutines(bool endOfFrame)
+        static void RunCoroutines()
         {
             foreach (Coroutine co in sRunning.ToArray())
             {
@@ -199,7 +191,7 @@ namespace UnityEngine
                     co.mOwner.mCoroutines.Remove(co);
                     continue;
                 }
-                if (Ready(co, endOfFrame)) Step(co);
+                if (Ready(co)) Step(co);
             }
         }
         static void RunInvokes(MonoBehaviour mb)
@@ -323,14 +315,6 @@ namespace UnityEngine
                 return copy;
             }
             return v;
-        }
-
-        internal static Type FindType(string name)
-        {
-            if (sTypes.TryGetValue(name, out Type t)) return t;
-            t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } })
-                .FirstOrDefault(x => (x.Name == name || x.FullName == name) && typeof(Component).IsAssignableFrom(x));
-            return sTypes[name] = t;
         }
 
         // Logging: each line to the host and to the game's registered callback.

@@ -13,7 +13,7 @@ namespace UnityEngine
         public static float smoothDeltaTime { get { return sSmooth; } }
         public static float realtimeSinceStartup { get { return (float)sClock.Elapsed.TotalSeconds; } }
         public static float timeScale { get { return sTimeScale; } set { sTimeScale = value < 0f ? 0f : value; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get { return 0.02f; } }
         public static int frameCount { get { return sFrame; } }
 
         internal static void Advance(float dt)
@@ -28,7 +28,6 @@ namespace UnityEngine
             sTime = sDelta = sSmooth = 0f;
             sFrame = 0;
             sTimeScale = 1f;
-            fixedDeltaTime = 0.02f;
         }
     }
 }
