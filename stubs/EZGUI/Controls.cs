@@ -6,28 +6,25 @@ using UnityEngine;
 public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 {
     SpriteText mSpriteText;
-    string mText = "";
     bool mEnabled = true;
     EZInputDelegate mInputDelegates;
     EZValueChangedDelegate mChangeDelegates;
 
-    // The control's text object: the one set, or the first SpriteText among its children.
+    // The control's text object: the first SpriteText among its children.
     public SpriteText spriteText
     {
         get { if (mSpriteText == null && gameObject != null) mSpriteText = GetComponentInChildren<SpriteText>(); return mSpriteText; }
-        set { mSpriteText = value; }
     }
 
-    public virtual string Text
+    public string Text
     {
-        get { return spriteText != null ? spriteText.Text : mText; }
-        set { mText = value ?? ""; if (spriteText != null) spriteText.Text = mText; }
+        set { if (spriteText != null) spriteText.Text = value ?? ""; }
     }
 
     public virtual bool controlIsEnabled { get { return mEnabled; } set { mEnabled = value; } }
 
     // The list item container this control belongs to, if any.
-    public UIListItemContainer Container { get; set; }
+    public UIListItemContainer Container { set { } }
 
     public override void Hide(bool tf)
     {
@@ -41,7 +38,7 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
     public void AddValueChangedDelegate(EZValueChangedDelegate del) { mChangeDelegates += del; }
 
     // One pointer event on this control: the input delegates first, then the control's own handling.
-    public virtual void OnInput(ref POINTER_INFO ptr)
+    void OnInput(ref POINTER_INFO ptr)
     {
         if (!controlIsEnabled) return;
         ptr.targetObj = this;
@@ -69,7 +66,7 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 public class UIButton : AutoSpriteControlBase
 {
     // NEW_ACTIVE and NEW_UNAVAILABLE: the game's store states (usable, and shown as not available).
-    public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED, NEW_ACTIVE, NEW_UNAVAILABLE }
+    public enum CONTROL_STATE { NORMAL, ACTIVE, DISABLED, NEW_ACTIVE, NEW_UNAVAILABLE }
 
     public delegate void Delegate(UIButton button, string param);
 
@@ -78,17 +75,14 @@ public class UIButton : AutoSpriteControlBase
     public string controlIdArgument = "";
 
     CONTROL_STATE mState = CONTROL_STATE.NORMAL;
-    CONTROL_STATE mRestState = CONTROL_STATE.NORMAL;   // the state to go back to when a press ends
-    CONTROL_STATE mVisualOverride = (CONTROL_STATE)(-1);
     Delegate mDelegate;
     string mDelegateParam;
 
     public CONTROL_STATE controlState { get { return mState; } }
 
-    // The state shown: the override if one is set, else the control state.
-
     public virtual void SetControlState(CONTROL_STATE s) { mState = s; }
-    public void SetVisualStateOverride(CONTROL_STATE s) { mVisualOverride = s; }
+    // The state shown instead of the control state: nothing is drawn here.
+    public void SetVisualStateOverride(CONTROL_STATE s) { }
 
     public override bool controlIsEnabled
     {
@@ -100,25 +94,10 @@ public class UIButton : AutoSpriteControlBase
 
     protected override void HandleInput(ref POINTER_INFO ptr)
     {
-        switch (ptr.evt)
-        {
-            case POINTER_INFO.INPUT_EVENT.PRESS:
-            case POINTER_INFO.INPUT_EVENT.DRAG:
-                if (mState != CONTROL_STATE.ACTIVE) { mRestState = mState; mState = CONTROL_STATE.ACTIVE; }
-                break;
-            case POINTER_INFO.INPUT_EVENT.RELEASE:
-            case POINTER_INFO.INPUT_EVENT.RELEASE_OFF:
-            case POINTER_INFO.INPUT_EVENT.MOVE_OFF:
-                if (mState == CONTROL_STATE.ACTIVE) mState = mRestState;
-                break;
-            case POINTER_INFO.INPUT_EVENT.TAP:
-                if (mState == CONTROL_STATE.ACTIVE) mState = mRestState;
-                OnTapped();
-                break;
-        }
+        if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) OnTapped();
     }
 
-    protected virtual void OnTapped()
+    void OnTapped()
     {
         if (mDelegate != null) mDelegate(this, mDelegateParam);
         if (!string.IsNullOrEmpty(controlId)) UIManager.instance.runInvokeCallback(controlId, controlIdArgument);
@@ -128,7 +107,7 @@ public class UIButton : AutoSpriteControlBase
 // A button that steps through named states on each tap.
 public class UIStateToggleBtn : AutoSpriteControlBase
 {
-    public string[] stateNames = { "Normal", "Active" };
+    string[] stateNames = { "Normal", "Active" };
     int mState;
 
     public int StateNum { get { return mState; } }
@@ -189,8 +168,7 @@ public class UIRadioBtn : AutoSpriteControlBase
 
 public class UIProgressBar : AutoSpriteControlBase
 {
-    float mValue;
-    public float Value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+    public float Value { set { } }
 }
 
 public class ProgressMeterRadial : MonoBehaviour

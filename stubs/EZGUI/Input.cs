@@ -4,7 +4,7 @@ using UnityEngine;
 // One pointer (mouse or finger) event, as controls and pointer listeners receive it.
 public struct POINTER_INFO
 {
-    public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, MOVE_OFF, RELEASE_OFF, DRAG }
+    public enum INPUT_EVENT { PRESS, RELEASE, TAP, RELEASE_OFF, DRAG }
 
     public INPUT_EVENT evt;
     public int id;
@@ -20,19 +20,17 @@ public interface IUIObject
 {
     GameObject gameObject { get; }
     Transform transform { get; }
-    string name { get; set; }
 }
 
 public interface IUIListObject : IUIObject
 {
-    int Index { get; set; }
-    string Text { get; set; }
-    UIScrollList GetScrollList();
+    int Index { set; }
+    string Text { set; }
     void SetList(UIScrollList list);
     void OnRemovedFromList();
 }
 
 public interface IUseCamera
 {
-    Camera RenderCamera { get; set; }
+    Camera RenderCamera { set; }
 }

@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using EZGUI;
 
-// A vertical list of items: created from prefabs or added, laid out top-down, scrolled and selected.
+// A vertical list of items: created from prefabs or added, and laid out top-down.
 public class UIScrollList : MonoBehaviour
 {
     public GameObject[] prefabItems = new GameObject[0];
     public GameObject[] sceneItems = new GameObject[0];
-    public float itemSpacing;
 
     // Held as MonoBehaviours (every list object is one), so that a copied list gets its own list.
     List<MonoBehaviour> mItems = new List<MonoBehaviour>();
-    IUIListObject mSelected;
-    float mScroll;
     float mExtents;
 
     void Start()
@@ -28,8 +25,8 @@ public class UIScrollList : MonoBehaviour
     // Total length of the laid-out items.
     public float ContentExtents { get { return mExtents; } }
 
-    // Scroll position, 0 (top) to 1 (bottom).
-    public float ScrollPosition { get { return mScroll; } set { mScroll = Mathf.Clamp01(value); } }
+    // Scroll position, 0 (top) to 1 (bottom): nothing is shown, so nothing scrolls.
+    public float ScrollPosition { set { } }
 
     public IUIListObject CreateItem(GameObject prefab) { return CreateItem(prefab, null); }
 
@@ -45,28 +42,20 @@ public class UIScrollList : MonoBehaviour
     public IUIListObject AddItem(GameObject go)
     {
         IUIListObject item = go == null ? null : go.GetComponent(typeof(IUIListObject)) as IUIListObject;
-        if (item != null) AddItem(item);
+        if (item != null)
+        {
+            mItems.Remove(item as MonoBehaviour);
+            mItems.Add(item as MonoBehaviour);
+            item.transform.parent = transform;
+            item.SetList(this);
+            RepositionItems();
+        }
         return item;
     }
-
-    public void AddItem(IUIListObject item) { InsertItem(item, mItems.Count); }
-
-    public void InsertItem(IUIListObject item, int index)
-    {
-        if (item == null) return;
-        mItems.Remove(item as MonoBehaviour);
-        mItems.Insert(Mathf.Clamp(index, 0, mItems.Count), item as MonoBehaviour);
-        item.transform.parent = transform;
-        item.SetList(this);
-        RepositionItems();
-    }
-
-    public void RemoveItem(int index, bool destroy) { RemoveItem(GetItem(index), destroy); }
 
     public void RemoveItem(IUIListObject item, bool destroy)
     {
         if (item == null || !mItems.Remove(item as MonoBehaviour)) return;
-        if (mSelected == item) mSelected = null;
         item.SetList(null);
         item.OnRemovedFromList();
         if (destroy) Object.Destroy(item.gameObject);
@@ -76,7 +65,6 @@ public class UIScrollList : MonoBehaviour
     public void ClearList(bool destroy)
     {
         while (mItems.Count > 0) RemoveItem(mItems[mItems.Count - 1] as IUIListObject, destroy);
-        mScroll = 0f;
     }
 
     // Lays the items out downwards from the list's origin, each below the one before, and numbers them.
@@ -90,47 +78,25 @@ public class UIScrollList : MonoBehaviour
             float h = ListLayout.ItemHeight(item);
             Vector3 p = item.transform.localPosition;
             item.transform.localPosition = new Vector3(p.x, -y - h / 2f, p.z);
-            y += h + (i < mItems.Count - 1 ? itemSpacing : 0f);
+            y += h;
         }
         mExtents = y;
     }
 
-    // Scrolls so the item is at the top (at once: the time is the animation's).
-    public void ScrollToItem(IUIListObject item, float scrollTime)
-    {
-        int i = mItems.IndexOf(item as MonoBehaviour);
-        if (i < 0) return;
-        float top = 0f;
-        for (int j = 0; j < i; j++) top += ListLayout.ItemHeight((IUIListObject)mItems[j]) + itemSpacing;
-        ScrollPosition = mExtents > 0f ? top / mExtents : 0f;
-    }
-
-    public void ScrollToItem(int index, float scrollTime) { ScrollToItem(GetItem(index), scrollTime); }
-
-    public IUIListObject SelectedItem
-    {
-        get { return mSelected; }
-        set { mSelected = value != null && mItems.Contains(value as MonoBehaviour) ? value : null; }
-    }
-
-    public void SetSelectedItem(int index) { SelectedItem = GetItem(index); }
+    // Scrolling and selection show nothing here.
+    public void ScrollToItem(IUIListObject item, float scrollTime) { }
+    public void ScrollToItem(int index, float scrollTime) { }
+    public IUIListObject SelectedItem { set { } }
+    public void SetSelectedItem(int index) { }
 }
 
-// A button that is an item of a scroll list; tapping it selects it.
+// A button that is an item of a scroll list.
 public class UIListItem : UIButton, IUIListObject
 {
-    UIScrollList mList;
-    public int Index { get; set; }
-    public string text { get { return Text; } set { Text = value; } }
-    public UIScrollList GetScrollList() { return mList; }
-    public void SetList(UIScrollList list) { mList = list; }
+    public int Index { set { } }
+    public string text { set { Text = value; } }
+    public void SetList(UIScrollList list) { }
     public virtual void OnRemovedFromList() { }
-
-    protected override void OnTapped()
-    {
-        if (mList != null) mList.SelectedItem = this;
-        base.OnTapped();
-    }
 }
 
 // A list item made of child controls and sprites; its edges enclose its children.
@@ -140,7 +106,7 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
     SpriteRoot[] mSprites = new SpriteRoot[0];
     SpriteText[] mTexts = new SpriteText[0];
 
-    public int Index { get; set; }
+    public int Index { set { } }
     public Vector2 TopLeftEdge { get; private set; }
     public Vector2 BottomRightEdge { get; private set; }
 
@@ -151,7 +117,6 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
     // The first child text.
     public string Text
     {
-        get { ScanIfEmpty(); return mTexts.Length > 0 ? mTexts[0].Text : ""; }
         set { ScanIfEmpty(); if (mTexts.Length > 0) mTexts[0].Text = value; }
     }
 
@@ -194,7 +159,7 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
 namespace EZGUI
 {
     // Layout of list items: an item's height is its sprite's, or a container's outer edges' span.
-    public static class ListLayout
+    internal static class ListLayout
     {
         public static float ItemHeight(IUIListObject item)
         {

@@ -4,11 +4,11 @@ using UnityEngine;
 public class SpriteText : MonoBehaviour, IUseCamera
 {
     public string text = "";
-    public Color color = Color.white;
-    public float characterSize = 1f;
+    Color color = Color.white;
+    float characterSize = 1f;
     public float maxWidth;
     public string localizationKey = "";
-    public Camera renderCamera;
+    Camera renderCamera;
 
     public string Text
     {

@@ -10,7 +10,7 @@ public abstract class SpriteRoot : MonoBehaviour, IUseCamera
     public Color color = Color.white;
     public Camera renderCamera;
 
-    public virtual Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
+    public Camera RenderCamera { set { renderCamera = value; } }
 
     public virtual void SetSize(float w, float h) { width = w; height = h; }
 
@@ -54,7 +54,7 @@ public class SpriteNineSlice : SpriteRoot
 // A sprite that shows one of several named states.
 public class UIStateToggleSprite : SpriteRoot
 {
-    public string[] stateNames = { "Normal", "Active" };
+    string[] stateNames = { "Normal", "Active" };
     int mState;
 
     public void SetToggleState(int s) { if (s >= 0 && s < stateNames.Length) mState = s; }
@@ -63,13 +63,13 @@ public class UIStateToggleSprite : SpriteRoot
 // Places its object at a point of the screen through its camera.
 public class EZScreenPlacement : MonoBehaviour, IUseCamera
 {
-    public Vector3 screenPos = Vector3.zero;
-    public Camera renderCamera;
-    public Camera RenderCamera { get { return renderCamera; } set { renderCamera = value; } }
+    Camera renderCamera;
+    public Camera RenderCamera { set { renderCamera = value; } }
 
+    // At the screen's corner (0, 0): no screen position is set here.
     public void PositionOnScreen()
     {
         if (renderCamera != null)
-            transform.position = renderCamera.ScreenToWorldPoint(screenPos);
+            transform.position = renderCamera.ScreenToWorldPoint(Vector3.zero);
     }
 }

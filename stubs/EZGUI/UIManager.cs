@@ -13,9 +13,7 @@ public class UIManager : MonoBehaviour
     // Volume of the UI's sounds.
     public float volume = 1f;
 
-    PointerInfoDelegate mPtrListeners;
     List<SpriteText> mLocalized = new List<SpriteText>();
-    Dictionary<int, bool> mPointerHitUI = new Dictionary<int, bool>();
     LocalizeDelegate mLocalize;
     InvokeDelegate mInvoke;
 
@@ -42,33 +40,19 @@ public class UIManager : MonoBehaviour
         if (sInstance == this) sInstance = null;
     }
 
-    public void AddMouseTouchPtrListener(PointerInfoDelegate del) { mPtrListeners += del; }
-
-    // Hands one pointer event to its target control (if any), then to the pointer listeners.
-    public void DispatchPointer(POINTER_INFO ptr)
-    {
-        mPointerHitUI[ptr.id] = ptr.targetObj != null;
-        AutoSpriteControlBase control = ptr.targetObj as AutoSpriteControlBase;
-        if (control != null) control.OnInput(ref ptr);
-        if (mPtrListeners != null) mPtrListeners(ptr);
-    }
-
-    // Whether the last event of this pointer hit a UI control.
-    public bool DidPointerHitUI(int id)
-    {
-        bool hit;
-        return mPointerHitUI.TryGetValue(id, out hit) && hit;
-    }
+    // No pointer touches the screen here: the listeners hear nothing and no pointer hits the UI.
+    public void AddMouseTouchPtrListener(PointerInfoDelegate del) { }
+    public bool DidPointerHitUI(int id) { return false; }
 
     public void setLocalizeCallback(LocalizeDelegate del) { mLocalize = del; }
 
-    public string Localize(string localizationKey)
+    internal string Localize(string localizationKey)
     {
         return mLocalize != null ? mLocalize(localizationKey) : localizationKey;
     }
 
-    public void registerLocalized(SpriteText text) { if (!mLocalized.Contains(text)) mLocalized.Add(text); }
-    public void unregisterLocalized(SpriteText text) { mLocalized.Remove(text); }
+    internal void registerLocalized(SpriteText text) { if (!mLocalized.Contains(text)) mLocalized.Add(text); }
+    internal void unregisterLocalized(SpriteText text) { mLocalized.Remove(text); }
 
     // The language changed: every registered text asks for its string again.
     public void onLocalizationChanged()
