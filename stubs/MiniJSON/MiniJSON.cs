@@ -5,7 +5,7 @@ using System.Text.Json;
 
 namespace MiniJSON
 {
-    public static class Json
+    internal static class Json
     {
         // Objects as Dictionary<string, object>, arrays as List<object>, numbers as long or double,
         // then string, bool or null. Invalid JSON gives null.

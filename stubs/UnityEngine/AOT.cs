@@ -1,9 +1,2 @@
-// Stand-in for the Unity engine (UnityEngine): namespace AOT (ahead-of-time compilation hints).
-namespace AOT
-{
-    [System.AttributeUsage(System.AttributeTargets.Method)]
-    public class MonoPInvokeCallbackAttribute : System.Attribute
-    {
-        public MonoPInvokeCallbackAttribute(System.Type type) { }
-    }
-}
+// Stand-in for the Unity engine (UnityEngine): namespace AOT (ahead-of-time compilation hints); the game names it (using) and calls nothing in it.
+namespace AOT { internal static class NothingCalled { } }

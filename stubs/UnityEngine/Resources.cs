@@ -47,7 +47,6 @@ namespace UnityEngine
             try { MethodBase m = caller.Module.ResolveMethod(token); return m.DeclaringType == typeof(Resources) && m.Name == "Load" && m.GetParameters().Length == 1; }
             catch (Exception) { return false; }
         }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type systemTypeInstance)
         {
             // One asset per path and type: every load of a path gets the same object, as from an asset bundle.
