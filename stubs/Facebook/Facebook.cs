@@ -7,7 +7,7 @@ public class FacebookEventArgs : EventArgs
     public enum FaceBookLoginStatus { COMPLETE, CANCELLED, FAILED }
 
     readonly FaceBookLoginStatus mStatus;
-    public FacebookEventArgs(FaceBookLoginStatus status) { mStatus = status; }
+    internal FacebookEventArgs(FaceBookLoginStatus status) { mStatus = status; }
     public FaceBookLoginStatus GetStatus() { return mStatus; }
 }
 

@@ -34,7 +34,7 @@ public struct GWCombinedRecommendation
 public static class GWallet
 {
     // Any status but 0 tells the game the wallet is not available (Main.IsGWalletAvailable).
-    public const int NoWalletService = -1;
+    const int NoWalletService = -1;
 
     public static int GetDeviceStatus() { return NoWalletService; }
 

@@ -8,7 +8,7 @@ public static class AInAppPurchase
 {
     // Set by the game from the onBillingSupported / onSubscriptionSupported / onGetUserIdResponse answers.
     public static bool BillingSupported { get; set; }
-    public static bool SubscriptionSupported { get; set; }
+    public static bool SubscriptionSupported { set { } }
     public static string UserID { get; set; }
 
     // For tests only (nothing in the game or the host sets it): the next purchase request answers PURCHASED.
