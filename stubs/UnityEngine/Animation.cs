@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Animation, AnimationClip, AnimationState and AnimationCurve (state held, nothing animated).
+// Stand-in for the Unity engine (UnityEngine): Animation, AnimationClip, AnimationState and AnimationCurve (states timed by the frames, nothing animated).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,6 +74,17 @@ namespace UnityEngine
         public void Sample() { }
         public bool IsPlaying(string name) => this[name]?.mPlaying == true;
         public bool isPlaying => mStates.Any(s => s.mPlaying);
+
+        // A frame's time on the playing states: one that does not loop stops at its clip's end (a blank clip's is 0).
+        internal void Advance(float dt)
+        {
+            foreach (AnimationState s in mStates)
+            {
+                if (!s.mPlaying) continue;
+                s.time += dt * s.speed;
+                if (s.wrapMode != WrapMode.Loop && s.wrapMode != WrapMode.ClampForever && s.time >= s.length) Stop(s);
+            }
+        }
     }
 
     // No keys are set here: the curve is flat at 0.

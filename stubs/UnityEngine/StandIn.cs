@@ -35,7 +35,7 @@ namespace UnityEngine
             public Invocation(string method, float due, float repeat) { Method = method; Due = due; Repeat = repeat; }
         }
 
-        // One frame: Start, Update, coroutines, Invokes, LateUpdate, OnGUI, level loads, destroys.
+        // One frame: Start, Update, coroutines, Invokes, animations and sounds, LateUpdate, OnGUI, level loads, destroys.
         public static void Frame(float dt)
         {
             Time.Advance(dt);
@@ -47,6 +47,9 @@ namespace UnityEngine
             Each(scripts, "Update");
             RunCoroutines();
             foreach (MonoBehaviour mb in scripts) RunInvokes(mb);
+            // Sounds play in real time; animations, in the game's (scaled) time.
+            foreach (Component c in Live().SelectMany(g => g.mComponents).ToArray())
+                if (c is Animation a) a.Advance(Time.deltaTime); else if (c is AudioSource s) s.Advance(dt);
             Each(scripts, "LateUpdate");
             Each(scripts, "OnGUI");
             Application.RunLevelLoads();
