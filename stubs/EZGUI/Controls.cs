@@ -86,7 +86,7 @@ public class UIButton : AutoSpriteControlBase
 
     public override bool controlIsEnabled
     {
-        get { return base.controlIsEnabled && mState != CONTROL_STATE.DISABLED && mState != CONTROL_STATE.NEW_UNAVAILABLE; }
+        get { return base.controlIsEnabled && mState != CONTROL_STATE.DISABLED; }
         set { base.controlIsEnabled = value; mState = value ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED; }
     }
 
