@@ -11,7 +11,7 @@ public static class AInAppPurchase
     public static bool SubscriptionSupported { set { } }
     public static string UserID { get; set; }
 
-    // For tests only (nothing in the game or the host sets it): the next purchase request answers PURCHASED.
+    // For tests only (nothing in the game or the host sets it): the next purchase request answers PURCHASED. StandIn.Reset clears it.
     public static bool TestOnlyNextPurchaseSucceeds;
 
     static string sListener;

@@ -69,6 +69,7 @@ namespace UnityEngine
             Time.Reset();
             Application.Reset();
             PlayerPrefs.Reset();
+            AInAppPurchase.TestOnlyNextPurchaseSucceeds = false;
             QuitRequested = false;
         }
         static void Forget(GameObject g)
