@@ -29,12 +29,10 @@ public class Game
     }
 
     // Opens FE_Bootup and runs frames until the first scene (the lodge) is loaded and the bundle jobs are done.
-    // sceneContent builds, after the first scene is open, what a test needs of the scenes' and prefabs' content.
-    public void boot(string dataPath, string firstScene = "FE_Lodge", Action sceneContent = null)
+    public void boot(string dataPath, string firstScene = "FE_Lodge")
     {
         DataPath = dataPath;
         GameHost.openBootScene(GameHost.findResources(), dataPath);
-        sceneContent?.Invoke();
         for (int frame = 0; frame < 3000; frame++)
         {
             StandIn.Frame(GameHost.FrameStep);

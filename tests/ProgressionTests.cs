@@ -36,7 +36,7 @@ public class ProgressionTests
     // process, or the new Main would skip creating GameCenter, Facebook and PlayHaven. What the old game left
     // unreachable (a game mode whose constructor stopped on blank prefabs) is finalized while its profile is there.
     static readonly System.Collections.Generic.List<object> sOldGames = new System.Collections.Generic.List<object>();
-    void boot(string path, string firstScene = "FE_Lodge", Action sceneContent = null)
+    void boot(string path, string firstScene = "FE_Lodge")
     {
         GC.Collect();
         GC.WaitForPendingFinalizers();
@@ -44,7 +44,7 @@ public class ProgressionTests
         sOldGames.Add(GrSingleton<GrFaceBookStatusMessages>.instance);
         sOldGames.Add(GrSingleton<GrChallengeGroupManager>.instance);
         typeof(Main).GetField("sPluginsInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        game.boot(path, firstScene, sceneContent);
+        game.boot(path, firstScene);
     }
 
     string autoBin { get { return Directory.GetFiles(game.DataPath, "auto.bin", SearchOption.AllDirectories).Single(); } }
@@ -302,12 +302,7 @@ public class ProgressionTests
     {
         try
         {
-            // the tutorial's reticle and arrow prefabs, whose renderers it hides
-            boot(Game.freshDataPath(tutorials: true), "tutorial_range", () =>
-            {
-                foreach (string prefab in new[] { "Core/GUI/Generic/UiPrefabReticle", "Core/GUI/Generic/UiPrefabArrow" })
-                    ((GameObject)Resources.Load(prefab, typeof(GameObject))).AddComponent<MeshRenderer>();
-            });
+            boot(Game.freshDataPath(tutorials: true), "tutorial_range");
             Assert.Equal("tut_first_hunt", GrSingleton<GrTutorialManager>.instance.CurrentTutorial.TutorialData.TutorialName);
             Assert.Equal(Globals.EGameMode.Tutorial, Globals.sGameMode);
         }

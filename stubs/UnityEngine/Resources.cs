@@ -85,11 +85,13 @@ namespace UnityEngine
             return paths.FirstOrDefault(p => key(p) == name) ?? paths.FirstOrDefault(p => string.Equals(key(p), name, StringComparison.OrdinalIgnoreCase));
         }
         // The art is not shipped: a blank object of the asked type, kept aside from the scene.
+        // A prefab's object carries a renderer, as art the game shows and hides does.
         static Object Placeholder(string name, Type type)
         {
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject g = new GameObject(name, true);
+                g.AddComponent<MeshRenderer>();
                 if (type == typeof(Object) || type == typeof(GameObject)) return g;
                 return type == typeof(Transform) ? g.transform : type.IsAbstract ? null : g.AddComponent(type);
             }
