@@ -298,7 +298,7 @@ public class GrAvatarManager : GrSingleton<GrAvatarManager> {
                         
                         getActiveAvatar().setSlot("ITEM_PANTS_DENIM_1");
                         
-                        if (!mIsPreviewing) {
+                        if (!mIsPreviewing && fItem != null) {
                             fItem.equip(0);
                         }
                     }
@@ -327,6 +327,7 @@ public class GrAvatarManager : GrSingleton<GrAvatarManager> {
 		    } else {
 				
 				setToEquippedItems();
+				mIsPreviewing = true;
 				
 				if (storeItem.inventoryType == InventoryItem.eType.Weapon) {
 					avatar.removeSlot(AvatarSlot.SCOPE);
@@ -348,6 +349,7 @@ public class GrAvatarManager : GrSingleton<GrAvatarManager> {
 				}
 				
 				checkOverlapItems(storeItem, avatar);
+				mIsPreviewing = false;
 			}
         }
     }
@@ -361,6 +363,8 @@ public class GrAvatarManager : GrSingleton<GrAvatarManager> {
 			if(items != null) {
 				foreach(string pieceName in items) {
 						GrAvatarPieceData pieceData = GrSingleton<GrAvatarManager>.instance.getPieceData(pieceName);
+						if (pieceData == null)
+							continue;
 						GrAvatarPieceData oldData = avatar.getEquippedPieceDataForSlot(pieceData.getSlot());
 						InventoryItem fItem = Main.instance.playerProfile.inventoryManager.getItem(pieceName);
 						
@@ -368,7 +372,7 @@ public class GrAvatarManager : GrSingleton<GrAvatarManager> {
 						
 						getActiveAvatar().setSlot(pieceName);
 	
-						if (!mIsPreviewing && oldData.getName() != newPieceData.getName()) {
+						if (!mIsPreviewing && fItem != null && (oldData == null || oldData.getName() != newPieceData.getName())) {
 							fItem.equip(0);
 						}
 				}
@@ -381,7 +385,7 @@ public class GrAvatarManager : GrSingleton<GrAvatarManager> {
 					
 					getActiveAvatar().setSlot("ITEM_PANTS_DENIM_1");
 					
-					if (!mIsPreviewing) {
+					if (!mIsPreviewing && fItem != null) {
 						fItem.equip(0);
 					}
 				}
