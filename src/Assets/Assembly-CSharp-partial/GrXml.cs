@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 // This class provides convenience functions to make Xml manipulation easier.
@@ -108,7 +109,9 @@ public static class GrXml
 			{
 				string str = child.InnerXml;
 				float value;
-                if (float.TryParse(str, out value) == false)
+				// Game data has a dot decimal; values the game saved itself use the device's culture.
+                if (float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out value) == false
+                    && float.TryParse(str, out value) == false)
                 {
 					return defaultValue;
 				}
@@ -208,7 +211,7 @@ public static class GrXml
 		switch( count )
 		{
 		case 1:
-			if( float.TryParse( arr[0], out min ) == false)
+			if( float.TryParse( arr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out min ) == false)
 			{
                 max = 0;
 				return false;
@@ -216,12 +219,12 @@ public static class GrXml
             max = min;
 			break;
 		case 2:
-			if( float.TryParse( arr[0], out min ) == false)
+			if( float.TryParse( arr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out min ) == false)
 			{
 				max = 0;
 				return false;
 			}
-			if( float.TryParse( arr[1], out max ) == false)
+			if( float.TryParse( arr[1], NumberStyles.Float, CultureInfo.InvariantCulture, out max ) == false)
 			{
 				return false;
 			}
@@ -274,7 +277,7 @@ public static class GrXml
 		
 		for( int i=0; i<count; i++ )
 		{
-			if(float.TryParse(arr[i],out nums[i]) == false)
+			if(float.TryParse(arr[i], NumberStyles.Float, CultureInfo.InvariantCulture, out nums[i]) == false)
 			{
 				GrDebug.assert( false, string.Format( "Could not parse float {0}.", arr[i] ) );
 				return defValue;
@@ -307,7 +310,7 @@ public static class GrXml
 		
 		for( int i=0; i<count; i++ )
 		{
-			if(float.TryParse(arr[i],out nums[i]) == false)
+			if(float.TryParse(arr[i], NumberStyles.Float, CultureInfo.InvariantCulture, out nums[i]) == false)
 			{
 				GrDebug.assert( false, string.Format( "Could not parse float {0}.", arr[i] ) );
 				return defValue;
@@ -340,7 +343,7 @@ public static class GrXml
 		
 		for( int i=0; i<count; i++ )
 		{
-			if(float.TryParse(arr[i],out nums[i]) == false)
+			if(float.TryParse(arr[i], NumberStyles.Float, CultureInfo.InvariantCulture, out nums[i]) == false)
 			{
 				GrDebug.assert( false, string.Format( "Could not parse float {0}.", arr[i] ) );
 				return defValue;
