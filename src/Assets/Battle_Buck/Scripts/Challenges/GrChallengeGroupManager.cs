@@ -783,7 +783,7 @@ public class GrChallengeGroupManager : GrSingleton<GrChallengeGroupManager>
                         GrConsumableMerits lMerit = GrSingleton<GrConsumableMeritXMLReader>.instance.getMerit(lChallengeName);
                         if (lMerit != null)
                         {
-                            for (var j = 0; j < lTotalArray.Length; j++)
+                            for (var j = 0; j < lTotalArray.Length && j < lMerit.ConsumableItems.Count; j++)
                             {
                                 int lValue = 0;
                                 int.TryParse(lTotalArray[j], out lValue);
