@@ -106,6 +106,7 @@ public class GrKillCountMeritManager : GrMeritManagerBase
 							mCompletedMeritsList.Add(killMerit.MeritName, killMerit);
 						}
 					}
+					break;
 				}
 			}
 		}
