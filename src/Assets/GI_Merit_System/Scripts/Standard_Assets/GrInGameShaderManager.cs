@@ -282,7 +282,7 @@ public class GrInGameShaderManager
 	{
 		if (mModifiedGameObjects != null)
 		{
-			for (int i = 0; i < mModifiedGameObjects.Count; i++)
+			for (int i = mModifiedGameObjects.Count - 1; i >= 0; i--)
 			{
 				Renderer renderer = mModifiedGameObjects[i].gameObject.GetComponent<Renderer>();
 				string type = mModifiedGameObjects[i].objectName;
@@ -311,7 +311,7 @@ public class GrInGameShaderManager
 		MainGame game = Main.instance.currentGameMode as MainGame;
 		if (mModifiedGameObjects != null)
 		{
-			for (int i = 0; i < mModifiedGameObjects.Count; i++)
+			for (int i = mModifiedGameObjects.Count - 1; i >= 0; i--)
 			{
 				//restore original shaders
 				if (mModifiedGameObjects[i].gameObject == null)
@@ -329,7 +329,7 @@ public class GrInGameShaderManager
 						renderer.material.shader = mModifiedGameObjects[i].objectShader;
 					}
 					
-					if (game.animalManager.getColliderActive() && mPrevState == eRenderState.XRay && type != "Animal")
+					if (game.animalManager.getColliderActive() && (mPrevState == eRenderState.XRay || mPrevState == eRenderState.Infrared || mPrevState == eRenderState.Gray) && type != "Animal")
 					{
 						renderer.material.shader = mModifiedGameObjects[i].objectShader;
 					}
@@ -353,7 +353,7 @@ public class GrInGameShaderManager
 					}
 				}
 				
-				if (mPrevState == eRenderState.XRay)
+				if (mPrevState == eRenderState.XRay || mPrevState == eRenderState.Infrared || mPrevState == eRenderState.Gray)
 				{
 					for (int i = mModifiedGameObjects.Count - 1; i >= 0; i--)
 					{
