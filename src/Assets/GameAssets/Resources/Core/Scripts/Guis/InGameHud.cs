@@ -1985,7 +1985,7 @@ public class InGameHud
             else
             {
                 showInventoryToBuyCash(new CallBackAfterBuyingCash(buyXRay));
-                mPopup.destroy();
+                PopupConfirmation.destroyAndNull(ref mPopup);
                 return;
             }
         }
@@ -2018,12 +2018,12 @@ public class InGameHud
 
                 mPopup_Xray.setCallback(new PopupBase.OnResponse(xRayCallback1), string.Empty);
 
-                mPopup.destroy();
+                PopupConfirmation.destroyAndNull(ref mPopup);
                 return;
             }
         }
 
-        mPopup.destroy();
+        PopupConfirmation.destroyAndNull(ref mPopup);
 
         game.setState(MainGame.eState.Running);
     }
@@ -2058,7 +2058,7 @@ public class InGameHud
     private void xRayCallback1(PopupResponse response, string identifier, string extraInfo)
     {
         MainGame game = Main.instance.currentGameMode as MainGame;
-        mPopup_Xray.destroy();
+        PopupConfirmation.destroyAndNull(ref mPopup_Xray);
 
         mSecondXrayPopUpIsActivated = true;
         game.setState(MainGame.eState.Running);
@@ -2245,6 +2245,7 @@ public class InGameHud
                 {
                     if (hoverAnimals.Count == 0)
                     {
+                        nearDist = distanceToCeterOfScreen;
                         hoverAnimals.Add(activeAnimals[i]);
                     }
                     else if (distanceToCeterOfScreen < nearDist)
