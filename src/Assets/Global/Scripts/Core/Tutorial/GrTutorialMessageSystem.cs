@@ -206,6 +206,9 @@ public class GrTutorialMessageSystem : GrSingleton<GrTutorialMessageSystem>
 				if(button != null)
 				{
 					mNextButton = button.GetComponent<UIButton>();
+					GrSingleton<GrOnScreenButtonInfo>.instance.addButtonInfo(mNextButton.name, 
+						mNextButton.transform.localPosition, mNextButton.width, mNextButton.height, mNextButton.gameObject);
+					mNextButton.setDelegate(OnClickNextButton, null);
 					mNextButton.enabled = false;
 					mNextButton.Hide(true);
 				}
