@@ -156,7 +156,7 @@ public class GrTutorial
                 if (mCurrentAction.isFinished())
                 {
                     increaseCurrentCount();
-                    if (TutorialCompleted == true)
+                    if (TutorialCompleted == true || mActiveTutorialElementId >= mData.TutorialElements.Count)
                     {
                         // TutorialCompleted might cause the game mode to change and update tutorial
                         // to be called from elsewhere - return here for safety
@@ -238,7 +238,7 @@ public class GrTutorial
             {
                 GrSingleton<GrTutorialMessageSystem>.instance.removeTOS();
                 increaseCurrentCount();
-                if (TutorialCompleted == true)
+                if (TutorialCompleted == true || mActiveTutorialElementId >= mData.TutorialElements.Count)
                 {
                     return;
                 }
