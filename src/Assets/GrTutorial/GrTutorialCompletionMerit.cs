@@ -91,8 +91,8 @@ public class GrTutorialCompletionMerit : GrMerits
         // do not update every merit
         if (forceUpdate || MeritFinished == true)
         {
-            // is complete, must be 100%
-            PercentageOfCompletion = 100.0f;
+            // 100% only when complete, otherwise 0%
+            PercentageOfCompletion = MeritFinished == true ? 100.0f : 0.0f;
 
             GrSingleton<Achievements>.instance.earn(AchievementType, PercentageOfCompletion);
         }
