@@ -577,7 +577,7 @@ public class GrAnimalManager
 			
 			// Calculate angle between down vector and the light dir
 			Vector3 worldDown = new Vector3(0, -1f, 0);
-			Vector3 lightDir = mAnimalShadow_Low.lightSource.forward;
+			Vector3 lightDir = mAnimalShadow_Low != null ? mAnimalShadow_Low.lightSource.forward : worldDown;
 			
 			double angleBetweenDownAndShadow = Vector3.Angle(worldDown, lightDir);
 			angleBetweenDownAndShadow *= 0.01745329238474369;
@@ -957,17 +957,17 @@ public class GrAnimalManager
 					mAnimalList[i].isRunningBack = false;
 					mAnimalList[i].stateMachine.useRunStart = true;
 					// If no animals are running randomly then increase the probability
-					if(mAnimalList[i].pen.range == GrPen.eRange.Near)
+					if(mAnimalList[i].pen != null && mAnimalList[i].pen.range == GrPen.eRange.Near)
 					{
 						mAnimalList[i].escape();
 						randomRun = true;
 					}
-					else if(mAnimalList[i].stateTime > 2f && mAnimalList[i].pen.range == GrPen.eRange.Middle)
+					else if(mAnimalList[i].stateTime > 2f && mAnimalList[i].pen != null && mAnimalList[i].pen.range == GrPen.eRange.Middle)
 					{
 						mAnimalList[i].escape();
 						randomRun = true;
 					}
-					else if(mAnimalList[i].stateTime > 4f && mAnimalList[i].pen.range == GrPen.eRange.Far)
+					else if(mAnimalList[i].stateTime > 4f && mAnimalList[i].pen != null && mAnimalList[i].pen.range == GrPen.eRange.Far)
 					{
 						mAnimalList[i].escape();
 						randomRun = true;
@@ -1003,6 +1003,7 @@ public class GrAnimalManager
 					{
 						mHitAnimalList.Remove(mAnimalList[i]);
 					}
+					mAnimalDict.Remove(mAnimalList[i].getId());
 					mAnimalList[i].destroy();
 					mAnimalList.RemoveAt(i);
 				}
@@ -1105,6 +1106,7 @@ public class GrAnimalManager
 		{
 			if(mAnimalList[i].active && mAnimalList[i].getState() == GrAnimal.eState.IDLE)
 			{
+				mAnimalDict.Remove(mAnimalList[i].getId());
 				mAnimalList[i].destroy ();
 				mAnimalList.RemoveAt (i);
 			}	
