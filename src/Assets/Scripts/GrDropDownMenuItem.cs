@@ -109,7 +109,7 @@ public class GrDropDownMenuItem
         // The parent position is the x component at the right
         // of the parent item.
         float childX = mRect.x + mRect.width;
-        float childY = 0;
+        float childY = mRect.y;
 
         // Calculate the max child width so they are all
         // the same size.
