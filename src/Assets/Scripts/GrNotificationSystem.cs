@@ -199,6 +199,7 @@ public class GrNotificationSystem : GrSingleton<GrNotificationSystem>
 	
 	public void updateStickToUp()
 	{
+		mDeltaTime = Time.deltaTime;
 		if(mNotificationList.Count > 0)
 		{
 			float yPos = top - ( mPrefabHeight / 2f) + 35f;
