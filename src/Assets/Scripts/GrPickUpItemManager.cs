@@ -281,7 +281,7 @@ public class GrPickUpItemManager
 
     public bool PickUpPopUpActive()
     {
-	    return mPopup == null;
+	    return mPopup != null;
     }
 
     void cancelPopup(PopupResponse response, string identifier, string extraInfo)
@@ -289,6 +289,7 @@ public class GrPickUpItemManager
         MainGame game = Main.instance.currentGameMode as MainGame;
 
         mPopup.destroy();
+        mPopup = null;
 		
 		if(GrSingleton<GrTutorialManager>.instance.active == true && Globals.sGameMode == Globals.EGameMode.Tutorial)
 		{
