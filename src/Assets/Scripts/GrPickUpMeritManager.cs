@@ -16,7 +16,7 @@ public class GrPickUpMeritManager : GrMeritManagerBase
         {
             return;
         }
-        else if (mCompletedMeritsList.ContainsKey(localPickUpMerit.MeritName))
+        else if (mCompletedMeritsList.ContainsKey(localPickUpMerit.MeritName) && localPickUpMerit.getValidPickUpItem(pickUpItem))
         {
             ((GrPickUpMerits)mCompletedMeritsList[localPickUpMerit.MeritName]).CurrentCount += 1;
             mCompletedMeritsList[localPickUpMerit.MeritName].MeritModified = true;
