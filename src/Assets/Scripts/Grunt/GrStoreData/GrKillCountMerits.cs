@@ -98,13 +98,17 @@ public class GrKillCountMerits : GrMerits
                 {
                     return true;
                 }
-                else if( GunObjectName.Length == 1)
+                else
                 {
-                    if (GunObjectName[i] == string.Empty ) 
-                        return true;
+                    int nameIndex = GunObjectName.Length == 1 ? 0 : i;
+                    if (nameIndex < GunObjectName.Length)
+                    {
+                        if (GunObjectName[nameIndex] == string.Empty ) 
+                            return true;
 
-                    if (GunObjectName[i] == gunName)
-                        return true;
+                        if (GunObjectName[nameIndex] == gunName)
+                            return true;
+                    }
                 }
             }
         }
@@ -274,7 +278,10 @@ public class GrKillCountMerits : GrMerits
         float percentage = 0;
         for (int i = 0; i < mTargetDetail.Length; i++)
         {
-            percentage += (mTargetDetail[i].currentCount / (float)mTargetDetail[i].targetCount) * 100;
+            float targetPercentage = (mTargetDetail[i].targetCount > 0)
+                ? (mTargetDetail[i].currentCount / (float)mTargetDetail[i].targetCount) * 100
+                : 100.0f;
+            percentage += System.Math.Min(targetPercentage, 100.0f);
         }
         mPercentageOfCompletion = percentage / (float)mTargetDetail.Length;
     }
@@ -379,7 +386,7 @@ public class GrKillCountMerits : GrMerits
                 {
                     if( allValidated)
                         increaseCurrentKillCount(animal, AnyKill);
-                    
+                    break;
                 }
             }
         }
