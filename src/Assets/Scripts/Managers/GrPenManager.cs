@@ -176,6 +176,10 @@ public class GrPenManager
 						currentList = mList;
 						pen = getPenForDifficulty(currentMission.mission.rule.generateRandomPenDifficulty(), currentList);
 					}
+					if (pen == null) 
+					{
+						break;
+					}
 					createAnimal(pen, animalManager, targetAnimal);
 					currentCount++;
 				} 
@@ -196,6 +200,11 @@ public class GrPenManager
 									GrDebug.warning(" As pens from pen tables are over, All the pens are used to spawn by difficulty ");
 									currentList = mList;
 									pen = getPenForDifficulty(currentMission.mission.rule.generateRandomPenDifficulty(), currentList);
+								}
+								if (pen == null) 
+								{
+									currentCount = (int)currentMission.targetsPerScene;
+									break;
 								}
 								createAnimal(pen, animalManager, animals[i]);
 								currentCount++;
@@ -441,7 +450,19 @@ public class GrPenManager
 
 		string[] animalList = GrSingleton<GrAnimalFactory>.instance.getAmbientAnimalList();
 		if (animalList != null && animalList.Length > 0) {
+			bool hasFly = false;
+			bool hasAmbient = false;
+			foreach (string listedName in animalList) {
+				if (GrSingleton<GrAnimalFactory>.instance.getAnimalData(listedName).type == GrAnimalData.eType.Fly) {
+					hasFly = true;
+				} else {
+					hasAmbient = true;
+				}
+			}
 			while (ambietCount + flyCount < animalCount) {
+				if ((!hasFly || flyCount >= mFlyPenList.Count) && (!hasAmbient || ambietCount >= mAmbientPenList.Count)) {
+					break;
+				}
 				string animalName = animalList[UnityEngine.Random.Range(0, animalList.Length)];
 				if (GrSingleton<GrAnimalFactory>.instance.getAnimalData(animalName).type == GrAnimalData.eType.Fly) {
 					if (flyCount < mFlyPenList.Count) {
