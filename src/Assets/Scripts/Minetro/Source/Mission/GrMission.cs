@@ -205,7 +205,7 @@ public class GrMission
     public List<GrMissionTarget> getTargetAnimals()
     {
       GrDebug.assert(mTargetAnimalTable != null);
-        return mTargetAnimalTable.list;
+        return mTargetAnimalTable != null ? mTargetAnimalTable.list : null;
     }
 
     /// <summary>
@@ -357,8 +357,8 @@ public class GrMission
                 // display precision of killing target animals of hunt missions.
                 if (list[i] == "[precision]")
                 {
-                    int totalAnimalInMission = 0;
-                    List<GrMissionTarget> animalsList = mTargetAnimalTable.list;
+                    int totalAnimalInMission = rule.getAnyKill() ? (int)mAnyTargetKillCount : 0;
+                    List<GrMissionTarget> animalsList = rule.getAnyKill() ? new List<GrMissionTarget>() : mTargetAnimalTable.list;
                     for (int j = 0; j < animalsList.Count; j++)
                     {
                         totalAnimalInMission += animalsList[j].count;
@@ -1306,6 +1306,13 @@ public class GrMission
         if (((object)mission1 == null) || ((object)mission2 == null))
         {
             return false;
+        }
+
+        if ((mission1.mTargetAnimalTable == null) || (mission2.mTargetAnimalTable == null))
+        {
+            return (mission1.mTargetAnimalTable == null) && (mission2.mTargetAnimalTable == null) &&
+                mission1.precision == mission2.precision &&
+                mission1.mAnyTargetKillCount == mission2.mAnyTargetKillCount;
         }
 
         if(mission1.mTargetAnimalTable.list.Count != mission2.mTargetAnimalTable.list.Count)
