@@ -201,7 +201,7 @@ public class GrMissionManager
         List<GrMissionData> list = GrSingleton<GrMissionTableReader>.instance.getMissionDataManager().getMissionData();
         for( int i = 0; i < list.Count; i++ )
         {
-            if( list[i].getMissionType() ==  eMissionType.RareHunt )
+            if( list[i].getMissionType() ==  eMissionType.RareHunt && missionProp == null )
             {
                 missionProp = list[i].getRuleByName( name );
             }
