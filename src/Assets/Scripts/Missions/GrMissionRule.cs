@@ -167,7 +167,7 @@ public class GrMissionRule
             }
         }
 
-        if ( mKillAnyTarget && mTargetAnimalTable.count == 1 )
+        if ( mKillAnyTarget && mTargetAnimalTable != null && mTargetAnimalTable.count == 1 )
         {
             GrDebug.warning( string.Format( "Rule {0}: target animal table '{1}' only has one target so setting any_target to false.", mRuleName, tableName ) );
             mKillAnyTarget = false;
