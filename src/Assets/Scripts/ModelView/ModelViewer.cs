@@ -63,7 +63,7 @@ public class ModelViewer : GameMode
 	{
 		ModelSelect ms = ModelSelect.instance;
 		
-		if( !ms.isModelSpawned )
+		if( ms == null || !ms.isModelSpawned )
 		{
 			return;	
 		}
