@@ -276,9 +276,9 @@ public class ScreenCapture : MonoBehaviour {
 		MainGame mainGame = Main.instance.currentGameMode as MainGame;
 		if(mainGame != null)
 		{
-			if(mainGame.shaderManager.getState() != GrInGameShaderManager.eRenderState.Normal)
+			mPreviousRenderState = mainGame.shaderManager.getState();
+			if(mPreviousRenderState != GrInGameShaderManager.eRenderState.Normal)
 			{
-				mPreviousRenderState = mainGame.shaderManager.getState();
 				mainGame.shaderManager.setState(GrInGameShaderManager.eRenderState.Normal);
 			}
 		}
