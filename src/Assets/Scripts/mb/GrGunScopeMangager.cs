@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Xml;
+using System.Globalization;
 
 public class GrGunScope
 {
@@ -22,8 +23,8 @@ public class GrGunScope
 		mZoomCrossHair     = GrXml.getString(node, "zoomcrosshair", string.Empty);
 		string[] zoomValue = node["zoomValue"].InnerXml.Split(","[0]);
 		
-		mMinZoom           = float.Parse(zoomValue[0]);
-		mMaxZoom           = float.Parse(zoomValue[1]);
+		mMinZoom           = float.Parse(zoomValue[0], CultureInfo.InvariantCulture);
+		mMaxZoom           = float.Parse(zoomValue[1], CultureInfo.InvariantCulture);
 		mDisplayZoom	   = GrXml.getFloat(node, "zoom_display", 2.0f);
 
         mDefaultTexture    = GrXml.getString(node, "defaulttexture", string.Empty);
