@@ -95,7 +95,7 @@ public class GrMissionCompletionMerits : GrMerits
                 {
                     mTotalMission += 1;
                 }
-                if (mDistance <= Main.instance.playerProfile.TotalDistCovered && mTotalMission <= mTargetMission && getMissionTimeValidity() && validAvatarData()
+                if (mDistance <= Main.instance.playerProfile.TotalDistCovered && mTargetMission <= mTotalMission && getMissionTimeValidity() && validAvatarData()
                     && !mMeritCompleted)
                 {
                     mMeritCompleted = true;
