@@ -112,13 +112,13 @@ public class GrMissionData
                 totalWeight += this.mMissionRuleProperties[i].getWeightOfRule();
             }
 		}
-		int random = UnityEngine.Random.Range(0, (int)totalWeight);
-		int total = 0;
+		float random = UnityEngine.Random.Range(0f, totalWeight);
+		float total = 0;
 		for (int i = 0; i < this.mMissionRuleProperties.Count; i++)
 		{
             if (checkValidityOfRule(mMissionRuleProperties[i],currentMissionList))
             {
-                total += (int)this.mMissionRuleProperties[i].getWeightOfRule();
+                total += this.mMissionRuleProperties[i].getWeightOfRule();
                 if (random < total)
                 {
                     return this.mMissionRuleProperties[i];
