@@ -455,6 +455,10 @@ public class GrMissionList
         {
             return -1;
         }
+        else if (a.orderId > b.orderId)
+        {
+            return 1;
+        }
 
         GrMissionData aSet = a.ruleProperties.ruleSet;
         GrMissionData bSet = b.ruleProperties.ruleSet;
