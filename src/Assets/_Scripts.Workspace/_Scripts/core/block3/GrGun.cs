@@ -386,7 +386,7 @@ public class GrGun
 				//If fire state semi automatic, then go on fire for bulletCount / bulletsFiredPerSecond
 				if( mData.fireType == GrGunData.eFireType.SemiAutomatic )
 				{
-					mFireAccuracyRatio += mAnimTime/((float)mData.bulletCount/(float)mData.bulletsFiredPerSecond );
+					mFireAccuracyRatio = mAnimTime/((float)mData.bulletCount/(float)mData.bulletsFiredPerSecond );
 					mFireAccuracyRatio = GrMaths.Clamp<float>(mFireAccuracyRatio , 0.0f, 1.0f );
 					
 					if( mainGame.gameHUD.isFiring == false || mBulletCount == 0 || mainGame.getState() != MainGame.eState.Running) //Abort the semi automatic.
