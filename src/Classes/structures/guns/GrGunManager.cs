@@ -576,6 +576,7 @@ public class GrGunManager
             return false;
         }
 
+        bool handled = false;
         for (int i = 0; i < Input.touchCount; i++)
         {
             Touch touch = Input.GetTouch(i);            
@@ -598,10 +599,10 @@ public class GrGunManager
                 tryKnifeAttack(touchTime, diff.x);
             }
 
-            return true;
+            handled = true;
         }
 
-        return false;
+        return handled;
     }
 
     private void spawnKnifeBlood()
