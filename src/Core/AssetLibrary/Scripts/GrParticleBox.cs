@@ -24,6 +24,7 @@ public class GrParticleBox : MonoBehaviour
     {
         if (mManager.visible)
         {
+            renderer.enabled = true;
             Vector3 pos = transform.position;
 
             pos -= Time.deltaTime * new Vector3(mManager.fallingSpeedX, mManager.fallingSpeedY, 0.0f);
