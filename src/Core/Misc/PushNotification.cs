@@ -188,27 +188,27 @@ public class GrPushNotificationManager : GrSingleton<GrPushNotificationManager>
             notificationNode.AppendChild(typeNode);
 
             System.Xml.XmlNode xpNode = xmlDoc.CreateElement("xp");
-            xpNode.InnerXml = mNotificationStack[i].data.mXP;
+            xpNode.InnerText = mNotificationStack[i].data.mXP;
             notificationNode.AppendChild(xpNode);
 
             System.Xml.XmlNode softcurrencyNode = xmlDoc.CreateElement("softcurrency");
-            softcurrencyNode.InnerXml = mNotificationStack[i].data.mSoftCurrency;
+            softcurrencyNode.InnerText = mNotificationStack[i].data.mSoftCurrency;
             notificationNode.AppendChild(softcurrencyNode);
 
             System.Xml.XmlNode hardcurrencyNode = xmlDoc.CreateElement("hardcurrency");
-            hardcurrencyNode.InnerXml = mNotificationStack[i].data.mHardCurrency;
+            hardcurrencyNode.InnerText = mNotificationStack[i].data.mHardCurrency;
             notificationNode.AppendChild(hardcurrencyNode);
 
             System.Xml.XmlNode energyNode = xmlDoc.CreateElement("energy");
-            energyNode.InnerXml = mNotificationStack[i].data.mEnergy;
+            energyNode.InnerText = mNotificationStack[i].data.mEnergy;
             notificationNode.AppendChild(energyNode);
 
             System.Xml.XmlNode missionNode = xmlDoc.CreateElement("mission");
-            missionNode.InnerXml = mNotificationStack[i].data.mRareHuntMissionName;
+            missionNode.InnerText = mNotificationStack[i].data.mRareHuntMissionName;
             notificationNode.AppendChild(missionNode);
 
             System.Xml.XmlNode messageNode = xmlDoc.CreateElement("message");
-            messageNode.InnerXml = mNotificationStack[i].data.mNotificationMsg;
+            messageNode.InnerText = mNotificationStack[i].data.mNotificationMsg;
             notificationNode.AppendChild(messageNode);
 
             listNode.AppendChild(notificationNode);
@@ -234,10 +234,10 @@ public class GrPushNotificationManager : GrSingleton<GrPushNotificationManager>
                 notificationData.data = new PushNotification.PushNotificationData();
                 notificationData.data.mEnergy = GrXml.getString(childNode, "energy", "");
                 notificationData.data.mHardCurrency = GrXml.getString(childNode, "hardcurrency", ""); 
-                notificationData.data.mNotificationMsg = GrXml.getString(childNode, "message", ""); 
+                notificationData.data.mNotificationMsg = (childNode["message"] != null) ? childNode["message"].InnerText : ""; 
                 notificationData.data.mNotificationProcessed = false; 
                 notificationData.data.mNotificationType = GrXml.getString(childNode, "type", "");
-                notificationData.data.mRareHuntMissionName = GrXml.getString(childNode, "mission", "");
+                notificationData.data.mRareHuntMissionName = (childNode["mission"] != null) ? childNode["mission"].InnerText : "";
                 notificationData.data.mSoftCurrency = GrXml.getString(childNode, "softcurrency", "");
                 notificationData.data.mXP = GrXml.getString(childNode, "xp", "");
 
