@@ -124,7 +124,7 @@ public class GrRareHuntConditionOncePerTime : GrRareHuntCondition
     public override bool valid()
     {
         System.DateTime now = System.DateTime.Now;
-        if (mDayOfMonth == now.Day || mMonth == now.Month)
+        if (mDayOfMonth == now.Day && mMonth == now.Month)
         {
             return true;
         }
@@ -225,7 +225,7 @@ public class GrRareHuntXMLData
                             mRepeatDelay = new System.TimeSpan(1, 0, 0, 0);
                         }
                         GrRareHuntConditionOncePerTime _onceCond = new GrRareHuntConditionOncePerTime(
-                            weekday, day, month);
+                            weekday, month, day);
                         mCondition.Add(_onceCond);
                     }
                     break;
