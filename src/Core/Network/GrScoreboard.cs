@@ -209,7 +209,10 @@ public class GrScoreboard
         }
 
         // set the highest score for the user
-        mHighestScoreOfCurrentUser = score;
+        if (playerId == GrSingleton<GrGameCenter>.instance.localPlayerId)
+        {
+            mHighestScoreOfCurrentUser = score;
+        }
 
         // update the score
         addEntry(playerId, user, 1, score, isFriend);
