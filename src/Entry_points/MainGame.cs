@@ -498,6 +498,7 @@ public class MainGame : GameMode
     public override void destroy()
     {
         mGameTimer.resetSpeedFactor();
+        Main.instance.playerProfile.xpManager.levelChangedEvent -= onPlayerLevelChanged;
 
         mGameObjectMan.destroy();
         mAnimalManager.destroy();
@@ -1706,7 +1707,10 @@ public class MainGame : GameMode
                 determineEndState();
                 playerProfile.addHunt();
 
-                Main.instance.playerProfile.currentMission.submitStats();
+                if (Main.instance.playerProfile.currentMission != null)
+                {
+                    Main.instance.playerProfile.currentMission.submitStats();
+                }
 
                 reportFlurryHuntEnd();
                 playerProfile.onMissionFinished(playerProfile.currentMission, mEndState);
