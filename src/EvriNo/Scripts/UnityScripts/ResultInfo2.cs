@@ -225,7 +225,7 @@ public class ResultInfo2 : MonoBehaviour {
 			accuracy = Mathf.Clamp01((float)(shotsHit)/(float)(shotsFired));
 		}
 
-		if (accuracy > accuracyMargin)
+		if (accuracy * 100f > accuracyMargin)
 		{
 			Invoke("GainAccuracy", delayFlash);
 		} else {
@@ -252,7 +252,7 @@ public class ResultInfo2 : MonoBehaviour {
 	}
 
 	string AccuracyColor() {
-		if (((float)(shotsHit)/(float)(shotsFired)) <= accuracyMargin) {
+		if (((float)(shotsHit)/(float)(shotsFired)) * 100f <= accuracyMargin) {
 			return badColor.ToString();
 		} else {
 			return string.Empty;
