@@ -311,6 +311,7 @@ public class GrRenderer : GrSingleton<GrRenderer>
 	{
 		mMaterial3d.SetPass(0);
 		renderLines3d();
+		renderQuads3d();
 	}
 
 	//-------------------------------------------------------------------------
