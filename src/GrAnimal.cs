@@ -1150,7 +1150,7 @@ public class GrAnimal
 
 		if (Globals.sGameMode == Globals.EGameMode.Stampede)
 		{
-			int pathIndex = UnityEngine.Random.Range(0,mStampedePaths.Length*10)/10;
+			int pathIndex = (mStampedePaths != null) ? UnityEngine.Random.Range(0,mStampedePaths.Length*10)/10 : 0;
 			if (mStampedePaths != null && mStampedePaths[pathIndex] != null && mStampedePaths[pathIndex].canMove)
 			{
 			    mStateMachine.useRunStart = false;
@@ -1449,7 +1449,7 @@ public class GrAnimal
 	private GrMissionManager.ePrecision getMaxHitPrecision(List<GrMissionManager.ePrecision> oPrecisionList)
 	{
 		int max = 0;
-		GrMissionManager.ePrecision maxPrecision = oPrecisionList[oPrecisionList.Count - 1];
+		GrMissionManager.ePrecision maxPrecision = (oPrecisionList.Count > 0) ? oPrecisionList[oPrecisionList.Count - 1] : GrMissionManager.ePrecision.AnyWhere;
 		for (int i = 0; i < oPrecisionList.Count; i++)
 		{
 			int multiplier = GrSingleton<GrAnimalFactory>.instance.bodyPartTable.getBodyPartMultiplier(oPrecisionList[i]);
