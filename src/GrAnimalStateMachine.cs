@@ -562,13 +562,14 @@ public class GrAnimalStateMachine
                 Vector3 cross = Quaternion.Euler(0.0f, 90 * x, 0.0f) * mAnimal.gameObject.getDirection();
                 Vector3 crossPoint = mAnimal.position + (cross * mAnimal.data.turnRadius);
              
-                Vector3 dir = mAnimal.position - mTurnPoint;
+                Vector3 dir = mAnimal.position - crossPoint;
                 dir.Normalize();
-                Vector3 newDir = Quaternion.Euler(0.0f, angle * (float)mRotateSide, 0.0f) * dir;
+                Vector3 newDir = Quaternion.Euler(0.0f, angle * (float)x, 0.0f) * dir;
                 Vector3 futureLocation = crossPoint + (newDir * mAnimal.data.turnRadius);
 
                 if(mAnimal.pen.containsPoint(futureLocation))
                 {
+                    mTurnPoint = crossPoint;
                     mTurnAngle = angle;
                     mRotateSide = x;
                     mAnimal.setState(GrAnimal.eState.ROTATE);
