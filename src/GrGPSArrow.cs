@@ -66,20 +66,18 @@ public class GrGPSArrow
                 {
                     angle *= -1;
 
-                    if (mArrowAngle > angle)
-                        mArrowAngle += angle / 30;
+                    mArrowAngle += (angle - mArrowAngle) / 30;
                 }
                 else
                 {
-                    if (mArrowAngle < angle)
-                        mArrowAngle += angle / 30;
+                    mArrowAngle += (angle - mArrowAngle) / 30;
                 }
 
 
                 mGameObject.setRotation(Quaternion.Euler(15.0f, mArrowAngle, 0));
 
 
-                if (angle < camera.fieldOfView / 2 + 10)
+                if (Mathf.Abs(angle) < camera.fieldOfView / 2 + 10)
                 {
                     Vector3 screenPoint = camera.getWorldToScreenPoint(targetAnimals[animalId].position);
 
