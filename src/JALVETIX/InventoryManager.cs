@@ -119,19 +119,19 @@ public class InventoryManager
 	{
 		InventoryItem		item	= getItem( id );
 		if ( item == null ) return ( false );
-		return ( equipItem( item.type, index, item ) );
+		return ( item.parent.equipItem( item.type, index, item ) );
 	}
 	
 	// -----------------------------------------------------
 	public bool equipItemToEmptyIndex( InventoryItem.eType slotType, InventoryItem item )
 	{
-		return ( mRoot.equipItemToEmptyIndex( slotType, item ) );
+		return ( item.parent.equipItemToEmptyIndex( slotType, item ) );
 	}
 
 	// -----------------------------------------------------
 	public bool equipItem( InventoryItem.eType slotType, int index, InventoryItem item )
 	{
-		return ( mRoot.equipItem( slotType, index, item ) );
+		return ( item.parent.equipItem( slotType, index, item ) );
 	}
 
 	
