@@ -94,10 +94,10 @@ public class GrPath : MonoBehaviour
 		{
 			if ( Vector3.Distance ( pointPosition, mPathPoints[i].mPoint.transform.position ) < distance )
 			{
-				return false;
+				return true;
 			}
 		}
-		return true;
+		return false;
 	}
 
 	public float getTimeForDistance ( float distance )
@@ -106,7 +106,7 @@ public class GrPath : MonoBehaviour
 		float t = 0;
 		while( t <= 1)
 		{
-			t += Time.deltaTime;
+			t += OneOverNum;
 			if ( Vector3.Distance ( getPointAtTime ( t ), startPoint ) >= distance )
 			{
 				return t;
@@ -444,7 +444,7 @@ public class GrPath : MonoBehaviour
 		Vector3 prevPoint = getPointAtTime ( t );
 		while ( t <= 0.99f )
 		{
-			t += Time.deltaTime;
+			t += OneOverNum;
 			Vector3 nextPoint = getPointAtTime ( t );
 			distance += Vector3.Distance ( prevPoint, nextPoint );
 			prevPoint = nextPoint;
