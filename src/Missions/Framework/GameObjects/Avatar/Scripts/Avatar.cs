@@ -116,7 +116,7 @@ public class Avatar : MonoBehaviour
             return false;
         }
 
-        if (setMaterial(slot, mat))
+        if (setMaterial(slot, mat) && getPieceBySlot(slot) != null)
         {
             getPieceBySlot(slot).mMaterialResourcePath = materialResourcePath;
             return true;
