@@ -234,7 +234,10 @@ public class GrConsumableMerits : GrMerits
 
         for (int count = 0; count < mConsumable.Count; count++)
         {
-            totalPercentage += ((float)mConsumable[count].CurrentCount / (float)mConsumable[count].TargetCount) * 100;
+            float itemPercentage = (mConsumable[count].TargetCount > 0)
+                ? ((float)mConsumable[count].CurrentCount / (float)mConsumable[count].TargetCount) * 100
+                : 100.0f;
+            totalPercentage += System.Math.Min(itemPercentage, 100.0f);
         }
 
 		// Update the member + average percentages.
