@@ -394,7 +394,7 @@ public class GrPlayHaven
 
     private bool isInTutorial()
     {
-        if (GrSingleton<GrTutorialManager>.instance.CurrentTutorial == null)
+        if (GrSingleton<GrTutorialManager>.instance.CurrentTutorial != null)
             return true;
         return false;
     }
