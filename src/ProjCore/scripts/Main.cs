@@ -398,8 +398,8 @@ public class Main : MonoBehaviour
         if (GeneralConfig.Version != GrBuild.kVersion)
         {
             addMessage(string.Format("Error! General Config Version: {0} Build Version: {1}.", GeneralConfig.Version, GrBuild.kVersion));
-            while (true)
-            { }
+            Application.Quit();
+            return;
         }
         AStats.Init();
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
