@@ -20,7 +20,7 @@ public class StorePackConditionMissionStreak : StorePackCondition
 	#region Public: General
 	public override bool valid()
 	{
-		return Math.Sign(Main.instance.playerProfile.missionStreak) == Math.Sign(mStreak) && Main.instance.playerProfile.missionStreak >= mStreak;
+		return Math.Sign(Main.instance.playerProfile.missionStreak) == Math.Sign(mStreak) && Math.Abs(Main.instance.playerProfile.missionStreak) >= Math.Abs(mStreak);
 	}
 	public override string getType()
 	{
