@@ -298,7 +298,7 @@ public class BankItemManager
 				BankItem item = new BankItem( item_child );
 				item.setNewSUBRecommendations( "gwallet_" + subscriptionRec.m_planName + "vip", getDisplayTexturePath( subscriptionRec.m_planName, 0 ),
 											  subscriptionRec.m_storeSkuCode );
-				mDict[item.displayName] = item;
+				mDict[item.id] = item;
 				mList.Add( item );
 			}
 			else
@@ -368,7 +368,7 @@ public class BankItemManager
 				BankItem item = new BankItem( node.FirstChild );
 				item.setNewSUBRecommendations( "gwallet_" + subscriptionRec.m_planName + "vip", getDisplayTexturePath( subscriptionRec.m_planName, 0 ),
 											  subscriptionRec.m_storeSkuCode );
-				mDict[item.displayName] = item;
+				mDict[item.id] = item;
 				mList.Add( item );
 			}
 		}
