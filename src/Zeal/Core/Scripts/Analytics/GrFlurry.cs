@@ -69,7 +69,7 @@ public class GrFlurry
         if ( ! mIsActive ) return;
 
         mServerKey = kLiveServer;
-		mServerKey = kStageServer;
+		if ( Debug.isDebugBuild ) mServerKey = kStageServer;
 
 		addMessage( string.Format("Initialised.") );
     }
