@@ -345,6 +345,11 @@ public class GrFaceBook : GrSingleton<GrFaceBook>
     public void onPhotoPosted(string output)
     {
         mPhotoAvailable = false;
+		if (mOnPhotoResult != null)
+		{
+			mOnPhotoResult(true);
+			mOnPhotoResult = null;
+		}
     }
     
     public void postStatus(string status)
