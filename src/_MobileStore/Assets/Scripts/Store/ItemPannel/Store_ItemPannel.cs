@@ -367,12 +367,11 @@ public class Store_ItemPannel : MonoBehaviour
 			}
 
             Store_BackInfoPanelGun gunPanel = backPannel as Store_BackInfoPanelGun;
-            if (gunPanel == null)
+            if (gunPanel != null)
             {
-                return;
+                UIButton gunPanelButton = gunPanel.UpgradeButton;
+                GrSingleton<GrOnScreenButtonInfo>.instance.addButtonInfo(gunPanelButton.name, gunPanelButton.transform.position, gunPanelButton.width, gunPanelButton.height, gunPanelButton.gameObject);
             }
-            UIButton gunPanelButton = gunPanel.UpgradeButton;
-            GrSingleton<GrOnScreenButtonInfo>.instance.addButtonInfo(gunPanelButton.name, gunPanelButton.transform.position, gunPanelButton.width, gunPanelButton.height, gunPanelButton.gameObject);
 		
             if ( GrSingleton<GrTutorialManager>.instance.active == true && (Globals.sGameMode == Globals.EGameMode.FrontEnd))
             {
