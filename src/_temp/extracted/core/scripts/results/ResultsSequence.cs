@@ -103,6 +103,7 @@ public class ResultsSequence
         if (mActiveScreen != null)
         {
             onScreenDismissed(mActiveScreen);
+            return !isFinished();
         }
      
         while (mResultsList.Count > 0 && !mResultsList[0].shouldOpen())
