@@ -242,6 +242,10 @@ public class PurchaseManager
                     }
                 }
             }
+            else
+            {
+                item.equip(slotIndex);
+            }
         }
         else
         {
