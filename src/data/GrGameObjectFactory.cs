@@ -140,6 +140,8 @@ public class GrGameObjectFactory : GrSingleton<GrGameObjectFactory>
         else
         {
 
+            parent = gameObject.transform;
+
             while (parent != null)
             {
                 GrAnimal results = animalManager.getObjectById(parent.gameObject.GetInstanceID());
