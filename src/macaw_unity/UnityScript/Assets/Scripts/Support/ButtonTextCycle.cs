@@ -27,7 +27,7 @@ public class ButtonTextCycle : MonoBehaviour
 
     public void setStringQuery(int index, StringQuery query)
     {
-        if (index >= this.strings.Length)
+        if (index >= this.stringQueries.Length)
         {
             this.setNumberOfStrings(index + 1);
         }
