@@ -138,7 +138,7 @@ public class FrontEndViewHunt : FrontEndView
 				Store_ItemPannel store = allScrollObjects[i].GetComponent<Store_ItemPannel>();
 				if (store == null)
 				{
-					return;
+					continue;
 				}
 				string itemName = store.nameField.Text;
 				
