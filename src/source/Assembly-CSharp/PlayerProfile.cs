@@ -720,7 +720,7 @@ public class PlayerProfile
             if (accuracy == 0)
                 return 0;
 
-            return (totalHits * 1000000) / accuracy;
+            return (uint)(((ulong)totalHits * 1000000UL) / accuracy);
         }
     }
     
