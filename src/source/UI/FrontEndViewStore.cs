@@ -289,7 +289,7 @@ public class FrontEndViewStore : FrontEndView
 
 				if (pannelScriptTemp == null)
 				{
-					return;
+					continue;
 				}
 
 				string pannelTemp = pannelScriptTemp.nameField.Text;
@@ -436,6 +436,7 @@ public class FrontEndViewStore : FrontEndView
     private void destroyRecomdation(PopupResponse response, string identifier, string fullItemId)
     {
         GrSingleton<GrPopUpQueue>.instance.destoryPopUp(mHuntRecomdationPopup);
+        mHuntRecomdationPopup = null;
         if (Main.instance.playerProfile.mostRecentMission != null)
         {
             int trackId = response.response;
