@@ -196,7 +196,7 @@ public class DHR_Shader_Controller : MonoBehaviour
 			}
 		}
 		
-		if(myRenderer != null && rCam != null)
+		if(myRenderer != null && rGameCam != null)
 		{
 			Vector4 v = new Vector4(rGameCam.position.x,rGameCam.position.y,rGameCam.position.z,0.0f);
 			if(myRenderer.material.shader.name.ToLower().Contains("leafmovement") || myRenderer.material.shader.name.ToLower().Contains("xraytransparentcutout_ipad3")
