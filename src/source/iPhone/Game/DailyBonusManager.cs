@@ -191,7 +191,7 @@ public class DailyBonusManager
 		
 		addMessage(string.Format("Next daily bonus date: {0}.", nextBonusDate.ToString()));
 		
-		TimeSpan timespan = new TimeSpan(nextBonusDate.Ticks - mInitialTime.Ticks);
+		TimeSpan timespan = new TimeSpan(nextBonusDate.Ticks - DateTime.Now.Ticks);
 		timeInSecs = timespan.TotalSeconds;
 		if(timeInSecs < 0)
 		{
@@ -338,6 +338,7 @@ public class DailyBonusManager
 	{
 		// remove the popup
 		GrSingleton<GrPopUpQueue>.instance.destoryPopUp(mDailyBonusPopup);
+		mDailyBonusPopup = null;
 		
 		// when certain requests are sent before player is given a selection for facebook open graph
 		if(Main.instance.playerProfile.faceBookOptionProvided == 0)
