@@ -96,6 +96,10 @@ public class EnergyManager
 				mCurrentTime = System.DateTime.Now;
 			}
 		}
+		else
+		{
+			mCurrentTime = System.DateTime.Now;
+		}
 	}
 	
 	public void addEnergyFromElapsedTime(double seconds)
