@@ -101,7 +101,7 @@ public class GrWaveCompletionMerit : GrMerits
 	{
 		if(forceUpdate || MeritFinished)
 		{
-			PercentageOfCompletion = 100;
+			PercentageOfCompletion = MeritFinished ? 100 : 0;
 			GrSingleton<Achievements>.instance.earn(AchievementType, PercentageOfCompletion);
 		}
 	}
