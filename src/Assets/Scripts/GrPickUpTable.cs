@@ -3,6 +3,7 @@ using System;
 
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 public class GrPickUpTable
 {
@@ -47,7 +48,7 @@ public class GrPickUpTable
                 String pickUpName = xmlNode["itemname"].InnerXml;
                 String weight = xmlNode["weight"].InnerXml;
                 float floatWeight;
-                if (float.TryParse(weight, out floatWeight))
+                if (float.TryParse(weight, NumberStyles.Float, CultureInfo.InvariantCulture, out floatWeight))
                 {
                     GrPickUpEntity aPickUp = new GrPickUpEntity(pickUpName, floatWeight);
                     mPickUpEntity.Add(aPickUp);

@@ -94,23 +94,23 @@ public class GrSettingsItem {
         mValue = value;
 
         float fMin;
-        if (float.TryParse(GrXml.getString(node, "min", null), out fMin)) {
+        if (float.TryParse(GrXml.getString(node, "min", null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fMin)) {
             value.setMin(fMin);
         }
 
         float fMax;
-        if (float.TryParse(GrXml.getString(node, "max", null), out fMax)) {
+        if (float.TryParse(GrXml.getString(node, "max", null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fMax)) {
             value.setMax(fMax);
         }
 
         float defaultValue;
-        if (!float.TryParse(GrXml.getString(node, "default", null), out defaultValue)) {
+        if (!float.TryParse(GrXml.getString(node, "default", null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out defaultValue)) {
             // use the min if there is no default set
             defaultValue = fMin;
         }
 
         float fStep;
-        if (float.TryParse(GrXml.getString(node, "step", null), out fStep)) {
+        if (float.TryParse(GrXml.getString(node, "step", null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fStep)) {
             value.setStep(fStep);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -130,11 +131,11 @@ public class GrTutorialData
 				{
 					if (array[0] != string.Empty)
 					{
-						messagePosition.x = float.Parse(array[0]);
+						messagePosition.x = float.Parse(array[0], CultureInfo.InvariantCulture);
 					}
 					if (array.Length > 1)
 					{
-						messagePosition.y = float.Parse(array[1]);
+						messagePosition.y = float.Parse(array[1], CultureInfo.InvariantCulture);
 					}
 				}
 			}	
@@ -186,11 +187,11 @@ public class GrTutorialData
 				{
 					if (array[0] != string.Empty)
 					{
-						cursorOffset.x = float.Parse(array[0]);
+						cursorOffset.x = float.Parse(array[0], CultureInfo.InvariantCulture);
 					}
 					if (array.Length > 1)
 					{
-						cursorOffset.y = float.Parse(array[1]);
+						cursorOffset.y = float.Parse(array[1], CultureInfo.InvariantCulture);
 					}
 				}
 			}

@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 public class PlayerAttributes
@@ -89,7 +90,7 @@ public class PlayerAttributes
 				if( child != null && GrUtils.stringToEnum<EType>( child.Name, out t ) )
 				{
 					mAttributes[ iii ].type = t;
-					mAttributes[ iii ].value = float.Parse( child.InnerXml ) / 100.0f;
+					mAttributes[ iii ].value = float.Parse( child.InnerXml, CultureInfo.InvariantCulture ) / 100.0f;
 				}
 				++iii;
 			}

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 [System.Serializable]
 public class GrGunData
@@ -91,7 +92,7 @@ public class GrGunData
 
         if (node["firedelay"] != null)
         {
-            mFireDelay = float.Parse(node["firedelay"].InnerXml);
+            mFireDelay = float.Parse(node["firedelay"].InnerXml, CultureInfo.InvariantCulture);
         }
         mUpgradeDict = new Dictionary<string, GrGunUpgrade>();
         populateUpgrades(node["upgrades"]);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class GrMissionCompletionXMLReader : GrSingleton<GrMissionCompletionXMLReader>
@@ -44,14 +45,14 @@ public class GrMissionCompletionXMLReader : GrSingleton<GrMissionCompletionXMLRe
                     
                     if(targetNode["total_time"] != null)
                     {
-                        float.TryParse(targetNode["total_time"].InnerXml, out totalTime);
+                        float.TryParse(targetNode["total_time"].InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out totalTime);
                         merit.TargetTime = totalTime;
                     }
                     
                     float dist = -1f;
                     if (targetNode["dist"] != null)
                     {
-                        float.TryParse(targetNode["dist"].InnerXml, out dist);
+                        float.TryParse(targetNode["dist"].InnerXml, NumberStyles.Float, CultureInfo.InvariantCulture, out dist);
                         merit.Distance = dist;
                     }
                                         
