@@ -250,6 +250,10 @@ public class HuntTests
         string output = game.type("rarehunt rare_elk");
         Assert.True(Game.profile.missionManager.getRareHuntActive(), output);
         GrMission rareHunt = Game.profile.missionManager.getRareHunt(0);
+        // an any-kill hunt (it has no target table) finished meanwhile is told apart from the rare hunt
+        GrInGameMission anyKill = new GrInGameMission(mission("hunt_night_predators"));
+        Game.profile.onMissionFinished(anyKill, MainGame.eEndState.Success);
+        Assert.True(Game.profile.missionStreak > 0);
         uint cash = Game.profile.softCurrency, trophies = Game.profile.trophyData.findTrophyInstance("TROPHY_RARE_ELK").completeCount;
         rareHunt.setCompleted();
         Assert.True(Game.profile.softCurrency > cash);
@@ -258,6 +262,18 @@ public class HuntTests
         Assert.NotEmpty(trophy.finishedTime);
         Game.profile.missionManager.getRareHuntList().update();
         Assert.False(Game.profile.missionManager.getRareHuntActive());
+    }
+
+    // A hunt that ends with no mission (a debug mode's free hunt) still finishes and saves the profile.
+    [Fact]
+    public void Finish_WithoutAMissionSavesTheProfile()
+    {
+        MainGame mode = (MainGame)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Adventure));
+        typeof(MainGame).GetField("mState", Private).SetValue(mode, MainGame.eState.Running);
+        Game.profile.currentMission = null;
+        int mark = game.Log.Count;
+        mode.setState(MainGame.eState.Finished);
+        Assert.Contains(game.Log.Skip(mark), l => l.Contains("Saved profile"));
     }
 
     [Fact]

@@ -81,6 +81,18 @@ public class ProgressionTests
         Assert.Equal(energy.capacity, energy.energy);
     }
 
+    // Energy spent after a long time full refills only with the time since it was spent.
+    [Fact]
+    public void EnergySpentAfterALongTimeFullIsNotRefilledAtOnce()
+    {
+        game.type("fullenergy");
+        typeof(EnergyManager).GetField("mCurrentTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(energy, DateTime.Now.AddHours(-1));
+        game.frames(1);
+        game.type("consumeenergy 5");
+        game.frames(2);
+        Assert.Equal(energy.capacity - 5, energy.energy);
+    }
+
     // Job 10: a completed mission pays its XP, cash and gold (a failed hunt's part: HuntTests).
     [Fact]
     public void CompletedMissionPaysItsXpCashAndGold()
@@ -154,6 +166,16 @@ public class ProgressionTests
         for (int i = 0; i < 3 && profile.isDailyBonusPopup(); i++)
             profile.dismissDailyBonusPopup();
         Assert.False(profile.isDailyBonusPopup());
+
+        // the next day's popup answered through its button frees the lodge
+        uint facebookOption = profile.faceBookOptionProvided;
+        profile.setFaceBookOption(1);
+        bonus.initialTime = DateTime.Now.AddDays(-1);
+        bonus.checkForBonus();
+        object popup = typeof(DailyBonusManager).GetField("mDailyBonusPopup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bonus);
+        typeof(PopupBase).GetMethod("guiCallback", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(popup, new object[] { new PopupResponse(true) });
+        profile.setFaceBookOption(facebookOption);
+        Assert.False(Main.instance.isPopupBusy());
     }
 
     // Job 24: the options screen's toggles switch music, sound effects and notifications; OK saves them.
@@ -243,6 +265,28 @@ public class ProgressionTests
         Assert.Null(pushes.getFirstNotification());
     }
 
+    // A pushed message is kept in the profile as it was sent, markup characters and all.
+    [Fact]
+    public void PushedMessageWithMarkupCharactersIsSavedAndLoadedAsSent()
+    {
+        GrPushNotificationManager pushes = GrSingleton<GrPushNotificationManager>.instance;
+        var stack = (System.Collections.IList)typeof(GrPushNotificationManager).GetField("mNotificationStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pushes);
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml("<notification_list><notification><type>message</type><message>Deer &amp; elk &lt; 50% off</message></notification></notification_list>");
+        try
+        {
+            pushes.parseObjects(doc.DocumentElement);
+            XmlNode saved = pushes.saveToPlayer(new XmlDocument());
+            stack.Clear();
+            pushes.parseObjects(saved);
+            Assert.Equal("Deer & elk < 50% off", pushes.getFirstNotification().data.mNotificationMsg);
+        }
+        finally
+        {
+            stack.Clear();
+        }
+    }
+
     // A push notification's data as the profile keeps it.
     static XmlNode pushed(string type, int xp, int cash, int energy)
     {
@@ -275,6 +319,31 @@ public class ProgressionTests
         Assert.Equal(31, Main.instance.settings.getInt("hard_currency_popupvalue").value);
         game.type("setint hard_currency_popupvalue 20");
         Main.instance.settings.save();
+    }
+
+    // On a device whose locale has a comma decimal, the game data's dot decimals and the numbers the game
+    // saved itself (in the device's culture) both read back as they are.
+    [Fact]
+    public void DecimalsOfGameDataAndOfSavedMissionsReadRightOnACommaDecimalDevice()
+    {
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo commaDecimal = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+        commaDecimal.NumberFormat.NumberDecimalSeparator = ",";
+        commaDecimal.NumberFormat.NumberGroupSeparator = ".";
+        System.Globalization.CultureInfo.CurrentCulture = commaDecimal;
+        try
+        {
+            XmlDocument data = new XmlDocument();
+            data.LoadXml("<setting><default>0.05</default></setting>");
+            Assert.Equal(0.05f, GrXml.getFloat(data.DocumentElement, "default", -1f));
+            GrMission mission = Game.profile.missionManager.getCurrentMissionList().getAllMissions()[0];
+            XmlNode saved = mission.createXmlNode(new XmlDocument());
+            Assert.Equal(mission.animalDifficulty, GrXml.getFloat(saved, "animal_difficulty", -1f));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // A missing profile (fresh folder) and a damaged auto.bin both give the default profile.
