@@ -599,15 +599,15 @@ public class GrAnimalStateMachine
         float dist = mAnimData.speed * deltaTime * mAnimal.gameObject.getCurrentAnimSpeed();
         Vector3 dir = mAnimal.position - mTurnPoint;
         dir.Normalize();
-        float huh = (float)(mAnimal.data.turnSpeed * deltaTime / 100f);
-        Vector3 newdir = Quaternion.Euler(0, huh * mRotateSide, 0) * dir;
+        float frameAngle = mAnimal.data.turnSpeed * deltaTime / 100f;
+        Vector3 newdir = Quaternion.Euler(0, frameAngle * mRotateSide, 0) * dir;
         Vector3 pos = mTurnPoint + (newdir * mAnimal.data.turnRadius);
         float distr = Vector3.Distance(pos, mAnimal.position);
 
         while(distr < dist)
         {
-            huh += (float)(mAnimal.data.turnSpeed * deltaTime / 100f);
-            newdir = Quaternion.Euler(0, huh * mRotateSide, 0) * dir;
+            frameAngle += mAnimal.data.turnSpeed * deltaTime / 100f;
+            newdir = Quaternion.Euler(0, frameAngle * mRotateSide, 0) * dir;
             pos = mTurnPoint + (newdir * mAnimal.data.turnRadius);
             distr = Vector3.Distance(mAnimal.position, pos);
         }
@@ -616,9 +616,9 @@ public class GrAnimalStateMachine
         direction.Normalize();
 
         mAnimal.position = pos;
-        mAnimal.rotation = mAnimal.rotation * Quaternion.AngleAxis(huh * mRotateSide, Vector3.up);
+        mAnimal.rotation = mAnimal.rotation * Quaternion.AngleAxis(frameAngle * mRotateSide, Vector3.up);
 
-        mCurrentRotation += huh;
+        mCurrentRotation += frameAngle;
 
         if(Mathf.Abs(mCurrentRotation) >= mTurnAngle)
         {
