@@ -37,8 +37,8 @@ public class EquipItemPopup : GrGuiPopup
 		GameObject go = gameObject;
 		for (int t = 0; t < kMaxSlotsInPrefab; ++t)
 		{
-			GameObject stuff = GrUnity.findChildRecursively(go, "Slot" + t);
-			GrDebug.assert(stuff != null);
+			GameObject slotObject = GrUnity.findChildRecursively(go, "Slot" + t);
+			GrDebug.assert(slotObject != null);
 			if (t < slots)
 			{
 				InventoryItem equippedItem = slot.getItem(t);
@@ -60,15 +60,15 @@ public class EquipItemPopup : GrGuiPopup
 					}
 				}
 					
-				GameObject current = GrUnity.findChildRecursively(stuff, "Current");
+				GameObject current = GrUnity.findChildRecursively(slotObject, "Current");
 				GrEzGui.setText(current, itemName);
 			
-				GameObject button = GrUnity.findChildRecursively(stuff, "Button");
+				GameObject button = GrUnity.findChildRecursively(slotObject, "Button");
 				GrEzGui.setCallback(button, onEquipPressed, t.ToString());
 			}
 			else
 			{
-				GrUnity.destroyGameObject(stuff);
+				GrUnity.destroyGameObject(slotObject);
 			}
 		}
 	}
