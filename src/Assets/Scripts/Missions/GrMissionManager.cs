@@ -194,7 +194,7 @@ public class GrMissionManager
     }
 
     //---------------------------------------------------------------------------------------------
-    //Issue - #27084 : Need to ignore the repeat delay as  we need to create rarehunt after even activating.
+    // Need to ignore the repeat delay as  we need to create rarehunt after even activating.
     public bool createRareHunt( string name, bool ignoreRepeatDelay )
     {
         GrRuleProperties missionProp = null;

@@ -186,7 +186,6 @@ public class GrChallengeGroupManager : GrSingleton<GrChallengeGroupManager>
         Main.instance.playerProfile.trophyData.updateTrophy(mCurrentChallengeGroup);
     }
 
-    // Fix for Bug 9207: [SP2] : Challenge group only counts first mission for challenge group 7
     // Making a copy of this method to force update on merits
     // which have to counts for all the mission.
     public void increaseMissionCompletionCountForHunt(bool forceUpdate)
