@@ -351,6 +351,20 @@ public class FrontEndTests
         Assert.Equal(Globals.EGameMode.Lodge, Globals.sGameMode);
     }
 
+    [Fact]
+    public void FrontEndSceneWithoutAnAvatarViewFinishesItsSetupAndGivesTheKnives()
+    {
+        int mark = game.Log.Count;
+        load("FE_Main2");
+        Assert.IsType<FrontEnd>(Main.instance.currentGameMode);
+        Assert.DoesNotContain(game.Log.Skip(mark), l => l.StartsWith("[Exception]"));
+        Assert.Equal(1u, Game.profile.knifeConsumablesProvided);
+        // leaving clears the scene's store panel (FE_Main's StoreRoot, not built here)
+        typeof(FrontEnd).GetField("mFEIO", BindingFlags.NonPublic | BindingFlags.Instance)
+            .SetValue(Main.instance.currentGameMode, new GameObject("StoreRoot").AddComponent<Store_MainGUIO>());
+        load("FE_Lodge");
+    }
+
     // where the game saves (the Android files folder of the data folder)
     string files { get { return Path.Combine(game.DataPath, "files"); } }
 

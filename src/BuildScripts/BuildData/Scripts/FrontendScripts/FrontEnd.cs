@@ -451,13 +451,13 @@ public class FrontEnd : GameMode
 			{
 				mAvatar.init(avatar);
 			}
+		
+			float x = mAvatar.mRenderCamera.rect.x;
+			float y = mAvatar.mRenderCamera.rect.y;
+			float height = mAvatar.mRenderCamera.rect.height;
+		
+			mAvatar.mRenderCamera.rect = new Rect(x,y,0.5f,height);
 		}
-		
-		float x = mAvatar.mRenderCamera.rect.x;
-		float y = mAvatar.mRenderCamera.rect.y;
-		float height = mAvatar.mRenderCamera.rect.height;
-		
-		mAvatar.mRenderCamera.rect = new Rect(x,y,0.5f,height);
 	}
 	
 	private void setAvatarVisibility(bool b)
