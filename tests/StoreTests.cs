@@ -346,6 +346,8 @@ public class StoreTests
         Assert.Throws<System.NullReferenceException>(() => pickups.pickUp(coins));
         Assert.Equal(cash + 50, p.softCurrency);
         Assert.Same(coins, pickups.getCurrentPickUpItem());
+        // the shipped pickup merit counts any item
+        Assert.Contains("<name>PICKUP_5</name>\n\t\t<target_PickUp_completed>1<", GrSingleton<GrMeritsManager>.instance.PickUpItemManager.saveMeritManager());
         Object.Destroy(coins.getGameObject());
     }
 }

@@ -24,7 +24,7 @@ public class GrPickUpMeritManager : GrMeritManagerBase
         }
         else
         {
-            if (localPickUpMerit.PickUpName == pickUpItem.name)
+            if (localPickUpMerit.getValidPickUpItem(pickUpItem))
             {
                 localPickUpMerit.CurrentCount = 1;
                 localPickUpMerit.MeritModified = true;
@@ -35,7 +35,7 @@ public class GrPickUpMeritManager : GrMeritManagerBase
         // reset any other pick up merits that weren't chosen as the currentPickupMerit
         foreach (KeyValuePair<string, GrMerits> mCompMeritKVP in mCompletedMeritsList)
         {
-            if (mCompMeritKVP.Value.FinalMerit &&
+            if (mCompMeritKVP.Value.FinalMerit && !((GrPickUpMerits)mCompMeritKVP.Value).getValidPickUpItem(pickUpItem) &&
                ((GrPickUpMerits)mCompMeritKVP.Value).CurrentCount < ((GrPickUpMerits)mCompMeritKVP.Value).TargetCount)
             {
                 ((GrPickUpMerits)mCompMeritKVP.Value).resetPickCountMerit();
