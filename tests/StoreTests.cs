@@ -333,6 +333,16 @@ public class StoreTests
 
 
     [Fact]
+    public void PrestitialBadgeTapOpensThePortalOverHttps()
+    {
+        int mark = game.Log.Count;
+        // the ad plugin's message for a tap on the prestitial's badge (id 1)
+        typeof(Main).GetMethod("onCustomTap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .Invoke(Main.instance, new object[] { "1|badge|0|0" });
+        Assert.Contains(game.Log.Skip(mark), l => l.StartsWith("Application.OpenURL: https://portal.example/android/ghome?src=deerhuntnew&deviceid=" + SystemInfo.deviceUniqueIdentifier + "&udid=&account_id=&p="));
+    }
+
+    [Fact]
     public void PickupGivesItsRewardAsFarAsItRunsOutsideAHunt()
     {
         GrPickUpItemManager pickups = new GrPickUpItemManager(); // as MainGame loads it

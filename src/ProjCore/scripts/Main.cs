@@ -1203,9 +1203,9 @@ public class Main : MonoBehaviour
 				instance.mPrestitialShown = false;
 			}
 		} else if(id == 1) {
-			string GGNLink= "http://portal.example/android/ghome?src=deerhuntnew&deviceid=" + SystemInfo.deviceUniqueIdentifier;
-				GGNLink += "&udid=" + ((instance.IsGWalletAvailable())? GWallet.GetAccountEmail() : String.Empty);
-			GGNLink += "&account_id=" + ((instance.IsGWalletAvailable())? GWallet.GetAccountId().ToString() : String.Empty);
+			string GGNLink= "https://portal.example/android/ghome?src=deerhuntnew&deviceid=" + Uri.EscapeDataString(SystemInfo.deviceUniqueIdentifier);
+				GGNLink += "&udid=" + Uri.EscapeDataString((instance.IsGWalletAvailable())? GWallet.GetAccountEmail() : String.Empty);
+			GGNLink += "&account_id=" + Uri.EscapeDataString((instance.IsGWalletAvailable())? GWallet.GetAccountId().ToString() : String.Empty);
 			if (AJavaTools.Properties.GetBuildType().Equals("amazon"))
 				GGNLink += "&p=" + ((IsXGA)? "amazontab" : "amazon");
 			else
