@@ -343,6 +343,24 @@ public class StoreTests
     }
 
     [Fact]
+    public void AvatarPieceThatCopiesAnotherLoadsItsOwnAttributesAndAnimOverridesApart()
+    {
+        // as GrAvatarManager.onDataLoaded reads a piece with <copy>: the copied piece's data, then the piece's own
+        XmlDocument pieces = new XmlDocument();
+        pieces.LoadXml("<avatar_pieces><p><id>A</id><attributes><stealth>10</stealth></attributes><anim_overrides><anim_override name=\"idle\">idle_a</anim_override></anim_overrides></p>" +
+            "<p><copy>A</copy><id>B</id><attributes><stealth>30</stealth></attributes><anim_overrides><anim_override name=\"idle\">idle_b</anim_override></anim_overrides></p></avatar_pieces>");
+        GrAvatarPieceData original = new GrAvatarPieceData();
+        original.loadXML(pieces.DocumentElement.FirstChild);
+        GrAvatarPieceData copy = original.shallowCopy();
+        copy.loadXML(pieces.DocumentElement.LastChild);
+        string anim;
+        Assert.True(original.getAnimationOverride("idle", out anim));
+        Assert.Equal("idle_a", anim);
+        Assert.Equal(0.1f, original.getAttributes()[PlayerAttributes.EType.stealth]);
+        Assert.Equal(0.3f, copy.getAttributes()[PlayerAttributes.EType.stealth]);
+    }
+
+    [Fact]
     public void PickupGivesItsRewardAsFarAsItRunsOutsideAHunt()
     {
         GrPickUpItemManager pickups = new GrPickUpItemManager(); // as MainGame loads it

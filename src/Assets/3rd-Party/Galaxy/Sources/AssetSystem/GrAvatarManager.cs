@@ -708,6 +708,7 @@ public class GrAvatarPieceData {
                     loadSkinTypes(attrNode);
                }
                else if(attrNode.Name == "anim_overrides") {
+                    mAnimOverride = new Dictionary<string, string>(mAnimOverride); // a shallow copy shares the original's
                     loadAnimOverrides(attrNode);
                }
                else if(attrNode.Name == "property") {
@@ -726,6 +727,7 @@ public class GrAvatarPieceData {
                     loadForceItems(attrNode);
                }
                else if(attrNode.Name == "attributes") {
+                    mAttributes = new PlayerAttributes();
                     mAttributes.loadFromXml(attrNode);
                }
             }
