@@ -106,6 +106,29 @@ public class HuntTests
     }
 
     [Fact]
+    public void LoadingScreen_EachDisplayModeShowsItsOwnPanelAndHidesTheOther()
+    {
+        // the loading prefab's root (not shipped) with its two panels
+        LoadingScreen_MainGUIO menu = new GameObject("LoadingRoot").AddComponent<LoadingScreen_MainGUIO>();
+        menu.detailedObject = new GameObject("Detailed");
+        menu.simpleObject = new GameObject("Simple");
+        menu.detailedObject.transform.parent = menu.simpleObject.transform.parent = menu.transform;
+        try
+        {
+            menu.setVisible(LoadingScreen.DisplayMode.Simple, true);
+            Assert.True(menu.simpleObject.active);
+            Assert.False(menu.detailedObject.active);
+            menu.setVisible(LoadingScreen.DisplayMode.DetailedHunt, true);
+            Assert.True(menu.detailedObject.active);
+            Assert.False(menu.simpleObject.active);
+        }
+        finally
+        {
+            Object.Destroy(menu.gameObject);
+        }
+    }
+
+    [Fact]
     public void StartHunt_IsRefusedWithoutEnergyOrWithoutTheRequiredGear()
     {
         EquipSlot nightVisionSlot = Game.profile.inventoryManager.getEquipSlot(InventoryItem.eType.IRed);

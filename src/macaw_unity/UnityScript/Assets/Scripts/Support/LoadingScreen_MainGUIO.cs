@@ -99,14 +99,14 @@ public class LoadingScreen_MainGUIO : MonoBehaviour
                 base.gameObject.SetActiveRecursively(true);
                 if (this.mMode == LoadingScreen.DisplayMode.DetailedHunt)
                 {
-                    if (this.detailedObject != null)
+                    if (this.simpleObject != null)
                     {
-                        this.detailedObject.SetActiveRecursively(false);
+                        this.simpleObject.SetActiveRecursively(false);
                     }
                 }
-                else if (this.simpleObject != null)
+                else if (this.detailedObject != null)
                 {
-                    this.simpleObject.SetActiveRecursively(false);
+                    this.detailedObject.SetActiveRecursively(false);
                 }
             }
         }
